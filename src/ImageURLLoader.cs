@@ -1,0 +1,180 @@
+using System.Collections.Generic;
+using System.Collections;
+using UnityEngine;
+using UnityEngine.UI;
+using Parse;
+using System;
+
+/// <summary>
+/// Loads avatar images one at a time from a queue, crops them to a rounded square and caches the
+/// results by URL for the rest of the session.
+/// </summary>
+public class ImageURLLoader : MonoBehaviour {
+
+    public NonHumanPlayerInfoGenerator NonHumanPlayerInfoGeneratorRef;
+
+    private static ImageURLLoader _instance;
+
+    private List<ImageRequest> _requestQueue;
+    private List<SpriteByURL> _completedQueue;
+
+    private class ImageRequest
+    {
+        public string URL;
+        public Image ImageComponent;
+
+        public ImageRequest(string url, Image imageComponent)
+        {
+            URL = url;
+            ImageComponent = imageComponent;
+        }
+    }
+
+    public class SpriteByURL
+    {
+        public string URL;
+        public Sprite SpriteInst;
+
+        public SpriteByURL(string URL, Sprite sprite)
+        {
+            this.URL = URL;
+            SpriteInst = sprite;
+        }
+    }
+
+    public static string FACEBOOK_IMAGE_KEY = "facebook";
+
+    public Sprite[] PreloadedAvatars;
+    public Sprite PreloadedFacebookImage;
+    public Sprite UnsuccessfulLoadImage;
+    public RectTransform LoadingAnimationPrefab;
+
+    public void Init()
+    {
+        _instance = this;
+        _requestQueue = new List<ImageRequest>();
+        _completedQueue = new List<SpriteByURL>();
+
+        // PreloadedAvatars must hold the male sprites first and then the female ones, at least as
+        // many as both URL lists together, or indexing goes out of range.
+        for (int i = 0; i < NonHumanPlayerInfoGeneratorRef.MaleAvatarURLs.Length; i++)
+        {
+            _completedQueue.Add(new SpriteByURL(NonHumanPlayerInfoGeneratorRef.MaleAvatarURLs[i], PreloadedAvatars[i]));
+        }
+        for (int i = 0; i < NonHumanPlayerInfoGeneratorRef.FemaleAvatarURLs.Length; i++)
+        {
+            _completedQueue.Add(new SpriteByURL(NonHumanPlayerInfoGeneratorRef.FemaleAvatarURLs[i], PreloadedAvatars[i + NonHumanPlayerInfoGeneratorRef.MaleAvatarURLs.Length]));
+        }
+        _completedQueue.Add(new SpriteByURL(FACEBOOK_IMAGE_KEY, PreloadedFacebookImage));
+    }
+
+    /// <summary>
+    /// A null URL is ignored. Only the first request starts the coroutine; later ones wait in the
+    /// queue, which the coroutine drains itself.
+    /// </summary>
+    public static void LoadImage(string URL, Image imageComponent)
+    {
+        if (URL == null)
+        {
+            return;
+        }
+        var request = new ImageRequest(URL, imageComponent);
+        _instance._requestQueue.Add(request);
+
+        if (_instance._requestQueue.Count == 1)
+        {
+            _instance.StartCoroutine(_instance.LoadImageCoroutine());
+        }
+    }
+
+    private IEnumerator LoadImageCoroutine()
+    {
+        var request = _requestQueue[0];
+        var prefab = Instantiate(LoadingAnimationPrefab);
+        prefab.SetParent(request.ImageComponent.transform);
+        prefab.position = request.ImageComponent.transform.position;
+        prefab.localScale = Vector3.one;
+        prefab.anchorMin = new Vector2(0.2f, 0.2f);
+        prefab.anchorMax = new Vector2(0.8f, 0.8f);
+        prefab.anchoredPosition = Vector2.zero;
+
+        request.ImageComponent.color = Color.clear;
+
+        // When several cache entries match, the last match wins. A failed download is cached as
+        // UnsuccessfulLoadImage, so that URL is not retried this session.
+        Sprite finalSprite = new Sprite();
+        bool inCompletedQueue = false;
+        for (int i = 0; i < _completedQueue.Count; i++)
+        {
+            if (_completedQueue[i].URL == request.URL)
+            {
+                finalSprite = _completedQueue[i].SpriteInst;
+                inCompletedQueue = true;
+            }
+        }
+        if (!inCompletedQueue)
+        {
+            var www = new WWW(request.URL);
+
+            yield return www;
+
+            if (!String.IsNullOrEmpty(www.error))
+            {
+                finalSprite = UnsuccessfulLoadImage;
+            }
+            else
+            {
+                Texture2D roundTexture = RoundedSprite(www.texture);
+                finalSprite = Sprite.Create(roundTexture, new Rect(0, 0, roundTexture.width, roundTexture.height), new Vector2(0.5f, 0.5f));
+            }
+
+            _completedQueue.Add(new SpriteByURL(request.URL, finalSprite));
+        }
+
+        request.ImageComponent.sprite = finalSprite;
+        request.ImageComponent.color = Color.white;
+        Destroy(prefab.gameObject);
+
+        // The request is removed only after it is finished, so the Count == 1 check in LoadImage
+        // cannot start a second coroutine while one is running.
+        _requestQueue.RemoveAt(0);
+        if (_requestQueue.Count > 0)
+        {
+            StartCoroutine(LoadImageCoroutine());
+        }
+    }
+
+    private Texture2D RoundedSprite(Texture2D originalText)
+    {
+        // Crops a centered square whose side is the shorter edge, then clears corners with a
+        // radius of 16% of that side. For example, a 100x80 image becomes 80x80 with a radius of
+        // 13 pixels.
+        int squareSizeLength = Mathf.Min(originalText.width, originalText.height);
+
+        var roundedCorners = Mathf.RoundToInt(squareSizeLength * 0.16f);
+
+        Color[] pixelsArray = originalText.GetPixels(Mathf.FloorToInt((originalText.width - squareSizeLength) / 2), Mathf.FloorToInt((originalText.height - squareSizeLength) / 2), squareSizeLength, squareSizeLength);
+
+        Texture2D newTexture = new Texture2D(squareSizeLength, squareSizeLength, TextureFormat.ARGB32, false);
+
+        newTexture.SetPixels(pixelsArray);
+        for (int i = 0; i < roundedCorners; i++)
+        {
+            // For column i, this clears roundedCorners - round(sin(acos((r-i)/r))*r) pixels,
+            // mirrored to all four corners.
+            float angle = Mathf.Acos((roundedCorners - i) / (float)roundedCorners);
+
+            int roundingAmount = Mathf.RoundToInt(Mathf.Sin(angle) * roundedCorners);
+            for (int j = 0; j < roundedCorners - roundingAmount; j++)
+            {
+                newTexture.SetPixel(i, j, Color.clear);
+                newTexture.SetPixel(squareSizeLength - 1 - i, j, Color.clear);
+                newTexture.SetPixel(i, squareSizeLength - 1 - j, Color.clear);
+                newTexture.SetPixel(squareSizeLength - 1 - i, squareSizeLength - 1 - j, Color.clear);
+            }
+        }
+        newTexture.Apply();
+
+        return newTexture;
+    }
+}
