@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using ParseUnity;
 using System;
-using GUICreator;
 using ExitGames.Client.Photon;
 
 public class FlowMaster : MonoBehaviour
@@ -55,7 +53,7 @@ public class FlowMaster : MonoBehaviour
 
     IEnumerator InitAll()
     {
-        AnalyticsMaster.SendLoginEvent(AnalyticsMaster.LoginEventType.UnityAppInitiated);
+        AnalyticsMaster.SendLoginEvent(AnalyticsMaster.LoginEventType.UnityAppInitiated, string.Empty);
         
         Screen.sleepTimeout = SleepTimeout.NeverSleep;
         Time.maximumDeltaTime = 10;
@@ -561,7 +559,7 @@ public class FlowMaster : MonoBehaviour
 
     void LoginComplete(LoginMaster.CompleteReasons reason, bool isNewUser)
     {
-        if (reason == LoginMaster.CompleteReasons.Success)
+        if (reason == LoginMaster.CompleteReasons.Login)
         {
 		    if (isNewUser && GameSettingsRef.ImplementsCoins)
 		    {
@@ -573,7 +571,7 @@ public class FlowMaster : MonoBehaviour
 		    {
 		        // The guest sign-up popup shows once while GuestPopupMenuFlag stays false; signing
 		        // up a new user with coins sets the flag back to false.
-		        if (LoginMasterRef.LoginData.LoginType == LoginData.LoginTypes.Guest
+		        if (LoginMasterRef.LoginData.LoginType == LoginData.LoginTypes.ThisDeviceOnly
 		            && !GameSettingsRef.GuestPopupMenuFlag)
 		        {
 		            GameSettingsRef.GuestPopupMenuFlag = true;
@@ -601,7 +599,7 @@ public class FlowMaster : MonoBehaviour
         // During a game, login results change only the stored data and never the screens.
         if (State != FlowState.Game)
         {
-            if (reason == LoginMaster.CompleteReasons.Success)
+            if (reason == LoginMaster.CompleteReasons.Login)
             {
                 DebugAndTest.AddMessage("Login success", DebugAndTest.MessageType.Green);
 

@@ -15,7 +15,7 @@ public class GameData : ISerializableToDict
 
     public enum GameValueType
     {
-        Low, Mid, High
+        Low, Mid, High, None
     }
 
     public enum TurnTimeType

@@ -1,5 +1,4 @@
 using Assets._OriginalGame.Scripts.Game;
-using RummiGame;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -173,7 +172,7 @@ public class GameView3D : BaseView
 
         // The last data and player are recorded even on this early exit, so input checks later see
         // the null or waiting state.
-        if (gameData == null || gameData.State == GameData.GameState.Waiting)
+        if (gameData == null || gameData.State == GameData.GameState.WaitingForPlayer)
         {
             Reset();
             yield break;

@@ -206,7 +206,7 @@ public struct PieceSet
     /// <summary>
     /// A rack holds at most two jokers, one per word.
     /// </summary>
-    public uint jokerCount { get { return (((s1 & Piece.JOKERBIT) != 0) ? (uint)1 : (uint)0) + (((s2 & Piece.JOKERBIT) != 0) ? (uint)1 : (uint)0); } }
+    public uint jokerCount { get { return (((s1 & Piece.JOKER_BIT) != 0) ? (uint)1 : (uint)0) + (((s2 & Piece.JOKER_BIT) != 0) ? (uint)1 : (uint)0); } }
 
     public void removeNonSpecializedJokers() {
         s1 &= ~JOKER_MASK;
@@ -215,7 +215,7 @@ public struct PieceSet
 
     public PieceSet jokersOnly()
     {
-        return new PieceSet(s1 & Piece.JOKERBIT, s2 & Piece.JOKERBIT);
+        return new PieceSet(s1 & Piece.JOKER_BIT, s2 & Piece.JOKER_BIT);
     }
 
     public bool contains(PieceSet anotherSet)
@@ -266,7 +266,7 @@ public struct PieceSet
 
     public bool containsPieceWithPossibleJoker(Piece piece)
     {
-        var bits = piece.joker ? Piece.JOKERBIT : piece.bits;
+        var bits = piece.joker ? Piece.JOKER_BIT : piece.bits;
         return (s1 & bits) != 0 || (s2 & bits) != 0;
 
     }
@@ -293,7 +293,7 @@ public struct PieceSet
 
     public void removeOneJoker()
     {
-        if ((s2 & Piece.JOKERBIT) != 0)
+        if ((s2 & Piece.JOKER_BIT) != 0)
             s2 &= ~JOKER_MASK;
         else
             s1 &= ~JOKER_MASK;

@@ -122,7 +122,7 @@ public class PopupView : MonoBehaviour
     /// click from also running the actions of an earlier popup. "replacers" fills the placeholders
     /// of the translated text, and LevelUp requires at least one entry.
     /// </summary>
-    public void ShowPopup(PopupName popupName, UnityAction confirmButtonAction = null, string[] replacers = null)
+    public void ShowPopup(PopupName popupName, UnityAction confirmButtonAction = null, params string[] replacers)
     {
         PopupTemplateLeftButton.onClick.RemoveAllListeners();
         PopupTemplateRightButton.onClick.RemoveAllListeners();

@@ -29,7 +29,7 @@ public class ShopMaster : MonoBehaviour
 
 	void BuyClickedHandle (ProductDesc product)
 	{
-		if ((LoginMasterRef.LoginData.LoginType == LoginData.UserType.Guest) && (!GameSettingsRef.GuestPopupStoreFlag))
+		if ((LoginMasterRef.LoginData.LoginType == LoginData.LoginTypes.ThisDeviceOnly) && (!GameSettingsRef.GuestPopupStoreFlag))
 		{
 			GameSettingsRef.GuestPopupStoreFlag = true;
 			PopupViewRef.ShowPopup(PopupView.PopupName.GuestSignUp, null, null);

@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The host: stands in for Unity loading the scene and for the user's screen and input. It builds
+/// the scene, runs frames, and reads typed commands from standard input until its end.
+/// </summary>
+public class Program
+{
+    private const string HELP =
+        "show | click View.Method [args] | type View.Field text | escape | mouse down|move|up x y | wait seconds | network off|on | help";
+
+    public static void Main(string[] args)
+    {
+        SceneBuilder scene = SceneBuilder.Build();
+        Engine.Run(1f);
+        Console.WriteLine("Started. " + HELP);
+
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#"))
+            {
+                continue;
+            }
+            Console.WriteLine("> " + line);
+            try
+            {
+                Console.Write(Run(scene, line));
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("error: " + (e is TargetInvocationException ? e.InnerException : e).Message);
+            }
+        }
+        Engine.ApplicationQuit();
+        Engine.Step();
+    }
+
+    /// <summary>Runs one command and the frames after it; returns what it prints.</summary>
+    public static string Run(SceneBuilder scene, string line)
+    {
+        string[] words = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+        switch (words[0])
+        {
+            case "show":
+                return Show(scene);
+            case "click":
+                Click(scene, words[1], words.Length > 2 ? words[2] : null);
+                break;
+            case "type":
+                string[] target = words[1].Split('.');
+                Component view = View(scene, target[0]);
+                InputField field = (InputField)view.GetType().GetField(target[1]).GetValue(view);
+                field.text = words.Length > 2 ? words[2] : string.Empty;
+                break;
+            case "escape":
+                Input.PressKey(KeyCode.Escape);
+                break;
+            case "mouse":
+                string[] xy = words[2].Split(' ');
+                Input.MouseTarget = scene.Get<GameView3D>().gameObject;
+                Input.SetMouse(new Vector3(float.Parse(xy[0]), float.Parse(xy[1]), 0), words[1] != "up");
+                break;
+            case "wait":
+                Engine.Run(float.Parse(words[1]));
+                return string.Empty;
+            case "network":
+                PhotonNetwork.NetworkAvailable = words[1] == "on";
+                break;
+            default:
+                return HELP + Environment.NewLine;
+        }
+        Engine.Run(0.5f);
+        return string.Empty;
+    }
+
+    private static Component View(SceneBuilder scene, string name)
+    {
+        return scene.Singletons.Values.First(c => c.GetType().Name == name);
+    }
+
+    private static void Click(SceneBuilder scene, string handler, string argument)
+    {
+        string[] parts = handler.Split('.');
+        Component view = View(scene, parts[0]);
+        MethodInfo method = view.GetType().GetMethods().First(m => m.Name == parts[1]);
+        object[] parameters = method.GetParameters().Select(p =>
+            p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, argument) : Convert.ChangeType(argument, p.ParameterType)).ToArray();
+        Engine.Execute(() => method.Invoke(view, parameters));
+    }
+
+    /// <summary>The active views, their visible texts and input fields, and the handlers their buttons call.</summary>
+    public static string Show(SceneBuilder scene)
+    {
+        System.Text.StringBuilder screen = new System.Text.StringBuilder();
+        foreach (Component view in scene.Singletons.Values.Where(c => c.GetType().Name.EndsWith("View") || c is ProfileStrip))
+        {
+            List<string> shown = Screens(view).Where(s => s.Value.activeInHierarchy).Select(s => s.Key).ToList();
+            if (!view.gameObject.activeInHierarchy || (view is PopupView && shown.Count == 0))
+            {
+                continue;
+            }
+            screen.AppendLine("[" + view.GetType().Name + "]" + (shown.Count > 0 ? " " + string.Join(", ", shown) : string.Empty));
+            foreach (Text text in view.GetComponentsInChildren<Text>().Where(t => !string.IsNullOrEmpty(t.text)))
+            {
+                screen.AppendLine("  " + text.name + ": " + text.text.Replace(Environment.NewLine, " "));
+            }
+            foreach (FieldInfo field in view.GetType().GetFields().Where(f => f.FieldType == typeof(InputField)))
+            {
+                InputField input = (InputField)field.GetValue(view);
+                if (input != null && input.gameObject.activeInHierarchy)
+                {
+                    screen.AppendLine("  input " + field.Name + ": " + input.text);
+                }
+            }
+            IEnumerable<string> handlers = view.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)
+                .Where(m => m.ReturnType == typeof(void) && !m.IsSpecialName && m.GetParameters().Length <= 1 && !NotHandlers.Contains(m.Name))
+                .Select(m => view.GetType().Name + "." + m.Name + string.Concat(m.GetParameters().Select(p => " <" + p.ParameterType.Name + ">")));
+            if (view is GameView2D)
+            {
+                handlers = handlers.Concat(new[] { "MasterClient.StartTheGame" });
+            }
+            screen.AppendLine("  handlers: " + string.Join(", ", handlers));
+        }
+        return screen.ToString();
+    }
+
+    /// <summary>A view's screens or popups: the entries of its (name, object) lists.</summary>
+    private static IEnumerable<KeyValuePair<string, GameObject>> Screens(Component view)
+    {
+        foreach (FieldInfo field in view.GetType().GetFields().Where(f => f.FieldType.IsArray && f.FieldType.GetElementType().GetField("GameObjectRef") != null
+            || f.FieldType.IsArray && f.FieldType.GetElementType().GetField("ScreenInst") != null))
+        {
+            foreach (object entry in (Array)field.GetValue(view))
+            {
+                FieldInfo[] parts = entry.GetType().GetFields();
+                yield return new KeyValuePair<string, GameObject>(parts.First(p => p.FieldType.IsEnum).GetValue(entry).ToString(),
+                    (GameObject)parts.First(p => p.FieldType == typeof(GameObject)).GetValue(entry));
+            }
+        }
+    }
+
+    private static readonly HashSet<string> NotHandlers = new HashSet<string> { "Init", "Activate", "Deactivate" };
+}
