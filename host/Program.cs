@@ -80,9 +80,19 @@ public class Program
         return string.Empty;
     }
 
+    /// <summary>A view by its type name, or a listed row by its type name and place, e.g. ProductView#2.</summary>
     private static Component View(SceneBuilder scene, string name)
     {
-        return scene.Singletons.Values.First(c => c.GetType().Name == name);
+        string[] row = name.Split('#');
+        return row.Length > 1 ? Rows(scene.Root).Where(c => c.GetType().Name == row[0]).ElementAt(int.Parse(row[1]) - 1)
+            : scene.Singletons.Values.First(c => c.GetType().Name == name);
+    }
+
+    /// <summary>The active rows listed on screen: the game's components on copies of a prefab.</summary>
+    private static IEnumerable<MonoBehaviour> Rows(GameObject under)
+    {
+        return under.GetComponentsInChildren<MonoBehaviour>()
+            .Where(c => c.gameObject.name.EndsWith("(Clone)") && c.GetType().Assembly == typeof(FlowMaster).Assembly);
     }
 
     private static void Click(SceneBuilder scene, string handler, string argument)
@@ -127,6 +137,11 @@ public class Program
                 handlers = handlers.Concat(new[] { "MasterClient.StartTheGame" });
             }
             screen.AppendLine("  handlers: " + string.Join(", ", handlers));
+            foreach (IGrouping<Type, MonoBehaviour> rows in Rows(view.gameObject).GroupBy(r => r.GetType()))
+            {
+                screen.AppendLine("  rows " + rows.Key.Name + "#1-" + rows.Count() + ": " + string.Join(", ", rows.Key.GetMethods(BindingFlags.Public
+                    | BindingFlags.Instance | BindingFlags.DeclaredOnly).Where(m => m.ReturnType == typeof(void) && m.Name != "Fill").Select(m => rows.Key.Name + "#n." + m.Name)));
+            }
         }
         return screen.ToString();
     }

@@ -63,6 +63,8 @@ public class ShopMaster : MonoBehaviour
 
 	void CreateShop()
 	{
+		_shop = gameObject.AddComponent<FacebookCanvasShop>();
+		ShopName = "FacebookCanvas";
 		if (_shop != null)
 		{
 			_shop.ShopMasterRef = this;
