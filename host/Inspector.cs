@@ -18,6 +18,7 @@ public static class Inspector
         DebugAndTest console = scene.Get<DebugAndTest>();
         console.ButtonPrefab = scene.Prefab<Toggle>("DebugFilterButton");
         console.ButtonPrefab.targetGraphic = console.ButtonPrefab.gameObject.AddComponent<Image>();
+        console.ButtonPrefab.isOn = true;
 
         AvatarView avatars = scene.Get<AvatarView>();
         avatars.MaleAvatarImages = Images(avatars, "Male", 3);
@@ -87,6 +88,14 @@ public static class Inspector
         players.SpecialMaleAINames = new[] { "Captain" };
         players.SpecialFemaleAINames = new[] { "Duchess" };
         players.NameDecorations = new[] { "", "" };
+        // Each preset avatar's frame is the button that chooses its URL; the scene's EventSystem selects it.
+        new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem)).transform.SetParent(scene.Root.transform);
+        AvatarView avatars = scene.Get<AvatarView>();
+        for (int i = 0; i < avatars.MaleAvatarImages.Length; i++)
+        {
+            scene.Buttons["AvatarView.ChooseAvatar " + players.MaleAvatarURLs[i]] = avatars.MaleAvatarImages[i].transform.parent.gameObject;
+            scene.Buttons["AvatarView.ChooseAvatar " + players.FemaleAvatarURLs[i]] = avatars.FemaleAvatarImages[i].transform.parent.gameObject;
+        }
         scene.Get<LobbyView>().MaxVisibleRooms = 10;
         scene.Get<LobbyView>().MinVisibleRooms = 6;
 
@@ -129,6 +138,9 @@ public static class Inspector
         {
             popup.GameObjectRef.SetActive(false);
         }
+        Under(popups.PopupTemplateLeftButton.gameObject, popups.PopupTemplateLeftButtonText);
+        Under(popups.PopupTemplateMiddleButton.gameObject, popups.PopupTemplateMiddleButtonText);
+        Under(popups.PopupTemplateRightButton.gameObject, popups.PopupTemplateRightButtonText);
         scene.Get<InviteFriendsView>().transform.SetParent(Popup(popups, PopupView.PopupName.InviteFriends));
         popups.LevelUpButtonTranslate.transform.SetParent(Popup(popups, PopupView.PopupName.LevelUp));
         popups.LevelUpButtonTranslate.gameObject.AddComponent<Text>();
@@ -150,6 +162,10 @@ public static class Inspector
             new GameObject("Name", typeof(Text)).transform.SetParent(stake.transform);
             new GameObject("Coins", typeof(Text)).transform.SetParent(stake.transform);
         }
+        // The console starts closed: no height, its test buttons hidden.
+        console.DebugBackground.gameObject.AddComponent<Image>();
+        console.DebugBackground.GetComponent<RectTransform>().anchorMin = new Vector2(0, 1);
+        console.TestButtons.SetActive(false);
         console.ButtColorCombinations = new[]
         {
             new DebugAndTest.ButtColorCombination { MessageTypeRef = DebugAndTest.MessageType.Red, ColorRef = Color.red },
@@ -224,6 +240,7 @@ public static class Inspector
             GameObject frame = new GameObject(name + "Frame" + i);
             frame.transform.SetParent(owner.transform);
             frame.AddComponent<Image>();
+            frame.AddComponent<Button>();
             GameObject image = new GameObject(name + i);
             image.transform.SetParent(frame.transform);
             images[i] = image.AddComponent<Image>();

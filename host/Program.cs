@@ -12,7 +12,7 @@ using UnityEngine.UI;
 public class Program
 {
     private const string HELP =
-        "show | click View.Method [args] | type View.Field text | escape | mouse down|move|up x y | wait seconds | network off|on | help";
+        "show | click View.Method [args] | type View.Field text | toggle View n | escape | mouse down|move|up x y | wait seconds | network off|on | help";
 
     public static void Main(string[] args)
     {
@@ -21,7 +21,8 @@ public class Program
         Console.WriteLine("Started. " + HELP);
 
         string line;
-        while ((line = Console.ReadLine()) != null)
+        int opened = 0;
+        while (!Application.QuitRequested && (line = Console.ReadLine()) != null)
         {
             line = line.Trim();
             if (line.Length == 0 || line.StartsWith("#"))
@@ -32,11 +33,23 @@ public class Program
             try
             {
                 Console.Write(Run(scene, line));
+                // A URL the game opens would show in the browser.
+                foreach (string url in Application.OpenedURLs.Skip(opened))
+                {
+                    Console.WriteLine("[OpenURL] " + url);
+                }
+                opened = Application.OpenedURLs.Count;
             }
             catch (Exception e)
             {
                 Console.WriteLine("error: " + (e is TargetInvocationException ? e.InnerException : e).Message);
             }
+        }
+        if (Application.QuitRequested)
+        {
+            // The game quit itself (Application.Quit), and its OnApplicationQuit has run.
+            Console.WriteLine("[Quit]");
+            return;
         }
         Engine.ApplicationQuit();
         Engine.Step();
@@ -58,6 +71,11 @@ public class Program
                 Component view = View(scene, target[0]);
                 InputField field = (InputField)view.GetType().GetField(target[1]).GetValue(view);
                 field.text = words.Length > 2 ? words[2] : string.Empty;
+                break;
+            case "toggle":
+                // A tap on the view's n-th toggle (counted from 0, as show lists them).
+                Toggle toggle = View(scene, words[1]).GetComponentsInChildren<Toggle>()[int.Parse(words[2])];
+                Engine.Execute(() => toggle.isOn = !toggle.isOn);
                 break;
             case "escape":
                 Input.PressKey(KeyCode.Escape);
@@ -89,7 +107,20 @@ public class Program
     {
         string[] parts = handler.Split('.');
         Component view = View(scene, parts[0]);
+        FieldInfo buttonField = view.GetType().GetField(parts[1]);
+        if (buttonField != null && buttonField.FieldType == typeof(Button))
+        {
+            // A button that the game wires at run time (a popup's Yes, No or OK).
+            Engine.Execute(() => ((Button)buttonField.GetValue(view)).onClick.Invoke());
+            return;
+        }
         MethodInfo method = view.GetType().GetMethods().First(m => m.Name == parts[1]);
+        GameObject pressed;
+        if (scene.Buttons.TryGetValue(handler + " " + argument, out pressed))
+        {
+            // Pressing a button selects it, as Unity's EventSystem does.
+            UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(pressed);
+        }
         object[] parameters = method.GetParameters().Select(p =>
             p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, argument) : Convert.ChangeType(argument, p.ParameterType)).ToArray();
         Engine.Execute(() => method.Invoke(view, parameters));
@@ -99,7 +130,8 @@ public class Program
     public static string Show(SceneBuilder scene)
     {
         System.Text.StringBuilder screen = new System.Text.StringBuilder();
-        foreach (Component view in scene.Singletons.Values.Where(c => c.GetType().Name.EndsWith("View") || c is ProfileStrip))
+        foreach (Component view in scene.Singletons.Values.Where(c => c.GetType().Name.EndsWith("View") || c is ProfileStrip
+            || c is DebugAndTest && ((DebugAndTest)c).DebugBackground.GetComponent<RectTransform>().anchorMin.y < 1))
         {
             List<string> shown = Screens(view).Where(s => s.Value.activeInHierarchy).Select(s => s.Key).ToList();
             if (!view.gameObject.activeInHierarchy || (view is PopupView && shown.Count == 0))
@@ -119,9 +151,16 @@ public class Program
                     screen.AppendLine("  input " + field.Name + ": " + input.text);
                 }
             }
-            IEnumerable<string> handlers = view.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)
-                .Where(m => m.ReturnType == typeof(void) && !m.IsSpecialName && m.GetParameters().Length <= 1 && !NotHandlers.Contains(m.Name))
+            Toggle[] toggles = view.GetComponentsInChildren<Toggle>();
+            if (toggles.Length > 0)
+            {
+                screen.AppendLine("  toggles: " + string.Join(", ", toggles.Select(t => t.isOn ? "on" : "off")));
+            }
+            IEnumerable<string> handlers = view.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                .Where(m => m.DeclaringType.Assembly == view.GetType().Assembly && m.ReturnType == typeof(void) && !m.IsSpecialName && m.GetParameters().Length <= 1 && !NotHandlers.Contains(m.Name))
                 .Select(m => view.GetType().Name + "." + m.Name + string.Concat(m.GetParameters().Select(p => " <" + p.ParameterType.Name + ">")));
+            handlers = handlers.Concat(view.GetType().GetFields().Where(f => f.FieldType == typeof(Button)).Select(f => (Button)f.GetValue(view))
+                .Where(b => b.gameObject.activeInHierarchy && b.onClick.ListenerCount > 0).Select(b => view.GetType().Name + "." + b.name));
             if (view is GameView2D)
             {
                 handlers = handlers.Concat(new[] { "MasterClient.StartTheGame" });

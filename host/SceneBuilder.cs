@@ -27,6 +27,8 @@ public class SceneBuilder
     public GameObject Root;
     public GameObject Prefabs;
     public readonly Dictionary<Type, Component> Singletons = new Dictionary<Type, Component>();
+    /// <summary>Buttons whose handler takes a value set in the inspector, by "View.Method value"; the host selects the one it clicks.</summary>
+    public readonly Dictionary<string, GameObject> Buttons = new Dictionary<string, GameObject>();
 
     public T Get<T>() where T : Component
     {

@@ -110,6 +110,7 @@ public class AvatarView : MonoBehaviour
     internal void UpdatePlayerData(PlayerData player, bool isFacebookLogin)
     {
         UsernameInput.text = player.FullName;
+        _chosenURL = player.ImageUrl;
 
         if (isFacebookLogin)
         {
@@ -168,8 +169,6 @@ public class AvatarView : MonoBehaviour
 
     public void ApplyButton()
     {
-        // _chosenURL is set only by ChooseAvatar, so without a tap in this session a null image
-        // URL is sent.
         EPlayerInfoChanged(UsernameInput.text, _chosenURL);
 
         Debug.Log("_chosenURL = " + _chosenURL);

@@ -401,11 +401,12 @@ public class MenuView : BaseView, IBackButtonResponder
     #region IBackButtonResponder implementation
 
     /// <summary>
-    /// While the quit popup is open, back closes it instead of moving between screens.
+    /// While the quit popup is open, back closes it instead of moving between screens; its own Yes and
+    /// No buttons close it too, so the flag alone is not enough.
     /// </summary>
     public void BackButtonClicked()
     {
-        if (_quitPopupActive)
+        if (_quitPopupActive && System.Array.Exists(PopupView.Instance.Popups, p => p.PopupNameRef == PopupView.PopupName.QuitGame && p.GameObjectRef.activeSelf))
         {
             PopupView.Instance.HideLatestPopup();
             _quitPopupActive = false;

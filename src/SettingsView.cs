@@ -44,6 +44,15 @@ public class SettingsView : BaseView
     }
 
     /// <summary>
+    /// The game screen has its own sounds button, so the labels are read again each time this screen
+    /// shows; the screen is saved hidden, so this first runs after Init.
+    /// </summary>
+    void OnEnable()
+    {
+        UpdateTexts();
+    }
+
+    /// <summary>
     /// Cycles Unlimited, Short, Midium, Long and back to Unlimited.
     /// </summary>
     public void SingleTurnTimeClicked()
