@@ -139,6 +139,7 @@ public static class Inspector
         Under(login.LoginScreens[(int)LoginView.LoginScreenName.EmailSignUp].ScreenInst, login.SignUpNameInput, login.SignUpEmailInput, login.SignUpPasswordInput);
         Under(login.LoginScreens[(int)LoginView.LoginScreenName.EmailSignIn].ScreenInst, login.SignInEmailInput, login.SignInPasswordInput);
         Under(login.LoginScreens[(int)LoginView.LoginScreenName.PasswordRecovery].ScreenInst, login.RecoveryEmailInput);
+        login.EmptyFieldNotice.text = "Please fill in every field";
 
         // Each star button holds its full-star image; each stake toggle its name and its coins.
         foreach (Button star in scene.Get<RateUsView>().RateUsButtons)

@@ -89,6 +89,13 @@ public class Program
     {
         string[] parts = handler.Split('.');
         Component view = View(scene, parts[0]);
+        FieldInfo buttonField = view.GetType().GetField(parts[1]);
+        if (buttonField != null && buttonField.FieldType == typeof(Button))
+        {
+            // A button that the game wires at run time (a popup's Yes, No or OK).
+            Engine.Execute(() => ((Button)buttonField.GetValue(view)).onClick.Invoke());
+            return;
+        }
         MethodInfo method = view.GetType().GetMethods().First(m => m.Name == parts[1]);
         object[] parameters = method.GetParameters().Select(p =>
             p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, argument) : Convert.ChangeType(argument, p.ParameterType)).ToArray();
@@ -122,6 +129,9 @@ public class Program
             IEnumerable<string> handlers = view.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)
                 .Where(m => m.ReturnType == typeof(void) && !m.IsSpecialName && m.GetParameters().Length <= 1 && !NotHandlers.Contains(m.Name))
                 .Select(m => view.GetType().Name + "." + m.Name + string.Concat(m.GetParameters().Select(p => " <" + p.ParameterType.Name + ">")));
+            handlers = handlers.Concat(view.GetType().GetFields().Where(f => f.FieldType == typeof(Button))
+                .Where(f => ((Button)f.GetValue(view)).onClick.ListenerCount > 0 && ((Button)f.GetValue(view)).gameObject.activeInHierarchy)
+                .Select(f => view.GetType().Name + "." + f.Name));
             if (view is GameView2D)
             {
                 handlers = handlers.Concat(new[] { "MasterClient.StartTheGame" });

@@ -20,8 +20,10 @@ public class LoginData
     public LoginTypes LoginType;
 
     /// <summary>
-    /// E-mail logins only: true to create the account, false to log in to an existing one.
+    /// E-mail logins only: true to create the account, false to log in to an existing one. Not
+    /// saved, so the saved login of a sign-up logs in to that account at the next start.
     /// </summary>
+    [NonSerialized]
     public bool IsSignUp;
     public string Email;
     public string Password;

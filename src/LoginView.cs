@@ -108,12 +108,13 @@ public class LoginView : BaseView, IBackButtonResponder
     }
 
     /// <summary>
-    /// Shows the failure screen for the failed login and returns true; with no login data it
-    /// returns false and leaves the screen to FlowMaster.
+    /// Shows the failure screen for the failed login and returns true; with no login data, or
+    /// while the view is not shown (an auto-login from the splash), it returns false and leaves the
+    /// screen to FlowMaster.
     /// </summary>
     public bool ShowLoginFailure(LoginData loginData)
     {
-        if (loginData == null)
+        if (loginData == null || !IsViewActive)
         {
             return false;
         }
@@ -208,6 +209,14 @@ public class LoginView : BaseView, IBackButtonResponder
         login.Email = email;
         login.Password = password;
         ELoginRequested(login);
+    }
+
+    /// <summary>
+    /// The first screen's choice to play without logging in.
+    /// </summary>
+    public void PlayWithoutLoginHandle()
+    {
+        EMainMenuRequested();
     }
 
     public void PasswordRecoveryHandle()
