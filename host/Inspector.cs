@@ -153,6 +153,32 @@ public static class Inspector
         Under(login.LoginScreens[(int)LoginView.LoginScreenName.PasswordRecovery].ScreenInst, login.RecoveryEmailInput);
         login.EmptyFieldNotice.text = "Please fill in every field";
 
+        // The strip's name, level and coins sit on its online and offline buttons, one copy showing.
+        ProfileStrip strip = scene.Get<ProfileStrip>();
+        Under(strip.PlayerNameAndImageButton.gameObject, strip.NameText, strip.LevelText, strip.XPText);
+        Under(strip.OfflinePlayerNameAndImageButton.gameObject, strip.OfflineNameText, strip.OfflineLevelText, strip.OfflineXPText);
+        Under(strip.CoinsButton.gameObject, strip.CoinsText);
+        Under(strip.OfflineCoinsButton.gameObject, strip.OfflineCoinsText);
+
+        // The leave-game popup holds its text and its Yes button.
+        Under(Popup(scene.Get<PopupView>(), PopupView.PopupName.LeaveGameBeforeParticipationFee).gameObject, scene.Get<PopupView>().LeaveGamePopupContentText, scene.Get<PopupView>().LeaveGameYesButton);
+
+        // The stakes sit in their containers (hidden without coins); a lobby seat holds its player's name and level.
+        LobbyRoomView room = scene.Get<LobbyView>().RoomPrefab;
+        Under(room.BetAmountContainer.gameObject, room.BetAmount);
+        Under(scene.Get<CreateGameView>().GameValueContainer.gameObject, scene.Get<CreateGameView>().GameValueButtonText);
+        foreach (LobbySeatView seat in room.Players)
+        {
+            Under(seat.PlayerDataContainer.gameObject, seat.PlayerName, seat.PlayerLevel);
+        }
+        // The stake toggles are one group; each tells the lobby when it changes.
+        ToggleGroup stakes = scene.Get<LobbyView>().gameObject.AddComponent<ToggleGroup>();
+        foreach (Toggle stake in scene.Get<LobbyView>().BettingLevelButtons)
+        {
+            stake.group = stakes;
+            stake.onValueChanged.AddListener(on => scene.Get<LobbyView>().SelectBettingLevel(stake));
+        }
+
         // Each star button holds its full-star image; each stake toggle its name and its coins.
         foreach (Button star in scene.Get<RateUsView>().RateUsButtons)
         {

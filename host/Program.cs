@@ -12,7 +12,8 @@ using UnityEngine.UI;
 public class Program
 {
     private const string HELP =
-        "show | click View.Method [args] | type View.Field text | toggle View n | escape | mouse down|move|up x y | wait seconds | network off|on | help";
+        "show | click View.Method [args] | type View.Field text | toggle View n | escape | mouse down|move|up x y | wait seconds | network off|on\n"
+        + "| room name players maxPlayers [avatarURL] (another player's table) | help";
 
     public static void Main(string[] args)
     {
@@ -90,6 +91,10 @@ public class Program
                 return string.Empty;
             case "network":
                 PhotonNetwork.NetworkAvailable = words[1] == "on";
+                break;
+            case "room":
+                string[] room = words[2].Split(' ');
+                AddRoom(words[1], int.Parse(room[0]), int.Parse(room[1]), room.Length > 2 ? room[2] : "avatars/female1.png");
                 break;
             default:
                 return HELP + Environment.NewLine;
@@ -201,4 +206,23 @@ public class Program
     }
 
     private static readonly HashSet<string> NotHandlers = new HashSet<string> { "Init", "Activate", "Deactivate" };
+
+    /// <summary>
+    /// Another player's table waiting for players, as the lobby lists it: High stake, 30 s turns, the
+    /// given number of players (named after the table, with that avatar) and the table's size.
+    /// </summary>
+    private static void AddRoom(string name, int players, int maxPlayers, string avatarURL)
+    {
+        List<string> keys = new List<string> { "s", "v", "t" };
+        ExitGames.Client.Photon.Hashtable properties = new ExitGames.Client.Photon.Hashtable { { "s", "WaitingForPlayer" }, { "v", "High" }, { "t", "Short" } };
+        for (int i = 0; i < players; i++)
+        {
+            keys.AddRange(new[] { "c.[" + i + "]n", "c.[" + i + "]u", "c.[" + i + "]s", "c.[" + i + "]l" });
+            properties.Add("c.[" + i + "]n", name + (i + 1));
+            properties.Add("c.[" + i + "]u", avatarURL);
+            properties.Add("c.[" + i + "]s", i);
+            properties.Add("c.[" + i + "]l", i + 1);
+        }
+        PhotonNetwork.Server.AddRoom(name, properties, keys.ToArray(), maxPlayers, players);
+    }
 }

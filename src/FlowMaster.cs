@@ -384,8 +384,8 @@ public class FlowMaster : MonoBehaviour
             SlaveClientRef.Reset();
         else
         {
-            // ResetFlow(false, false) neither leaves the room nor clears the saved game data.
-            ResetFlow(false, false);
+            // The saved game is cleared, so the next room made does not load it.
+            ResetFlow(false, true);
 
             // The same tick parse as on connect; it needs AbsoluteTimeOnQuit to hold a numeric
             // tick value even after a failed reconnect.
@@ -493,6 +493,7 @@ public class FlowMaster : MonoBehaviour
 
     void UnableToConnectToRoom()
     {
+        LocalStorageRef.SavedGameData = null;
         GoToLobby();
         PopupViewRef.ShowPopup(PopupView.PopupName.GameAlreadyStarted);
     }

@@ -219,7 +219,7 @@ public class MultiplayerMaster : Photon.MonoBehaviour
             _connectionState = PhotonRoomConnectionState.Join;
             _isFirstAvalible = true;
             List<RoomState> rooms;
-            GameData.GameValueType currentValue = GameData.GameValueType.Low;
+            GameData.GameValueType currentValue = GameData.GameValueType.None;
             do
             {
                 if (currentValue == GameData.GameValueType.None)
@@ -233,6 +233,10 @@ public class MultiplayerMaster : Photon.MonoBehaviour
                 else if (currentValue == GameData.GameValueType.Mid)
                 {
                     currentValue = GameData.GameValueType.Low;
+                }
+                else
+                {
+                    currentValue = GameData.GameValueType.None;
                 }
                 rooms = GetLobbyStatus(GameData.GameState.WaitingForPlayer, currentValue);
             } while (rooms.Count == 0 && currentValue != GameData.GameValueType.None);
