@@ -90,6 +90,9 @@ public static class Inspector
         scene.Get<LobbyView>().MaxVisibleRooms = 10;
         scene.Get<LobbyView>().MinVisibleRooms = 6;
 
+        scene.Get<MasterClient>().AIBoardSizeRatio = 4f;
+        scene.Get<MasterClient>().MinimalBoardSizeRatio = 2.6f;
+
         DebugAndTest console = scene.Get<DebugAndTest>();
         GameView3D table = scene.Get<GameView3D>();
         table.GameCamera.transform.position = new Vector3(0, 0, -10);
@@ -157,6 +160,21 @@ public static class Inspector
             new DebugAndTest.ButtColorCombination { MessageTypeRef = DebugAndTest.MessageType.Blue, ColorRef = Color.blue },
             new DebugAndTest.ButtColorCombination { MessageTypeRef = DebugAndTest.MessageType.Yellow, ColorRef = Color.yellow }
         };
+
+        // Each seat sizes itself through its layout element; each end-of-game row is an image on the
+        // GameOver screen; the toast's text sits in its (hidden) container.
+        GameView2D hud = scene.Get<GameView2D>();
+        foreach (GameSeatView seat in hud.Seats)
+        {
+            seat.gameObject.AddComponent<LayoutElement>();
+        }
+        foreach (EndGameEntryView row in hud.GameOverItems)
+        {
+            row.gameObject.AddComponent<Image>();
+            row.transform.SetParent(System.Array.Find(hud.GameScreens, s => s.GameScreenNameRef == GameView2D.GameScreenName.GameOver).GameObjectRef.transform);
+        }
+        hud.NotificationText.transform.SetParent(hud.NotificationCont.transform);
+        hud.NotificationCont.gameObject.SetActive(false);
 
         foreach (SoundMaster.SoundNameClip sound in scene.Get<SoundMaster>().Sounds)
         {

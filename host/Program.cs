@@ -76,7 +76,8 @@ public class Program
             default:
                 return HELP + Environment.NewLine;
         }
-        Engine.Run(0.5f);
+        // A mouse press, drag or release is quick; holding the button longer is typed as "wait".
+        Engine.Run(words[0] == "mouse" ? 0.1f : 0.5f);
         return string.Empty;
     }
 
@@ -99,7 +100,7 @@ public class Program
     public static string Show(SceneBuilder scene)
     {
         System.Text.StringBuilder screen = new System.Text.StringBuilder();
-        foreach (Component view in scene.Singletons.Values.Where(c => c.GetType().Name.EndsWith("View") || c is ProfileStrip))
+        foreach (Component view in scene.Singletons.Values.Where(c => c.GetType().Name.EndsWith("View") || c is ProfileStrip || c is GameView2D))
         {
             List<string> shown = Screens(view).Where(s => s.Value.activeInHierarchy).Select(s => s.Key).ToList();
             if (!view.gameObject.activeInHierarchy || (view is PopupView && shown.Count == 0))
@@ -128,7 +129,45 @@ public class Program
             }
             screen.AppendLine("  handlers: " + string.Join(", ", handlers));
         }
+        GameView3D table = scene.Get<GameView3D>();
+        if (table.gameObject.activeInHierarchy)
+        {
+            screen.Append(Table(table));
+        }
         return screen.ToString();
+    }
+
+    /// <summary>
+    /// The table as the local player sees it: rack and board tiles (value/colour, "J" a joker) at the
+    /// screen points a mouse press picks them up from, the board's grid, and the other racks' sizes.
+    /// </summary>
+    private static string Table(GameView3D table)
+    {
+        BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Instance;
+        GameData game = (GameData)typeof(GameView3D).GetField("_lastKnownGameData", hidden).GetValue(table);
+        string me = (string)typeof(GameView3D).GetField("_lastKnownPlayerID", hidden).GetValue(table);
+        GameClient mine = game == null ? null : game.Clients.Find(c => c.ID == me);
+        if (mine == null)
+        {
+            return string.Empty;
+        }
+        Assets._OriginalGame.Scripts.Game.TileContainer[] tiles = (Assets._OriginalGame.Scripts.Game.TileContainer[])typeof(GameView3D).GetField("_tiles", hidden).GetValue(table);
+        Func<Card, string> tile = c => (c.IsJoker ? "J" : (c.Value + 1) + "/" + c.Color) + "@" + (int)tiles[c.CardID].TargetPosition.x + "," + (int)tiles[c.CardID].TargetPosition.y;
+        Vector3 origin = (Vector3)typeof(GameView3D).GetMethod("GetBoardWorldPosition", hidden).Invoke(table, new object[] { 0f, 0f });
+        GameClient current = game.Clients.Find(c => c.Seat == game.CurrentSeat);
+        System.Text.StringBuilder text = new System.Text.StringBuilder();
+        text.AppendLine("[Table] " + game.State + ", turn " + game.CurrentTurnNum + " of " + (current != null ? current.PlayersName : "-")
+            + ", stack " + game.Cards.Count(c => c.Location == Card.CardLocation.Stack) + ", racks "
+            + string.Join(" ", game.Clients.Select(p => p.PlayersName + ":" + game.Cards.Count(c => c.Location == Card.CardLocation.Player && c.OwnerPlayerID == p.ID))));
+        text.AppendLine("  rack " + mine.RackWidth + "x" + mine.RackHeight + ": " + string.Join(" ", game.Cards
+            .Where(c => c.Location == Card.CardLocation.Player && c.OwnerPlayerID == me).OrderBy(c => c.PositionX).Select(c => "[" + c.PositionX + "]" + tile(c))));
+        text.AppendLine("  board " + game.BoardSizeWidth + "x" + game.BoardSizeHeight + ", cell (" + game.BoardSizeX + "," + game.BoardSizeY + ") at "
+            + (int)origin.x + "," + (int)origin.y + ", steps " + table.GridRackRightStep.x + "," + table.GridDownStep.y);
+        foreach (IGrouping<int, Card> row in game.Cards.Where(c => c.Location == Card.CardLocation.Board).OrderBy(c => c.PositionX).GroupBy(c => c.PositionY).OrderBy(r => r.Key))
+        {
+            text.AppendLine("  row " + row.Key + ": " + string.Join(" ", row.Select(c => "(" + c.PositionX + ")" + tile(c))));
+        }
+        return text.ToString();
     }
 
     /// <summary>A view's screens or popups: the entries of its (name, object) lists.</summary>

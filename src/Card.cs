@@ -88,7 +88,8 @@ public class Card : ISerializableToDict {
 	}
 
 	public bool Deserialize(Dictionary<string, object> serializedData) {
-		this.OwnerPlayerID = (string)SerializerHelper.DeserializeProperty(ref serializedData, "o");
+		// A stack card's null owner is not sent (the room drops null properties), so "o" may be missing.
+		this.OwnerPlayerID = SerializerHelper.CheckProperty(serializedData, "o") ? (string)SerializerHelper.DeserializeProperty(ref serializedData, "o") : null;
 		this.SetID((int)SerializerHelper.DeserializeProperty(ref serializedData, "c"));
 		string[] locData = ((string)SerializerHelper.DeserializeProperty(ref serializedData, "l")).Split(',');
 		// Enum.Parse works on names, so renaming a CardLocation or MovmentType member breaks sync

@@ -20,8 +20,8 @@ public class CombinationComparator : IComparer<List<PieceSet>> {
         uint result = rack.score + (rack.size << 7) + jkr;
         if (c[0].size > 0u) {
             // Jokers still held are subtracted twice here, which turns their earlier +1 into -1
-            // each.
-            result -= 2u * jkr;
+            // each; the score stops at zero rather than wrap round to the top.
+            result -= System.Math.Min(result, 2u * jkr);
             for (int i = 1; i < c.Count; ++i) {
                 // A set that contains a free joker sets the score to zero.
                 if (c[i].containsFreeJoker) { result = 0u; break; }

@@ -124,6 +124,9 @@ public class DatabaseMaster : MonoBehaviour
 
     private void SyncPublicData()
     {
+        // A placeholder profile (not logged in) has no backend record to keep in step.
+        if (ParseManagerRef.PublicData == null)
+            return;
         // Language and platform are written on save but not compared, so changing them alone
         // starts no save.
         bool syncNeeded = ParseManagerRef.PublicData.Score != Player.XP || 

@@ -500,6 +500,9 @@ public class FlowMaster : MonoBehaviour
 
     void GoToMainMenu()
     {
+        // A player who is not logged in plays on a placeholder profile, as when offline.
+        if (DatabaseMasterRef.Player == null)
+            DatabaseMasterRef.Player = new PlayerData { FullName = "offline", ImageUrl = "???" };
         State = FlowState.Menu;
     }
 

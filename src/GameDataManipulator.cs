@@ -626,14 +626,14 @@ public class GameDataManipulator : MonoBehaviour
             int mask = 0;
             bool fits;
             // mask is a bit set over the sequences, already sorted by size. Counting up tries
-            // removal sets with small sequences first. It always terminates, because removing
-            // every sequence leaves just the placed one plus one column.
+            // removal sets with small sequences first. It stops at the set removing every
+            // sequence, even when the placed one alone is wider than the board.
             do {
                 mask += 1;
                 int sum = SumSequncesTotalLength(seqs, mask);
                 sum += 1 + placedSeq.Cards.Count;
                 fits = sum <= _gameData.BoardSizeWidth;
-            } while (!fits);
+            } while (!fits && mask < (1 << seqs.Count) - 1);
             List<Sequence> removedSeqs = new List<Sequence>();
             for (int i = 0; i < seqs.Count; i++) {
                 if ((1 << i & mask) != 0) {
@@ -1151,7 +1151,8 @@ public class GameDataManipulator : MonoBehaviour
                 int row = Mathf.FloorToInt((float)i / (float)rackWidth);
                 cards[i].PositionX = (i % rackWidth) + (row * client.RackWidth);
             }
-            MinimizeRackSize(client);
+            // Room is kept for the tiles laid on the board this turn, which may come back.
+            MinimizeRackSize(client, _gameData.BoardCards.FindAll(c => c.LocationAtStart == Card.CardLocation.Player && c.OwnerPlayerID == client.ID).Count);
         } else {
             // The moved cards are taken out of the working list, which is the live rack list, so
             // the remaining tiles can be shifted around them.
@@ -1285,10 +1286,11 @@ public class GameDataManipulator : MonoBehaviour
                 seqFree += client.RackWidth - lastIndex - 1;
                 rowFreeNum = Mathf.Min(rowFreeNum, seqFree);
             }
-            int fitTo = MIN_RACK_WIDTH;
+            // The rack never shrinks below room for the cards plus cardsAddition.
+            int fitTo = Mathf.Max(MIN_RACK_WIDTH, Mathf.CeilToInt((float)(cards.Count + cardsAddition) / client.RackHeight));
             int cardMovshift = 0;
             if (emptySpot >= MIN_RACK_WIDTH) {
-                fitTo = Mathf.Max(client.RackWidth - rowFreeNum, MIN_RACK_WIDTH);
+                fitTo = Mathf.Max(client.RackWidth - rowFreeNum, fitTo);
                 cardMovshift = client.RackWidth - fitTo;
             }
             for (int row = 0; row < client.RackHeight; row++) {
@@ -1573,7 +1575,7 @@ public class GameDataManipulator : MonoBehaviour
                     if (match == AIResultChild.SeqMatchType.Modified) {
                         if (bestMatch == null) {
                             bestUpdated = true;
-                        } else if (bestMatch.MatchType == AIResultChild.SeqMatchType.Modified && matchRate > copyForBroken[i].MatchRate) {
+                        } else if (bestMatch.MatchType == AIResultChild.SeqMatchType.Modified && matchRate > bestMatch.MatchRate) {
                             bestUpdated = true;
                         }
 
@@ -1792,7 +1794,10 @@ public class GameDataManipulator : MonoBehaviour
                         freeCol.Add(_gameData.BoardSizeX + i);
                     }
                 }
-                retVal.TargetPositionX = freeCol[UnityEngine.Random.Range(0, freeCol.Count)];
+                // Columns that leave an empty column each side of the set come first, so it joins no
+                // neighbouring set.
+                List<int> apartCol = freeCol.FindAll(x => Array.FindIndex(_grid, x - 1, aiMove.CardMoves.Count + 2, column => column[retVal.TargetPositionY] != null) < 0);
+                retVal.TargetPositionX = apartCol.Count > 0 ? apartCol[UnityEngine.Random.Range(0, apartCol.Count)] : freeCol[UnityEngine.Random.Range(0, freeCol.Count)];
             } else {
                 retVal.TargetPositionX = (aiMove.TargetSeq.PositioningCard.PositionX + aiMove.TargetPosition);
                 retVal.TargetPositionY = aiMove.TargetSeq.PositioningCard.PositionY;

@@ -408,8 +408,8 @@ public class GameView3D : BaseView
     private void AddCardToSelection()
     {
         PositionLocation mouseGrid = GetMouseGridPositionAndLocation(true);
-        // GetMouseGridPositionAndLocation can return null here if the mouse is off rack and board.
-        if ((_startOfSelectionPositionFixed - mouseGrid.WorldPosition).magnitude < 0.3f)
+        // Off both rack and board the selection stops growing.
+        if (mouseGrid != null && (_startOfSelectionPositionFixed - mouseGrid.WorldPosition).magnitude < 0.3f)
         {
             int countOfImageToAdd = _selectedTiles.Count == 2 ? _cardsToBeSelected.Count : 1;
 
@@ -461,8 +461,6 @@ public class GameView3D : BaseView
 
             PositionLocation gridPositionOnMouseRelease = GetMouseGridPositionAndLocation();
 
-            // Releasing off both grids leaves gridPositionOnMouseRelease null, which the
-            // target-position reads below dereference.
             if (gridPositionOnMouseRelease != null && gridPositionOnMouseRelease.location == Card.CardLocation.Player)
             {
                 movesData.TargetLocation = Card.CardLocation.Player;
@@ -472,12 +470,14 @@ public class GameView3D : BaseView
                 movesData.TargetLocation = Card.CardLocation.Board;
             }
 
-            movesData.TargetPositionX = gridPositionOnMouseRelease.PosX;
-            movesData.TargetPositionY = gridPositionOnMouseRelease.PosY;
-
-            // Always true here, so the re-arrange branch never runs; the move is left to the
-            // EMoveMade handler to accept or reject.
-            bool moveIsValid = true;
+            // Released off both grids, no move is made and the tiles go back to their places;
+            // otherwise the EMoveMade handler accepts or rejects the move.
+            bool moveIsValid = gridPositionOnMouseRelease != null;
+            if (moveIsValid)
+            {
+                movesData.TargetPositionX = gridPositionOnMouseRelease.PosX;
+                movesData.TargetPositionY = gridPositionOnMouseRelease.PosY;
+            }
 
             for (int i = 0; i < _selectedTiles.Count; i++)
             {

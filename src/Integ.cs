@@ -93,7 +93,7 @@ public class Integ {
                 if (level == 2 && us.score <= 15u && (boardPieces == ru)) {
                     // finalIndex goes down because RemoveAt(u) shifts the leftover one place
                     // toward the front.
-                    result[finalIndex--] += fjBit;
+                    result[finalIndex--] += us;
                     result.RemoveAt(u);
                 }
             }

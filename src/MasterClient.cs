@@ -274,7 +274,7 @@ public class MasterClient: GameDataManipulator
 		List<int> CardsIDs = new List<int>();
 		for (int i =0; i < _gameData.Cards.Length; i++)
 		{
-			int insertionPos = UnityEngine.Random.Range(0,CardsIDs.Count);
+			int insertionPos = UnityEngine.Random.Range(0,CardsIDs.Count + 1);
 			CardsIDs.Insert(insertionPos, i);
 			theRacksCardsCounter++;
 		}
@@ -488,7 +488,8 @@ public class MasterClient: GameDataManipulator
 			EndTurn();
 		}
 		MultiplayerMasterRef.UpdateGameDataInRoom(_gameData);
-		StartTurnTimerAndAI();
+		if (_gameData.State == GameData.GameState.Ongoing)
+			StartTurnTimerAndAI();
 	}
 
 	internal void StopAllTimers()
