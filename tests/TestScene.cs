@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using UnityEngine;
 
+// The engine stand-in is static: tests that start a scene run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>Starts the host's scene on a fresh data folder, as a fresh install would.</summary>
 public static class TestScene
 {
