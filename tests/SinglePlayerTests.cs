@@ -155,6 +155,6 @@ public class SinglePlayerTests
 
         Engine.Execute(() => view.BackToMenu());
         Engine.Run(1f);
-        Assert.True(scene.Get<MenuView>().gameObject.activeSelf);
+        Assert.False(view.gameObject.activeSelf);
     }
 }
