@@ -11,7 +11,7 @@ public class SinglePlayerTests
     const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Instance;
 
     /// <summary>Menu (LoginView's EMainMenuRequested, as its play-without-login button raises it), single play, the start button.</summary>
-    static SceneBuilder StartGame(int seed)
+    internal static SceneBuilder StartGame(int seed)
     {
         SceneBuilder scene = TestScene.Start();
         LoginView login = scene.Get<LoginView>();
@@ -24,7 +24,7 @@ public class SinglePlayerTests
         return scene;
     }
 
-    static GameData Game(SceneBuilder scene)
+    internal static GameData Game(SceneBuilder scene)
     {
         return (GameData)typeof(GameDataManipulator).GetField("_gameData", Hidden).GetValue(scene.Get<SlaveClient>());
     }
@@ -46,7 +46,7 @@ public class SinglePlayerTests
     }
 
     /// <summary>Lets frames pass until the condition holds (at most a game-time limit).</summary>
-    static void RunUntil(Func<bool> condition, float seconds = 120f)
+    internal static void RunUntil(Func<bool> condition, float seconds = 120f)
     {
         for (float t = 0; t < seconds && !condition(); t += 0.5f)
         {
@@ -56,7 +56,7 @@ public class SinglePlayerTests
     }
 
     /// <summary>Where a tile is on screen (the stand-in camera maps world x, y to screen x, y).</summary>
-    static Vector3 TilePoint(SceneBuilder scene, Card card)
+    internal static Vector3 TilePoint(SceneBuilder scene, Card card)
     {
         TileContainer[] tiles = (TileContainer[])typeof(GameView3D).GetField("_tiles", Hidden).GetValue(scene.Get<GameView3D>());
         return tiles[card.CardID].TileObject.transform.position;
