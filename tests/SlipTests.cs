@@ -29,6 +29,12 @@ public class SlipTests
             move.CardMoves.AddRange(cards.Select(c => new AIMoveCard { Card = c }));
             return AIMoveToClientMove(move).TargetPositionX;
         }
+
+        /// <summary>The tiles seat 0's computer plan adds to a board set it reshapes in place ("Modified").</summary>
+        public int[] TilesAddedToReshapedSets()
+        {
+            return CalculateAIMoves(0, false).Where(m => m.TargetSeq.MatchType == AIResultChild.SeqMatchType.Modified).SelectMany(m => m.CardMoves.Select(c => c.Card.CardID)).ToArray();
+        }
     }
 
     static Rules NewRules()
@@ -186,6 +192,15 @@ public class SlipTests
             int x = rules.NewSetColumn(set);
             Assert.DoesNotContain(rules.Data.Cards, c => c.Location == Card.CardLocation.Board && c.PositionY == 100 && c.PositionX >= x - 1 && c.PositionX <= x + 3);
         }
+    }
+
+    [Fact]
+    public void ComputerReshapesTheSetThatMatchesTheBoardRunBest()
+    {
+        Rules rules = NewRules();
+        // Integ plans 5-7 (2 of its 3 tiles from the run 3-6), then 1-4 (2 of 4): 5-7, the better match, is reshaped in place.
+        rules.Data = NewGame(10, new[] { Id(1, 0), Id(2, 0), Id(7, 0) }, new[] { Id(3, 0), Id(4, 0), Id(5, 0), Id(6, 0) });
+        Assert.Equal(new[] { Id(7, 0) }, rules.TilesAddedToReshapedSets());
     }
 
     [Fact]
