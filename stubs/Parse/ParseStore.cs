@@ -205,11 +205,6 @@ namespace Parse
 
         // ---- users ----
 
-        internal ParseUser CurrentUser
-        {
-            get { return _currentUser; }
-        }
-
         internal void SignUp(ParseUser user)
         {
             if (string.IsNullOrEmpty(user.Username))

@@ -33,11 +33,6 @@ public class PhotonServer
 {
     private readonly List<Room> rooms = new List<Room>();
 
-    public Room[] Rooms
-    {
-        get { return rooms.ToArray(); }
-    }
-
     public Room FindRoom(string name)
     {
         return rooms.Find(r => r.name == name);
@@ -158,17 +153,6 @@ public static class PhotonNetwork
 
     // ---- state ----
 
-    public static ClientState connectionStateDetailed
-    {
-        get
-        {
-            CheckReset();
-            if (offline)
-                return currentRoom != null ? ClientState.Joined : ClientState.ConnectedToMaster;
-            return state;
-        }
-    }
-
     public static ConnectionState connectionState
     {
         get
@@ -184,11 +168,6 @@ public static class PhotonNetwork
                 default: return ConnectionState.Connected;
             }
         }
-    }
-
-    public static bool connected
-    {
-        get { return connectionState == ConnectionState.Connected; }
     }
 
     public static bool insideLobby

@@ -12,17 +12,11 @@ public class PunRPC : Attribute
 public enum PhotonTargets
 {
     All,
-    Others,
     MasterClient
 }
 
 public class PhotonView : UnityEngine.MonoBehaviour
 {
-    public void RPC(string methodName, PhotonTargets target, params object[] parameters)
-    {
-        PhotonNetwork.RPC(this, methodName, target, false, parameters);
-    }
-
     // Calls every [PunRPC] method of that name and parameter count on this GameObject's components.
     internal void Execute(string methodName, object[] parameters)
     {

@@ -33,7 +33,7 @@ public class RoomInfo
     }
 }
 
-// A live room on the in-process server. The test/host methods AddPlayer, RemovePlayer and
+// A live room on the in-process server. The test/host methods RemovePlayer and
 // SetCustomProperties act as "other players" would; the local client gets the callbacks next frame.
 public class Room : RoomInfo
 {
@@ -111,18 +111,6 @@ public class Room : RoomInfo
             PhotonNetwork.SendToScene(1, "OnPhotonCustomRoomPropertiesChanged", changed);
         if (lobbyVisible)
             ListChanged();
-    }
-
-    // Test/host: another player joins this room (even if full or closed). Returns that player.
-    public PhotonPlayer AddPlayer(Hashtable playerProperties)
-    {
-        PhotonPlayer p = new PhotonPlayer(false);
-        if (playerProperties != null)
-            p.customProperties = new Hashtable(playerProperties);
-        Enter(p);
-        if (PhotonNetwork.room == this)
-            PhotonNetwork.SendToScene(1, "OnPhotonPlayerConnected", p);
-        return p;
     }
 
     // Test/host: another player leaves (or drops out of) this room. If it was the master client, the

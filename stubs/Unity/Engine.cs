@@ -128,9 +128,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Sends OnApplicationPause(paused) to every behaviour (host: the app went to/returned from background).</summary>
-        public static void ApplicationPause(bool paused) { SendMessageToAll("OnApplicationPause", paused); }
-
         /// <summary>Sends OnApplicationQuit to every behaviour, as at the end of the program.</summary>
         public static void ApplicationQuit() { SendMessageToAll("OnApplicationQuit"); }
 
@@ -271,22 +268,6 @@ namespace UnityEngine
         internal static void RegisterComponent(Component c)
         {
             if (c is MonoBehaviour mb) _behaviours.Add(mb);
-        }
-
-        internal static IEnumerable<GameObject> AllGameObjects()
-        {
-            foreach (var go in _gameObjects.ToArray()) if (!go._destroyed) yield return go;
-        }
-
-        internal static IEnumerable<Object> FindObjects(Type type)
-        {
-            foreach (var go in _gameObjects.ToArray())
-            {
-                if (go._destroyed || !go.activeInHierarchy) continue;
-                if (type.IsInstanceOfType(go)) yield return go;
-                foreach (var c in go._components.ToArray())
-                    if (!c._destroyed && type.IsInstanceOfType(c)) yield return c;
-            }
         }
 
         /// <summary>A component was added to an active object: Awake, then OnEnable.</summary>
@@ -442,13 +423,6 @@ namespace UnityEngine
             _invokes.RemoveAll(e => e.Cancelled);
         }
 
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            foreach (var e in _invokes)
-                if (!e.Cancelled && e.Target == (object)target && (method == null || e.Method == method)) return true;
-            return false;
-        }
-
         static void RunInvokes()
         {
             if (_invokes.Count == 0) return;
@@ -472,30 +446,13 @@ namespace UnityEngine
         // Coroutines
         // =====================================================================
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var co = new Coroutine { Owner = owner, Root = routine, MethodName = methodName };
+            var co = new Coroutine { Owner = owner };
             co.Stack.Push(routine);
             _coroutines.Add(co);
             Advance(co);
             return co;
-        }
-
-        internal static void StopCoroutine(MonoBehaviour owner, Coroutine co)
-        {
-            if (co != null && co.Owner == (object)owner) Finish(co);
-        }
-
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (var co in _coroutines.ToArray())
-                if (co.Owner == (object)owner && co.Root == routine) Finish(co);
-        }
-
-        internal static void StopCoroutine(MonoBehaviour owner, string methodName)
-        {
-            foreach (var co in _coroutines.ToArray())
-                if (co.Owner == (object)owner && co.MethodName == methodName) Finish(co);
         }
 
         internal static void StopAllCoroutines(MonoBehaviour owner)

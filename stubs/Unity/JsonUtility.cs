@@ -201,18 +201,6 @@ namespace UnityEngine
             }
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (objectToOverwrite == null) throw new ArgumentNullException(nameof(objectToOverwrite));
-            if (string.IsNullOrWhiteSpace(json)) return;
-            using (var doc = Parse(json))
-            {
-                if (doc.RootElement.ValueKind != JsonValueKind.Object) return;
-                var obj = objectToOverwrite;
-                Fill(doc.RootElement, ref obj);
-            }
-        }
-
         static JsonDocument Parse(string json)
         {
             try { return JsonDocument.Parse(json, new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip }); }

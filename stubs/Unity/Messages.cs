@@ -42,7 +42,7 @@ namespace UnityEngine
             var r = InvokeLogged(mb, m, null);
             // IEnumerator Start() runs as a coroutine, as in Unity
             if (r is IEnumerator e && !mb._destroyed && mb._gameObject.activeInHierarchy)
-                Engine.StartCoroutine(mb, e, name);
+                Engine.StartCoroutine(mb, e);
         }
 
         public static object InvokeLogged(object target, MethodInfo m, object[] args)
@@ -55,27 +55,6 @@ namespace UnityEngine
             catch (Exception ex) { Engine.Report(ex); }
             return null;
         }
-
-        /// <summary>Calls the method directly (for StartCoroutine(string)); exceptions propagate.</summary>
-        public static object Call(MonoBehaviour mb, string name, object[] args)
-        {
-            var m = Find(mb.GetType(), name, args.Length);
-            if (m == null) return null;
-            try { return m.Invoke(mb, args); }
-            catch (TargetInvocationException ex) { ExceptionDispatchInfoThrow(ex.InnerException ?? ex); return null; }
-        }
-
-        static void ExceptionDispatchInfoThrow(Exception ex) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex).Throw(); }
-
-        /// <summary>SendMessage: a method with one parameter receiving value, or with none.</summary>
-        public static bool Send(MonoBehaviour mb, string name, object value, bool log)
-        {
-            MethodInfo m1 = Find(mb.GetType(), name, 1), m0 = Find(mb.GetType(), name, 0);
-            if (value != null && m1 != null) { InvokeLogged(mb, m1, new[] { value }); return true; }
-            if (m0 != null) { InvokeLogged(mb, m0, null); return true; }
-            if (m1 != null) { InvokeLogged(mb, m1, new[] { value }); return true; }
-            return false;
-        }
     }
 
     /// <summary>Instantiate: a deep copy of the object's hierarchy. Fields that Unity serializes (public or
@@ -86,13 +65,6 @@ namespace UnityEngine
     {
         static readonly object Skip = new object();
         static readonly Dictionary<Type, FieldInfo[]> _fieldCache = new Dictionary<Type, FieldInfo[]>();
-
-        public static Transform TransformOf(Object o)
-        {
-            if (o is GameObject go) return go.transform;
-            if (o is Component c) return c.transform;
-            return null;
-        }
 
         public static Object Clone(Object original, Transform parent, bool worldPositionStays)
         {

@@ -6,9 +6,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-    public enum HideFlags { None = 0, DontSave = 52, HideAndDontSave = 61 }
-
     /// <summary>Base of every engine object. A destroyed Object compares equal to null, as in Unity.</summary>
     public class Object
     {
@@ -18,15 +15,10 @@ namespace UnityEngine
         [NonSerialized] internal string _name = "";
 
         public virtual string name { get { return _name; } set { _name = value ?? ""; } }
-        public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() { return _instanceId; }
 
-        internal bool IsAlive { get { return !_destroyed; } }
-
         static bool IsNull(Object o) { return o is null || o._destroyed; }
-
-        public static implicit operator bool(Object o) { return !IsNull(o); }
 
         public static bool operator ==(Object a, Object b)
         {
@@ -50,23 +42,6 @@ namespace UnityEngine
         // ---- creation / destruction ----
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, false); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, false); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Cloner.Clone(original, parent, worldPositionStays); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            var clone = (T)Cloner.Clone(original, null, false);
-            var t = Cloner.TransformOf(clone);
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return clone;
-        }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            var clone = (T)Cloner.Clone(original, parent, false);
-            var t = Cloner.TransformOf(clone);
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return clone;
-        }
-        public static Object Instantiate(Object original) { return Cloner.Clone(original, null, false); }
 
         /// <summary>Destroys at the end of the current frame (or after t seconds), as Unity.</summary>
         public static void Destroy(Object obj, float t = 0f)
@@ -75,26 +50,7 @@ namespace UnityEngine
             Engine.ScheduleDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false)
-        {
-            if (IsNull(obj)) return;
-            Engine.DestroyNow(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target) { }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            foreach (var o in Engine.FindObjects(typeof(T))) return (T)o;
-            return null;
-        }
-
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            var list = new List<T>();
-            foreach (var o in Engine.FindObjects(typeof(T))) list.Add((T)o);
-            return list.ToArray();
-        }
 
         internal virtual Object ShallowCopy()
         {
@@ -116,7 +72,6 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool isStatic { get; set; }
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, null) { }
@@ -166,8 +121,6 @@ namespace UnityEngine
             if (value) Engine.Activated(this);
             else Engine.Deactivated(this);
         }
-
-        public bool CompareTag(string t) { return tag == t; }
 
         // ---- components ----
 
@@ -229,49 +182,11 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponent(Type type)
-        {
-            foreach (var c in _components) if (type.IsInstanceOfType(c) && Live(c)) return c;
-            return null;
-        }
-
-        public Component GetComponent(string typeName)
-        {
-            foreach (var c in _components) if (c.GetType().Name == typeName && Live(c)) return c;
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
             foreach (var c in _components) if (c is T t && Live(c)) list.Add(t);
             return list.ToArray();
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponents<T>());
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (var c in _components) if (type.IsInstanceOfType(c) && Live(c)) list.Add(c);
-            return list.ToArray();
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            var all = GetComponentsInChildren<T>(includeInactive);
-            return all.Length > 0 ? all[0] : default(T);
-        }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            var list = new List<Component>();
-            CollectInChildren(_transform, type, includeInactive, list);
-            return list.Count > 0 ? list[0] : null;
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -281,12 +196,6 @@ namespace UnityEngine
             var result = new T[list.Count];
             for (int i = 0; i < list.Count; i++) result[i] = (T)(object)list[i];
             return result;
-        }
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponentsInChildren<T>(includeInactive));
         }
 
         static void CollectInChildren(Transform t, Type type, bool includeInactive, List<Component> list)
@@ -312,73 +221,7 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            var t = _transform;
-            while (t != null)
-            {
-                if (includeInactive || t._gameObject.activeInHierarchy) list.AddRange(t._gameObject.GetComponents<T>());
-                t = t._parent;
-            }
-            return list.ToArray();
-        }
-
         // ---- messages ----
-
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            if (!activeInHierarchy) return;
-            bool any = false;
-            foreach (var c in _components.ToArray())
-            {
-                if (c is MonoBehaviour mb && !c._destroyed)
-                    any |= Messages.Send(mb, methodName, value, true);
-            }
-            if (!any && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            var t = _transform;
-            while (t != null) { t._gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver); t = t._parent; }
-        }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-            foreach (var ch in _transform._children.ToArray())
-                ch._gameObject.BroadcastMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-        }
-
-        public static GameObject Find(string name)
-        {
-            foreach (var go in Engine.AllGameObjects())
-                if (go.name == name && go.activeInHierarchy) return go;
-            return null;
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (var go in Engine.AllGameObjects())
-                if (go.tag == tag && go.activeInHierarchy) return go;
-            return null;
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var list = new List<GameObject>();
-            foreach (var go in Engine.AllGameObjects())
-                if (go.tag == tag && go.activeInHierarchy) list.Add(go);
-            return list.ToArray();
-        }
     }
 
     public class Component : Object
@@ -394,28 +237,10 @@ namespace UnityEngine
             set { if (_gameObject != null) _gameObject.name = value; else _name = value; }
         }
 
-        public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
-        public bool CompareTag(string t) { return _gameObject.tag == t; }
-
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
-        public Component GetComponent(string type) { return _gameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
-        public void GetComponents<T>(List<T> results) { _gameObject.GetComponents(results); }
-        public Component[] GetComponents(Type type) { return _gameObject.GetComponents(type); }
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) { return _gameObject.GetComponentInChildren(type, includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { _gameObject.GetComponentsInChildren(includeInactive, results); }
         public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return _gameObject.GetComponentsInParent<T>(includeInactive); }
-
-        public void SendMessage(string methodName) { _gameObject.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { _gameObject.SendMessage(methodName, value); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { _gameObject.SendMessage(methodName, value, options); }
-        public void SendMessage(string methodName, SendMessageOptions options) { _gameObject.SendMessage(methodName, options); }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { _gameObject.SendMessageUpwards(methodName, value, options); }
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { _gameObject.BroadcastMessage(methodName, parameter, options); }
     }
 
     public class Behaviour : Component
@@ -447,8 +272,6 @@ namespace UnityEngine
         [NonSerialized] internal bool _started;
         [NonSerialized] internal bool _onEnableCalled;
 
-        public bool useGUILayout { get; set; } = true;
-
         public static void print(object message) { Debug.Log(message); }
 
         // ---- coroutines ----
@@ -461,32 +284,13 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
             }
-            return Engine.StartCoroutine(this, routine, null);
+            return Engine.StartCoroutine(this, routine);
         }
-
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            var routine = Messages.Call(this, methodName, value == null ? new object[0] : new[] { value }) as IEnumerator;
-            if (routine == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            if (_destroyed || !_gameObject.activeInHierarchy) return null;
-            return Engine.StartCoroutine(this, routine, methodName);
-        }
-
-        public void StopCoroutine(Coroutine routine) { Engine.StopCoroutine(this, routine); }
-        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutine(this, routine); }
-        public void StopCoroutine(string methodName) { Engine.StopCoroutine(this, methodName); }
-        public void StopAllCoroutines() { Engine.StopAllCoroutines(this); }
 
         // ---- invokes ----
 
         public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { Engine.CancelInvoke(this, null); }
         public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-        public bool IsInvoking() { return Engine.IsInvoking(this, null); }
-        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
     }
 
     /// <summary>Handle of a running coroutine; yield it to wait for its end.</summary>
@@ -494,11 +298,8 @@ namespace UnityEngine
     {
         internal MonoBehaviour Owner;
         internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
-        internal IEnumerator Root;
-        internal string MethodName;
         internal object Waiting;           // current yield value
         internal float WaitUntil;          // for WaitForSeconds (game time)
-        internal float WaitUntilRealtime;  // for WaitForSecondsRealtime
         internal int ResumeFrame;          // earliest frame to resume
         internal bool Finished;
         internal bool AtEndOfFrame;
@@ -513,14 +314,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { Seconds = seconds; }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        float _until;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; _until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < _until; } }
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction { }
     public sealed class WaitForFixedUpdate : YieldInstruction { }
 
@@ -532,23 +325,8 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> _predicate;
-        public WaitUntil(Func<bool> predicate) { _predicate = predicate; }
-        public override bool keepWaiting { get { return !_predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> _predicate;
-        public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
-        public override bool keepWaiting { get { return _predicate(); } }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
     }
 }

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space { World, Self }
+    public enum Space { Self }
 
     public class Transform : Component, IEnumerable
     {
@@ -25,13 +25,6 @@ namespace UnityEngine
             get { return _parent; }
             set { SetParent(value, true); }
         }
-
-        public Transform root
-        {
-            get { var t = this; while (t._parent != null) t = t._parent; return t; }
-        }
-
-        public int childCount { get { return _children.Count; } }
 
         public Transform GetChild(int index)
         {
@@ -72,8 +65,6 @@ namespace UnityEngine
 
         static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
-        public int GetSiblingIndex() { return _parent == null ? 0 : _parent._children.IndexOf(this); }
-
         public void SetSiblingIndex(int index)
         {
             if (_parent == null) return;
@@ -85,54 +76,11 @@ namespace UnityEngine
         }
 
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (var t = this; t != null; t = t._parent) if (t == p) return true;
-            return false;
-        }
-
-        /// <summary>Finds a child by name; a '/' separated path descends.</summary>
-        public Transform Find(string n)
-        {
-            var t = this;
-            foreach (var part in n.Split('/'))
-            {
-                Transform found = null;
-                foreach (var ch in t._children) if (ch.name == part) { found = ch; break; }
-                if (found == null) return null;
-                t = found;
-            }
-            return t;
-        }
-
-        public Transform FindChild(string n) { return Find(n); }
-
-        public void DetachChildren()
-        {
-            foreach (var ch in _children.ToArray()) ch.SetParent(null, true);
-        }
 
         public IEnumerator GetEnumerator() { return _children.ToArray().GetEnumerator(); }
 
         // ---- space ----
-
-        public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
-        public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; } }
         public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
-
-        public Vector3 localEulerAngles
-        {
-            get { return _localRotation.eulerAngles; }
-            set { _localRotation = Quaternion.Euler(value); }
-        }
-
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
 
         public Vector3 position
         {
@@ -151,17 +99,11 @@ namespace UnityEngine
             get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); }
         }
 
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-
         public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 v = _localRotation * Vector3.Scale(_localScale, p) + _localPosition;
             return _parent == null ? v : _parent.TransformPoint(v);
         }
-
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 
         public Vector3 InverseTransformPoint(Vector3 p)
         {
@@ -170,33 +112,12 @@ namespace UnityEngine
             return new Vector3(Div(v.x, _localScale.x), Div(v.y, _localScale.y), Div(v.z, _localScale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-
         public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
         {
             var q = Quaternion.Euler(eulers);
             if (relativeTo == Space.Self) _localRotation = _localRotation * q;
             else rotation = q * rotation;
         }
-
-        public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) { Rotate(new Vector3(x, y, z), relativeTo); }
-
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self)
-        {
-            if (relativeTo == Space.World) position += translation;
-            else position += TransformDirection(translation);
-        }
-
-        public void Translate(float x, float y, float z, Space relativeTo = Space.Self) { Translate(new Vector3(x, y, z), relativeTo); }
-
-        public void LookAt(Vector3 worldPosition)
-        {
-            var dir = worldPosition - position;
-            if (dir.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(dir);
-        }
-
-        public void LookAt(Transform target) { LookAt(target.position); }
     }
 
     /// <summary>UI layout state. anchoredPosition is kept in step with localPosition through the anchors
@@ -233,12 +154,6 @@ namespace UnityEngine
             set { var r = AnchorReference; _localPosition = new Vector3(value.x + r.x, value.y + r.y, _localPosition.z); }
         }
 
-        public Vector3 anchoredPosition3D
-        {
-            get { var a = anchoredPosition; return new Vector3(a.x, a.y, _localPosition.z); }
-            set { anchoredPosition = new Vector2(value.x, value.y); _localPosition.z = value.z; }
-        }
-
         public Rect rect
         {
             get
@@ -271,18 +186,6 @@ namespace UnityEngine
                 anchoredPosition += Vector2.Scale(offset, _pivot);
             }
         }
-
-        public void SetSizeWithCurrentAnchors(RectTransform.Axis axis, float size)
-        {
-            var pr = ParentRect;
-            int i = (int)axis;
-            var sd = _sizeDelta;
-            sd[i] = size - (i == 0 ? pr.width * (_anchorMax.x - _anchorMin.x) : pr.height * (_anchorMax.y - _anchorMin.y));
-            _sizeDelta = sd;
-        }
-
-        public enum Axis { Horizontal = 0, Vertical = 1 }
-        public enum Edge { Left, Right, Top, Bottom }
 
         /// <summary>Corners in world space: bottom-left, top-left, top-right, bottom-right.</summary>
         public void GetWorldCorners(Vector3[] fourCornersArray)
@@ -320,28 +223,6 @@ namespace UnityEngine
             var lp = rect.InverseTransformPoint(world);
             localPoint = new Vector2(lp.x, lp.y);
             return true;
-        }
-
-        public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
-        {
-            Vector2 lp;
-            bool ok = ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out lp);
-            worldPoint = ok ? rect.TransformPoint(lp) : Vector3.zero;
-            return ok;
-        }
-
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam = null)
-        {
-            Vector2 lp;
-            if (!ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out lp)) return false;
-            return rect.rect.Contains(lp);
-        }
-
-        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint)
-        {
-            if (cam == null) return new Vector2(worldPoint.x, worldPoint.y);
-            var s = cam.WorldToScreenPoint(worldPoint);
-            return new Vector2(s.x, s.y);
         }
     }
 

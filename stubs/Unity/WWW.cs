@@ -30,9 +30,6 @@ namespace UnityEngine
             }
         }
 
-        public WWW(string url, byte[] postData) : this(url) { }
-        public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url) { }
-
         static string LocalPath(string url)
         {
             if (string.IsNullOrEmpty(url)) return null;
@@ -46,14 +43,9 @@ namespace UnityEngine
         }
 
         public bool isDone { get { return Time.frameCount > _startFrame; } }
-        public float progress { get { return isDone ? 1f : 0f; } }
         public override bool keepWaiting { get { return !isDone; } }
 
         public string error { get { return isDone ? _error : null; } }
-        public byte[] bytes { get { return isDone && _bytes != null ? (byte[])_bytes.Clone() : new byte[0]; } }
-        public int bytesDownloaded { get { return isDone && _bytes != null ? _bytes.Length : 0; } }
-        public string text { get { return isDone && _bytes != null ? Encoding.UTF8.GetString(_bytes) : ""; } }
-        public Dictionary<string, string> responseHeaders { get { return new Dictionary<string, string>(); } }
 
         /// <summary>A new texture each call, as Unity; 8x8 when the data is not a PNG/JPEG.</summary>
         public Texture2D texture
@@ -65,18 +57,6 @@ namespace UnityEngine
                 return new Texture2D(w, h, TextureFormat.ARGB32, false) { name = Path.GetFileName(url ?? "") };
             }
         }
-
-        public Texture2D textureNonReadable { get { return texture; } }
-
-        public void LoadImageIntoTexture(Texture2D tex)
-        {
-            int w = 8, h = 8;
-            if (_bytes != null) ImageSize(_bytes, ref w, ref h);
-            tex.Resize(w, h);
-        }
-
-        public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? ""); }
-        public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s ?? ""); }
 
         public void Dispose() { }
 
