@@ -87,7 +87,7 @@ public static class Inspector
         players.FemaleAINames = new[] { "Anna", "Bella", "Clara", "Dana" };
         players.SpecialMaleAINames = new[] { "Captain" };
         players.SpecialFemaleAINames = new[] { "Duchess" };
-        players.NameDecorations = new[] { "", "" };
+        players.NameDecorations = new[] { "*{0}*", "~{0}~" };
         // Each preset avatar's frame is the button that chooses its URL; the scene's EventSystem selects it.
         new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem)).transform.SetParent(scene.Root.transform);
         AvatarView avatars = scene.Get<AvatarView>();
@@ -210,6 +210,7 @@ public static class Inspector
         foreach (GameSeatView seat in hud.Seats)
         {
             seat.gameObject.AddComponent<LayoutElement>();
+            Under(seat.TilesContainer.gameObject, seat.Tiles);
         }
         foreach (EndGameEntryView row in hud.GameOverItems)
         {

@@ -13,7 +13,7 @@ public class Program
 {
     private const string HELP =
         "show | click View.Method [args] | type View.Field text | toggle View n | escape | mouse down|move|up x y | wait seconds | network off|on\n"
-        + "| room name players maxPlayers [avatarURL] (another player's table) | help";
+        + "| room name players maxPlayers [avatarURL] (another player's table) | join name (another player enters your table) | help";
 
     public static void Main(string[] args)
     {
@@ -95,6 +95,12 @@ public class Program
             case "room":
                 string[] room = words[2].Split(' ');
                 AddRoom(words[1], int.Parse(room[0]), int.Parse(room[1]), room.Length > 2 ? room[2] : "avatars/female1.png");
+                break;
+            case "join":
+                if (!Join(scene, words[1]))
+                {
+                    return "Refused: " + words[1] + " can't enter (not in a room, or it is full or closed)" + Environment.NewLine;
+                }
                 break;
             default:
                 return HELP + Environment.NewLine;
@@ -245,6 +251,18 @@ public class Program
     }
 
     private static readonly HashSet<string> NotHandlers = new HashSet<string> { "Init", "Activate", "Deactivate" };
+
+    /// <summary>
+    /// Another player enters the local player's room, as a joining copy of the game on a screen like
+    /// this one would: it carries the player properties that MultiplayerMaster sets (id, seat 0, board
+    /// ratio, name, avatar, level 1) and never sends a move. False if there is no room or it is full.
+    /// </summary>
+    private static bool Join(SceneBuilder scene, string name)
+    {
+        object boardRatio = typeof(MultiplayerMaster).GetMethod("GetBoardSizeRat", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(scene.Get<MultiplayerMaster>(), null);
+        return PhotonNetwork.inRoom && PhotonNetwork.room.AddPlayer(new ExitGames.Client.Photon.Hashtable
+            { { "ID", "PL_" + name }, { "s", 0 }, { "r", boardRatio }, { "n", name }, { "u", "avatars/female1.png" }, { "l", 1 } }) != null;
+    }
 
     /// <summary>
     /// Another player's table waiting for players, as the lobby lists it: High stake, 30 s turns, the

@@ -117,6 +117,34 @@ public class MultiplayerTests
     }
 
     [Fact]
+    public void AnotherPlayerJoinsTheLocalTableAndTheComputerTakesHerIdleSeat()
+    {
+        SceneBuilder scene = Menu();
+        Engine.Execute(() => scene.Get<MenuView>().CreateGameClicked());
+        Engine.Execute(() => scene.Get<CreateGameView>().PlayButtonClicked());
+        Assert.True(Engine.RunUntil(() => PhotonNetwork.inRoom, 2f));
+
+        Assert.Equal(string.Empty, Program.Run(scene, "join Eve"));
+        Assert.True(Table(scene).Clients.Find(c => c.PlayersName == "Eve").IsHuman);
+        Assert.True(Engine.RunUntil(() => Table(scene).State == GameData.GameState.Ongoing, scene.Get<GameSettings>().AIAdditionTime * 3 + 1));
+        Assert.Equal(MasterClient.CARDS_TO_DEAL, Table(scene).Cards.Count(c => c.OwnerPlayerID == "PL_Eve"));
+        Assert.StartsWith("Refused", Program.Run(scene, "join Zed"));
+        Assert.Equal(GameDataManipulator.AVALIBLE_SEATS, Table(scene).Clients.Count);
+
+        // The local player takes a tile on each of its turns; Eve never moves, so the timer takes
+        // one for her, until the computer plays her seat.
+        string me = scene.Get<MultiplayerMaster>().GetPlayerID();
+        Func<string, GameClient> seat = id => Table(scene).Clients.Find(c => c.ID == id);
+        while (seat("PL_Eve").IsHuman)
+        {
+            Assert.True(Engine.RunUntil(() => seat(me).Seat == Table(scene).CurrentSeat || !seat("PL_Eve").IsHuman, 200f));
+            Engine.Run(1f);
+            Engine.Execute(() => scene.Get<GameView2D>().TakeHandle());
+        }
+        Assert.Equal(MasterClient.CARDS_TO_DEAL + scene.Get<GameSettings>().TurnsToKickInactivePlayer, Table(scene).Cards.Count(c => c.Location == Card.CardLocation.Player && c.OwnerPlayerID == "PL_Eve"));
+    }
+
+    [Fact]
     public void LosingTheNetworkInAGameOffersOfflineModeAndTheGameComesBackOnline()
     {
         SceneBuilder scene = Menu();

@@ -33,7 +33,7 @@ public class RoomInfo
     }
 }
 
-// A live room on the in-process server. The test/host methods RemovePlayer and
+// A live room on the in-process server. The test/host methods AddPlayer, RemovePlayer and
 // SetCustomProperties act as "other players" would; the local client gets the callbacks next frame.
 public class Room : RoomInfo
 {
@@ -125,6 +125,21 @@ public class Room : RoomInfo
             if (wasMaster && players.Count > 0)
                 PhotonNetwork.SendToScene(1, "OnMasterClientSwitched", MasterClient);
         }
+    }
+
+    // Test/host: another player enters this room carrying the given player properties, as a joining
+    // copy of the game would; a closed or full room refuses it (null). The local client, if in this
+    // room, gets OnPhotonPlayerConnected next frame.
+    public PhotonPlayer AddPlayer(Hashtable playerProperties)
+    {
+        if (!open || (maxPlayers > 0 && playerCount >= maxPlayers))
+            return null;
+        PhotonPlayer player = new PhotonPlayer(false);
+        player.SetCustomProperties(playerProperties);
+        Enter(player);
+        if (PhotonNetwork.room == this)
+            PhotonNetwork.SendToScene(1, "OnPhotonPlayerConnected", player);
+        return player;
     }
 
     internal void Enter(PhotonPlayer p)
