@@ -357,7 +357,7 @@ public static class PhotonNetwork
                 refusal = new object[] { (short)32758, "Game does not exist" };
             else if (!r.open)
                 refusal = new object[] { (short)32764, "Game closed" };
-            else if (r.maxPlayers > 0 && r.playerCount >= r.maxPlayers)
+            else if (r.full)
                 refusal = new object[] { (short)32765, "Game full" };
             if (refusal != null)
             {

@@ -82,6 +82,12 @@ public class Room : RoomInfo
         get { return players.Count; }
     }
 
+    // Every place taken (a maxPlayers of 0 sets no limit).
+    internal bool full
+    {
+        get { return maxPlayers > 0 && playerCount >= maxPlayers; }
+    }
+
     public PhotonPlayer[] Players
     {
         get { return players.ToArray(); }
@@ -132,7 +138,7 @@ public class Room : RoomInfo
     // room, gets OnPhotonPlayerConnected next frame.
     public PhotonPlayer AddPlayer(Hashtable playerProperties)
     {
-        if (!open || (maxPlayers > 0 && playerCount >= maxPlayers))
+        if (!open || full)
             return null;
         PhotonPlayer player = new PhotonPlayer(false);
         player.SetCustomProperties(playerProperties);
