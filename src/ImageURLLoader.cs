@@ -124,9 +124,12 @@ public class ImageURLLoader : MonoBehaviour {
             }
             else
             {
-                Texture2D roundTexture = RoundedSprite(www.texture);
+                Texture2D downloadedTexture = www.texture;
+                Texture2D roundTexture = RoundedSprite(downloadedTexture);
+                Destroy(downloadedTexture);
                 finalSprite = Sprite.Create(roundTexture, new Rect(0, 0, roundTexture.width, roundTexture.height), new Vector2(0.5f, 0.5f));
             }
+            www.Dispose();
 
             _completedQueue.Add(new SpriteByURL(request.URL, finalSprite));
         }

@@ -248,6 +248,9 @@ public class LoginMaster : MonoBehaviour
     /// </summary>
     public void Login(LoginData loginData)
     {
+        // A login still running is kept, as SetLoginState refuses PrepareToLogin then.
+        if (IsProcessing)
+            return;
 
         // Links the new sign-in to the current Parse user only when a Facebook session is already
         // logged in and the new login type is not a guest login. In that case the saved private

@@ -23,6 +23,7 @@ public class ParseManager : MonoBehaviour
 
     private const string USER_PRIVATE_DATA = "PrivatePelveRioUserData";
     private const string USER_PUBLIC_DATA = "PublicPelveRioUserData";
+    private const string GUEST_SECRET = "GuestSecret";
 
     private const int RETRY_COUNT_TOTAL = 10;
     private int _retryCount;
@@ -54,7 +55,22 @@ public class ParseManager : MonoBehaviour
 
     internal void GuestLoginSignUp(string uniqueIdentifier)
     {
-        byte[] data = System.Text.Encoding.UTF8.GetBytes(uniqueIdentifier);
+        // The guest's password is a random secret kept on this device, since the user name can be queried;
+        // the name is made with it too, so a device that lost its secret signs up anew instead of being refused.
+        string guestSecret = PlayerPrefs.GetString(GUEST_SECRET);
+        if (string.IsNullOrEmpty(guestSecret))
+        {
+            byte[] secret = new byte[32];
+            RandomNumberGenerator.Create().GetBytes(secret);
+            foreach (byte x in secret)
+            {
+                guestSecret += string.Format("{0:x2}", x);
+            }
+            PlayerPrefs.SetString(GUEST_SECRET, guestSecret);
+            PlayerPrefs.Save();
+        }
+
+        byte[] data = System.Text.Encoding.UTF8.GetBytes(uniqueIdentifier + guestSecret);
 
         SHA256Managed shaM = new SHA256Managed();
 
@@ -81,13 +97,13 @@ public class ParseManager : MonoBehaviour
                     // sign up & log in
                     ParseUser user = new ParseUser();
                     user.Username = hashString;
-                    user.Password = hashString;
+                    user.Password = guestSecret;
                     user.SignUpAsync().ContinueWith((x) => LoginCallback(x));
                 }
                 else
                 {
                     // log in only
-                    ParseUser.LogInAsync(hashString, hashString).ContinueWith((x) => LoginCallback(x));
+                    ParseUser.LogInAsync(hashString, guestSecret).ContinueWith((x) => LoginCallback(x));
                 }
             }
         });
@@ -265,7 +281,7 @@ public class ParseManager : MonoBehaviour
         else
         {
             _retryCount--;
-            if (_retryCount == 0)
+            if (_retryCount <= 0)
             {
                 EPublicPrivateDataSaved(false);
                 yield break;
@@ -317,7 +333,7 @@ public class ParseManager : MonoBehaviour
         else
         {
             _retryCount--;
-            if (_retryCount == 0)
+            if (_retryCount <= 0)
             {
                 EPublicPrivateDataSaved(false);
                 yield break;
@@ -374,7 +390,7 @@ public class ParseManager : MonoBehaviour
         else
         {
             _retryCount--;
-            if (_retryCount == 0)
+            if (_retryCount <= 0)
             {
                 EProductDatasReceived(null);
                 yield break;
@@ -389,7 +405,7 @@ public class ParseManager : MonoBehaviour
         {
             if (t.IsCanceled || t.IsFaulted)
             {
-                StartCoroutine(RetrieveProductDatas(true));
+                complete = true;
             }
             else
             {
@@ -423,6 +439,13 @@ public class ParseManager : MonoBehaviour
             yield return null;
         }
 
+        if (retVal == null)
+        {
+            // Retry since error happened
+            StartCoroutine(RetrieveProductDatas(true));
+            yield break;
+        }
+
         EProductDatasReceived(retVal);
     }
 
@@ -449,27 +472,30 @@ public class ParseManager : MonoBehaviour
 
     internal void CallPaypalConfirm(Dictionary<string, object> request)
     {
-        ParseCloud.CallFunctionAsync<IDictionary<string, object>>("paypal_confirm", request).ContinueWith(t =>
+        StartCoroutine(PaypalConfirmed(ParseCloud.CallFunctionAsync<IDictionary<string, object>>("paypal_confirm", request).ContinueWith(t =>
         {
             if (t.IsFaulted || t.IsCanceled || t.Result == null)
             {
                 Debug.Log("PayPal.confirmPayPalPayment() - FAILURE: " + t.Exception);
-                StartCoroutine(PaypalConfirmed(null));
+                return null;
             }
             else
             {
                 var res = t.Result;
                 var productName = (string)res["productName"];
 
-                StartCoroutine(PaypalConfirmed(productName));
+                return productName;
             }
-        });
+        })));
     }
 
-    private IEnumerator PaypalConfirmed(string productName)
+    private IEnumerator PaypalConfirmed(Task<string> confirm)
     {
-        yield return null;
-        EPaypalConfirmed(productName);
+        while (!confirm.IsCompleted)
+        {
+            yield return null;
+        }
+        EPaypalConfirmed(confirm.Result);
     }
 
     internal string GetUserObjectID()
@@ -488,7 +514,7 @@ public class ParseManager : MonoBehaviour
         else
         {
             _retryCount--;
-            if (_retryCount == 0)
+            if (_retryCount <= 0)
             {
                 yield break;
             }

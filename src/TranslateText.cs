@@ -13,8 +13,8 @@ public class TranslateText : MonoBehaviour {
     private Text _text;
 
     /// <summary>
-    /// Subscribes before the first update so later language changes refresh the text. Nothing here
-    /// unsubscribes, so a destroyed object stays in the event list.
+    /// Subscribes before the first update so later language changes refresh the text; OnDestroy
+    /// unsubscribes.
     /// </summary>
     void Awake()
     {
@@ -23,6 +23,11 @@ public class TranslateText : MonoBehaviour {
         _text = gameObject.GetComponent<Text>();
 
         UpdateText();
+    }
+
+    void OnDestroy()
+    {
+        TranslateUtil.ELanguageChanged -= UpdateText;
     }
 
     private void UpdateText()

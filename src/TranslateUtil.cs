@@ -44,7 +44,8 @@ public class TranslateUtil : MonoBehaviour
         Dictionary<string, string> data = new Dictionary<string, string>();
 
         XmlReader reader = XmlReader.Create(new StringReader(text));
-        while (reader.Read())
+        // ReadInnerXml leaves the reader on the node after the entry, which may be the next entry.
+        while ((reader.NodeType == XmlNodeType.Element && reader.Name == "entry") || reader.Read())
         {
             if (reader.NodeType == XmlNodeType.Element && reader.Name == "entry")
             {
@@ -151,14 +152,17 @@ public class TranslateUtil : MonoBehaviour
 		{
 			' '
 		});
-        // Every word is capitalized. Consecutive spaces produce empty words, and Substring(0, 1)
-        // throws on them.
+        // Every word is capitalized. Consecutive, leading or trailing spaces produce empty words,
+        // which are kept as they are.
         if (words.Length > 1)
         {
             for (int i = 0; i < words.Length; i++)
             {
-                builder.Append((words[i].Substring(0, 1)).ToUpper());
-                builder.Append(words[i].Substring(1, words[i].Length - 1).ToLower());
+                if (words[i].Length > 0)
+                {
+                    builder.Append((words[i].Substring(0, 1)).ToUpper());
+                    builder.Append(words[i].Substring(1, words[i].Length - 1).ToLower());
+                }
                 builder.Append(" ");
             }
             builder.Remove(builder.Length - 1, 1);

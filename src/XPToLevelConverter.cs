@@ -21,11 +21,11 @@ public class XPToLevelConverter : MonoBehaviour
             if (xp < _levels[i])
             {
                 // For example, with Levels {100, 300} and xp 200 this returns 1 + 100/200 + 1 =
-                // 2.5. XP at or beyond the last threshold returns 0.
+                // 2.5. XP at or beyond the last threshold returns the top level, Levels.Length + 1.
                 return i + ((float)(xp - prevLevelXP)) / (float)(_levels[i] - prevLevelXP) + 1;
             }
             prevLevelXP = _levels[i];
         }
-        return 0;
+        return _levels.Length + 1;
     }
 }

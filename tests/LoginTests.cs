@@ -201,5 +201,10 @@ public class LoginTests
         Assert.Equal("Zed", _scene.Get<AvatarView>().UsernameInput.text);
         Assert.Equal("3", _scene.Get<ProfileStrip>().LevelText.text);
         Assert.Equal(1, (await new ParseQuery<PublicPelveRioUserData>().FindAsync()).Single().TotalSingleGamesPlayed);
+
+        // XP past the last level's threshold shows the top level.
+        Do(() => _scene.Get<DatabaseMaster>().ModifyXP(4000));
+        Restart();
+        Assert.Equal("11", _scene.Get<ProfileStrip>().LevelText.text);
     }
 }

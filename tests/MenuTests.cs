@@ -209,6 +209,35 @@ public class MenuTests
         Assert.Equal("NoLogin", create.CustomDimensions[0]);
     }
 
+    [Fact]
+    public void AnEntryRightAfterAnotherIsReadTitlesKeepTheirSpacesAndADestroyedLabelIsLeftOut()
+    {
+        SceneBuilder scene = Menu();
+        Text label = UnityEngine.Object.Instantiate(scene.Get<PopupView>().GuestPopupContentTranslate).GetComponent<Text>();
+        UnityEngine.Object.Destroy(label.gameObject);
+        Engine.Run(0.1f);
+        label.text = string.Empty;
+
+        TranslateUtil translations = scene.Get<TranslateUtil>();
+        translations.TranslationXMLs = new[]
+        {
+            new TranslateUtil.LanguageNameObject
+            {
+                Language = TranslateUtil.LanguageName.German,
+                File = new TextAsset("<translations><entry key=\"no\">Nein</entry><entry key=\"languagename\">Deutsch</entry><entry key=\"quitgame\">spiel  beenden </entry></translations>")
+            }
+        };
+        Engine.Execute(translations.Init);
+        Engine.Execute(() => translations.SetCurrentLanguage(TranslateUtil.LanguageName.German));
+        Assert.Equal(string.Empty, label.text);
+        ShowScreen(scene, MenuView.MenuScreenName.Settings);
+        Assert.Equal("Deutsch", scene.Get<SettingsView>().LanguageText.text);
+
+        ShowScreen(scene, MenuView.MenuScreenName.MainMenu);
+        Escape();
+        Assert.Equal("Spiel  Beenden ", scene.Get<PopupView>().PopupTemplateTitle.text);
+    }
+
     /// <summary>A fresh install logged in as a guest, on the main menu with the guest sign-up popup closed.</summary>
     private static SceneBuilder Menu(string folder = null)
     {
