@@ -145,10 +145,12 @@ public class DebugAndTest : MonoBehaviour
 
     void Init()
     {
-        // Static state is built only once, even if a later instance calls Init.
-        if (Initialized) return;
+        // The message list is built only once; each instance (e.g. after a scene reload) sets up its
+        // own colours, time format, filters and filter toggles once.
+        if (buttColors != null) return;
         timeFormat = "HH:mm:ss";
-        _messages = new List<DebugMessage>();
+        if (!Initialized)
+            _messages = new List<DebugMessage>();
 
         activeFilters = new bool[Enum.GetValues(typeof(MessageType)).Length];
         for (int i = 0; i < activeFilters.Length; i++)

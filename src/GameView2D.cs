@@ -279,8 +279,8 @@ public class GameView2D : BaseView, IBackButtonResponder
 		// at once.
 		if (_timerTweenDesc != null && LeanTween.isTweening(_timerTweenDesc.id))
 			LeanTween.cancel(_timerTweenDesc.id);
-		// A negative value, such as the -1 from Activate, clears the timer text and starts no
-		// countdown.
+		// A negative value, such as the -1 from Activate, clears the timer text and its pending
+		// TimeOut and starts no countdown.
 		if (timeRemaning > -1)
 		{
 			TimeRemaning = timeRemaning;
@@ -293,7 +293,10 @@ public class GameView2D : BaseView, IBackButtonResponder
 			Invoke("TimeOut", timeRemaning);
 		}
 		else
+		{
+			CancelInvoke("TimeOut");
 			PlayerTimeLeft.text = string.Empty;
+		}
 	}
 
 	/// <summary>

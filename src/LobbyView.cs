@@ -63,9 +63,8 @@ public class LobbyView : BaseView, IBackButtonResponder
 
     private LobbyRoomView AddRoom()
     {
-        // Allows up to MaxVisibleRooms + 1 rows, since the check happens before incrementing; past
-        // that it returns null.
-        if (roomsViewCount <= MaxVisibleRooms)
+        // Allows up to MaxVisibleRooms rows; past that it returns null.
+        if (roomsViewCount < MaxVisibleRooms)
         {
             roomsViewCount++;
             // Creates a new row only when there's no inactive spare left in the pool.
@@ -151,7 +150,8 @@ public class LobbyView : BaseView, IBackButtonResponder
             {
                 targetRoom = AddRoom(); 
             }
-            // AddRoom can return null once the row limit is reached, which would throw here.
+            // Once the row limit is reached AddRoom returns null, and the room is not listed.
+            if (targetRoom == null) continue;
             targetRoom.Fill(knownRooms[i]);
             // Sibling order follows the lobby list order.
             targetRoom.transform.SetSiblingIndex(i);

@@ -371,11 +371,12 @@ public class PopupView : MonoBehaviour
     }
 
     /// <summary>
-    /// This hides open entries with the given name. It does nothing if none are open.
+    /// This hides open entries with the given name. It does nothing if none are open. It walks
+    /// backwards because RemoveAt shifts the following entries down.
     /// </summary>
     public void HidePopup(PopupName popupName)
     {
-        for (int i = 0; i < _openPopups.Count; i++)
+        for (int i = _openPopups.Count - 1; i >= 0; i--)
         {
             if (_openPopups[i].PopupNameRef == popupName)
             {

@@ -133,7 +133,7 @@ public class RateUsView : MonoBehaviour
 
         supportInfo.ExtraData = string.Format("User rated: {0} {1}", rating, rating == 1 ? "star" : "stars");
 
-        return Uri.EscapeUriString(supportInfo.ToString());
+        return Uri.EscapeDataString(supportInfo.ToString());
     }
 
     public void RateButtPointerEnter()

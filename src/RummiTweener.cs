@@ -169,12 +169,12 @@ public class RummiTweener : MonoBehaviour
     }
 
     /// <summary>
-    /// Progress 0..1 across the tween's span; a zero duration divides by zero but finishing tweens
-    /// pass EndTime.
+    /// Progress 0..1 across the tween's span; finishing tweens pass EndTime, which is progress 1
+    /// even for a zero duration.
     /// </summary>
     private void ApplyTween(RummiTween tween, float time)
     {
-        float progress = (time - tween.StartTime) / (tween.EndTime - tween.StartTime);
+        float progress = time >= tween.EndTime ? 1f : (time - tween.StartTime) / (tween.EndTime - tween.StartTime);
 
         switch (tween.Type)
         {

@@ -128,6 +128,17 @@ public class MenuTests
         Assert.True(Popup(scene, PopupView.PopupName.OfflinePopup).activeSelf);
         Engine.Run(5.1f);
         Assert.False(Popup(scene, PopupView.PopupName.OfflinePopup).activeSelf);
+
+        // Set up with a second object, the popup hides both.
+        PopupView popups = scene.Get<PopupView>();
+        GameObject second = new GameObject("OfflinePopup2");
+        second.SetActive(false);
+        popups.Popups = popups.Popups.Append(new PopupView.PopupNameGameObject { PopupNameRef = PopupView.PopupName.OfflinePopup, GameObjectRef = second }).ToArray();
+        Engine.Execute(menu.OfflineModeButtonHandler);
+        Assert.True(second.activeSelf);
+        Engine.Run(5.1f);
+        Assert.False(Popup(scene, PopupView.PopupName.OfflinePopup).activeSelf);
+        Assert.False(second.activeSelf);
     }
 
     [Fact]
@@ -207,6 +218,24 @@ public class MenuTests
         AnalyticsHit create = hits.Last(h => h.Type == "event");
         Assert.Equal(new[] { "UI_Navigation", "CreateFromMenu" }, new[] { create.Category, create.Action });
         Assert.Equal("NoLogin", create.CustomDimensions[0]);
+    }
+
+    [Fact]
+    public void DebugConsoleOfAReloadedSceneShowsMessagesAndFilters()
+    {
+        TestScene.Start();
+        // A scene reload keeps the game's statics (DebugAndTest.Initialized).
+        Engine.Reset();
+        SceneBuilder scene = SceneBuilder.Build();
+        Engine.Run(1f);
+        DebugAndTest console = scene.Get<DebugAndTest>();
+        Engine.Execute(() => DebugAndTest.AddMessage("green one", DebugAndTest.MessageType.Green));
+        Engine.Run(0.1f);
+        Assert.Contains("<color=#00FF00FF>green one</color>", console.DebugText.text);
+        Toggle green = console.DebugBackground.GetComponentsInChildren<Toggle>()[(int)DebugAndTest.MessageType.Green];
+        Engine.Execute(() => green.isOn = false);
+        Engine.Run(0.1f);
+        Assert.DoesNotContain("green one", console.DebugText.text);
     }
 
     /// <summary>A fresh install logged in as a guest, on the main menu with the guest sign-up popup closed.</summary>

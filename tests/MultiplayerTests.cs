@@ -228,4 +228,18 @@ public class MultiplayerTests
         Assert.True(Engine.RunUntil(() => PhotonNetwork.inRoom, 2f));
         Assert.Equal(GameData.GameState.WaitingForPlayer, Table(scene).State);
     }
+
+    [Fact]
+    public void LobbyWithMoreTablesThanItsRowsFillsTheRows()
+    {
+        SceneBuilder scene = Menu();
+        LobbyView lobby = scene.Get<LobbyView>();
+        for (int i = 0; i < lobby.MaxVisibleRooms + 2; i++)
+        {
+            ListRoom("t" + i, "High");
+        }
+        Engine.Execute(() => scene.Get<MenuView>().JoinGameClicked());
+        Engine.Run(2f);
+        Assert.Equal("t01", lobby.GetComponentsInChildren<LobbyRoomView>()[0].Players[0].PlayerName.text);
+    }
 }
