@@ -531,6 +531,7 @@ public class GameDataManipulator : MonoBehaviour
             }
         }
         if (!seqFound && prev.Count > 0 && after.Count > 0) {
+            seq.Cards.Clear();
             seq.Cards.AddRange(prev); seq.Cards.AddRange(movedCards); seq.Cards.AddRange(after);
             AnalyzeSequence(seq);
             if (seq.IsValidLogic) {

@@ -70,7 +70,7 @@ public class MasterClient: GameDataManipulator
 		if (!playerAlreadyIn)
 		{
 			GameClient newClient = AddNewGameClient(id, seatNum, boardRatio, true, playerName, playersImageURL, playersLevel);
-			ResetNewAITimerTick();
+			if (newClient != null) ResetNewAITimerTick();
 		}
 		MultiplayerMasterRef.UpdateGameDataInRoom(_gameData);
 	}
@@ -178,7 +178,7 @@ public class MasterClient: GameDataManipulator
 						//If we are in unlimited turn time, 
 						//we must keep track of unlimited time running on the intial placement
 						//(because in this game type, we dont know when this turn ends)
-						_gameData.EndOfCurrentTurnServerTime += ((DateTime.Now.Ticks - _gameData.StartOfPause) / TimeSpan.TicksPerSecond);
+						_gameData.EndOfCurrentTurnServerTime += ((DateTime.Now.Ticks - _gameData.StartOfPause) / (double)TimeSpan.TicksPerSecond);
 					}
 				}
 			}

@@ -163,13 +163,13 @@ public class MultiplayerMaster : Photon.MonoBehaviour
             // Reaching this point indicates an unplaned TimeOut.
             if (Time.time - startTime > (fromCompleteDisconnection ? GameSettingsRef.PhotonConnectionTimeout : GameSettingsRef.PhotonEnterLobbyTimeout))
             {
-                yield return StartCoroutine(WaitForPhotonDisconnected());
                 if (OnlineState != PhotonServerConnectionState.IntentionalOffline &&
                     OnlineState != PhotonServerConnectionState.IntentionalDisconnecting)
                 {
                     OnlineState = PhotonServerConnectionState.Offline;
                     PhotonNetwork.Disconnect();
                 }
+                yield return StartCoroutine(WaitForPhotonDisconnected());
                 yield break;
             }
             yield return null;
@@ -256,11 +256,12 @@ public class MultiplayerMaster : Photon.MonoBehaviour
                 PhotonNetwork.JoinRoom(rooms[0].Name);
 
                 while (_connectionState != PhotonRoomConnectionState.InRoom &&
-                       _connectionState != PhotonRoomConnectionState.RetryJoin)
+                       _connectionState != PhotonRoomConnectionState.RetryJoin &&
+                       _connectionState != PhotonRoomConnectionState.None)
                 {
                     yield return null;
                 }
-                if (_connectionState == PhotonRoomConnectionState.InRoom)
+                if (_connectionState != PhotonRoomConnectionState.RetryJoin) // In the room, or the join dropped (disconnect, left)
                 {
                     retryCount = 0;
                 }

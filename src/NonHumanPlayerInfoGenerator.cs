@@ -41,6 +41,7 @@ public class NonHumanPlayerInfoGenerator : MonoBehaviour
 	internal string GetAIName(GenderName gender)
 	{
 		string result = string.Empty;
+		if (gender == GenderName.Any) gender = UnityEngine.Random.value >= 0.5f ? GenderName.Female : GenderName.Male;
 		if (gender == GenderName.Female)
 		{
 			if (UnityEngine.Random.value > 0.02f)

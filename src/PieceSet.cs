@@ -106,8 +106,8 @@ public struct PieceSet
                 oneJokerSet.replaceWithJoker(removed);
                 allWithOneJoker.Add(oneJokerSet);
 
-                // removePiece finds the tile gone from s1 and clears the joker bit in s2, leaving
-                // the plain three-colour group.
+                // removePiece finds the tile in s2 and clears that joker bit, leaving the plain
+                // three-colour group.
                 oneJokerSet.removePiece(removed);
                 allSets.Add(oneJokerSet);
             }
@@ -220,10 +220,11 @@ public struct PieceSet
 
     public bool contains(PieceSet anotherSet)
     {
-        // Tiles already doubled here cover anything; the rest must be in s1.
+        // Tiles already doubled here cover anything; the rest must be in s1. A second copy is
+        // covered only by a second copy here.
         ulong nonTrivial = ~s2 & anotherSet.s1;
         ulong nonTrivial2 = ~s2 & anotherSet.s2;
-        return (~s1 & nonTrivial) == 0 && (~s1 & nonTrivial2) == 0;
+        return (~s1 & nonTrivial) == 0 && nonTrivial2 == 0;
     }
 
     /// <summary>
@@ -251,10 +252,10 @@ public struct PieceSet
     public void removePiece(Piece piece)
     {
         var bits = piece.bits;
-        if ((bits & s1) != 0)
-            s1 &= ~bits;
-        else
+        if ((bits & s2) != 0)
             s2 &= ~bits;
+        else
+            s1 &= ~bits;
     }
 
     public bool containsPiece(Piece piece)

@@ -228,4 +228,46 @@ public class MultiplayerTests
         Assert.True(Engine.RunUntil(() => PhotonNetwork.inRoom, 2f));
         Assert.Equal(GameData.GameState.WaitingForPlayer, Table(scene).State);
     }
+
+    [Fact]
+    public void APlayerEnteringAPlaceFreedInARunningGameLeavesTheDealAlone()
+    {
+        SceneBuilder scene = Menu();
+        Engine.Execute(() => scene.Get<MenuView>().CreateGameClicked());
+        Engine.Execute(() => scene.Get<CreateGameView>().PlayButtonClicked());
+        Assert.True(Engine.RunUntil(() => PhotonNetwork.inRoom, 2f));
+        Program.Run(scene, "join Eve");
+        Assert.True(Engine.RunUntil(() => Table(scene).State == GameData.GameState.Ongoing, scene.Get<GameSettings>().AIAdditionTime * 3 + 1));
+        string me = scene.Get<MultiplayerMaster>().GetPlayerID();
+        int[] rack = Table(scene).Cards.Where(c => c.OwnerPlayerID == me).Select(c => c.CardID).ToArray();
+
+        // Eve drops out and Zed takes her place in the room: the game has no seat for him.
+        PhotonNetwork.room.RemovePlayer(PhotonNetwork.room.Players.First(p => !p.isLocal));
+        Engine.Run(0.5f);
+        Assert.Equal(string.Empty, Program.Run(scene, "join Zed"));
+        Engine.Run(1f);
+
+        Assert.Equal(rack, Table(scene).Cards.Where(c => c.OwnerPlayerID == me).Select(c => c.CardID).ToArray());
+    }
+
+    [Fact]
+    public void PlayNowsSeatSearchEndsWhenTheConnectionDropsWhileJoining()
+    {
+        SceneBuilder scene = Menu();
+        ListRoom("low", "Low");
+        MultiplayerMaster multiplayer = scene.Get<MultiplayerMaster>();
+        bool ended = false;
+        System.Collections.IEnumerator Seat()
+        {
+            yield return multiplayer.StartCoroutine(multiplayer.SeatAtFirstAvaliblePlace(GameData.GameValueType.Low, new PlayerData { FullName = "me" }));
+            ended = true;
+        }
+
+        // The table's owner (another copy of the game) never confirms the seat, so the search waits in the room.
+        Engine.Execute(() => multiplayer.StartCoroutine(Seat()));
+        Assert.True(Engine.RunUntil(() => PhotonNetwork.inRoom, 2f));
+        PhotonNetwork.NetworkAvailable = false;
+
+        Assert.True(Engine.RunUntil(() => ended, 2f));
+    }
 }

@@ -175,4 +175,16 @@ public class RulesTests
         DeckBits withJoker = new DeckBits(Algo.Bit(1, 0) | Algo.Bit(2, 0) | Algo.JokerBit, 0);
         Assert.Equal(new[] { new DeckBits(Algo.Bit(1, 0) | Algo.Bit(2, 0), Algo.Bit(3, 0)).ToHex() }, ValidGroups.Of(withJoker).Select(b => b.ToHex()));
     }
+
+    [Fact]
+    public void APieceSetCountsEachCopyOfATile()
+    {
+        // One 5 does not hold two.
+        Assert.False(PieceSet.Parse("5C").contains(PieceSet.Parse("5C 5C")));
+
+        // Taking one of two 5s leaves one, which still makes the run 3-4-5.
+        PieceSet rack = PieceSet.Parse("3C 4C 5C 5C");
+        rack.removePiece(Piece.Parse("5C"));
+        Assert.Contains(PieceSet.Parse("3C 4C 5C"), PieceSet.setsIn(rack));
+    }
 }
