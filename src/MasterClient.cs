@@ -28,7 +28,7 @@ public class MasterClient: GameDataManipulator
 		MultiplayerMasterRef.EBecameMaster += BecameMasterHandler;
 		MultiplayerMasterRef.EPlayerConnected += PlayerConnectedHandler;
 		MultiplayerMasterRef.EPlayerDisconnected += PlayerDisconnectedHandler;
-		MultiplayerMasterRef.EMoveMode += ClientMoveHandler;
+		MultiplayerMasterRef.EMoveMade += ClientMoveHandler;
 	}
 
 	private void CreateNewGame(GameData.GameValueType gameValue, GameData.TurnTimeType multiTurnTime, bool isMultiplayer)

@@ -29,7 +29,7 @@ public class MultiplayerMaster : Photon.MonoBehaviour
     public event DClientEvent EPlayerConnected;
     public event Action<string> EPlayerDisconnected;
     public event Action ELobbyChanged;
-    public event DMoveEvent EMoveMode;
+    public event DMoveEvent EMoveMade;
 
     public delegate void DMoveEvent(MovesData moves);
 
@@ -486,7 +486,7 @@ public class MultiplayerMaster : Photon.MonoBehaviour
     [PunRPC]
     internal void MakeMove(string movesDataStr)
     {
-        EMoveMode(JsonUtility.FromJson<MovesData>(movesDataStr));
+        EMoveMade(JsonUtility.FromJson<MovesData>(movesDataStr));
     }
 
 
