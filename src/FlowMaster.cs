@@ -416,7 +416,7 @@ public class FlowMaster : MonoBehaviour
         AnalyticsMaster.SendUIGameStartEvent(AnalyticsMaster.UIGameStartEventType.PlayNow, GameSettingsRef.PlayerCoinsToRecommendedGameLevel(DatabaseMasterRef.Player.GoldCoins), DatabaseMasterRef.Player.GoldCoins);
 
         State = FlowState.Game;
-        StartCoroutine(MultiplayerMasterRef.SeatAtFirstAvaliblePlace(GameSettingsRef.PlayerCoinsToRecommendedGameLevel(DatabaseMasterRef.Player.GoldCoins), DatabaseMasterRef.Player));
+        StartCoroutine(MultiplayerMasterRef.SeatAtFirstAvailablePlace(GameSettingsRef.PlayerCoinsToRecommendedGameLevel(DatabaseMasterRef.Player.GoldCoins), DatabaseMasterRef.Player));
     }
 
     void JoinGame(string roomName, int seatNum, GameData.GameValueType gameValue)

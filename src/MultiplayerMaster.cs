@@ -200,7 +200,7 @@ public class MultiplayerMaster : Photon.MonoBehaviour
         return PhotonNetwork.time;
     }
 
-    public IEnumerator SeatAtFirstAvaliblePlace(GameData.GameValueType preferedValue, PlayerData player)
+    public IEnumerator SeatAtFirstAvailablePlace(GameData.GameValueType preferedValue, PlayerData player)
     {
         if (_connectionState != PhotonRoomConnectionState.None)
         {

@@ -70,7 +70,7 @@ public class MultiplayerTests
         ListRoom("mid", "Mid");
         MultiplayerMaster multiplayer = scene.Get<MultiplayerMaster>();
 
-        Engine.Execute(() => multiplayer.StartCoroutine(multiplayer.SeatAtFirstAvaliblePlace(GameData.GameValueType.High, new PlayerData { FullName = "me" })));
+        Engine.Execute(() => multiplayer.StartCoroutine(multiplayer.SeatAtFirstAvailablePlace(GameData.GameValueType.High, new PlayerData { FullName = "me" })));
 
         Assert.True(Engine.RunUntil(() => PhotonNetwork.inRoom, 2f));
         Assert.Equal("mid", PhotonNetwork.room.name);
@@ -273,7 +273,7 @@ public class MultiplayerTests
         bool ended = false;
         System.Collections.IEnumerator Seat()
         {
-            yield return multiplayer.StartCoroutine(multiplayer.SeatAtFirstAvaliblePlace(GameData.GameValueType.Low, new PlayerData { FullName = "me" }));
+            yield return multiplayer.StartCoroutine(multiplayer.SeatAtFirstAvailablePlace(GameData.GameValueType.Low, new PlayerData { FullName = "me" }));
             ended = true;
         }
 
