@@ -37,7 +37,7 @@ public class MultiplayerMaster : Photon.MonoBehaviour
     public GameSettings     GameSettingsRef;
 
     private PhotonRoomConnectionState   _connectionState;
-    private bool                        _isFirstAvalible;
+    private bool                        _isFirstAvailableSearch;
     private RoomOptions                 _roomOptionsForNewRooms;
     private RoomOptions                 _roomOptionsForSingle;
     private float                       _clientsBoardSizeRat;
@@ -73,7 +73,7 @@ public class MultiplayerMaster : Photon.MonoBehaviour
     {
         _clientsBoardSizeRat = clientsBoardSizeRat;
         _connectionState = PhotonRoomConnectionState.None;
-        _isFirstAvalible = false;
+        _isFirstAvailableSearch = false;
 
         _roomOptionsForNewRooms = new RoomOptions()
         {
@@ -217,7 +217,7 @@ public class MultiplayerMaster : Photon.MonoBehaviour
             }
 
             _connectionState = PhotonRoomConnectionState.Join;
-            _isFirstAvalible = true;
+            _isFirstAvailableSearch = true;
             List<RoomState> rooms;
             GameData.GameValueType currentValue = GameData.GameValueType.None;
             do
@@ -325,7 +325,7 @@ public class MultiplayerMaster : Photon.MonoBehaviour
         }
 
         _connectionState = PhotonRoomConnectionState.Join;
-        _isFirstAvalible = false;
+        _isFirstAvailableSearch = false;
         if (LocalStorageRef.SavedGameData != null && LocalStorageRef.SavedGameData.IsMultiplayer)
         {
             yield return StartCoroutine(WaitForPhotonInLobby(false));
@@ -381,7 +381,7 @@ public class MultiplayerMaster : Photon.MonoBehaviour
             yield break;
         }
         _connectionState = PhotonRoomConnectionState.Join;
-        _isFirstAvalible = false;
+        _isFirstAvailableSearch = false;
 
         PhotonHashtable ht = CreateUpdatedPlayerProperties(player); // Parse them will happen when compleating join operation
         ht[PLAYER_SEAT_KEY] = seatNum;
@@ -529,7 +529,7 @@ public class MultiplayerMaster : Photon.MonoBehaviour
     private void RefuseConnection()
     {
         LeaveRoom();
-        if (_isFirstAvalible)
+        if (_isFirstAvailableSearch)
         {
             _connectionState = PhotonRoomConnectionState.RetryJoin;
         }
