@@ -200,7 +200,7 @@ public class MultiplayerMaster : Photon.MonoBehaviour
         return PhotonNetwork.time;
     }
 
-    public IEnumerator SeatAtFirstAvailablePlace(GameData.GameValueType preferedValue, PlayerData player)
+    public IEnumerator SeatAtFirstAvailablePlace(GameData.GameValueType preferredValue, PlayerData player)
     {
         if (_connectionState != PhotonRoomConnectionState.None)
         {
@@ -224,7 +224,7 @@ public class MultiplayerMaster : Photon.MonoBehaviour
             {
                 if (currentValue == GameData.GameValueType.None)
                 {
-                    currentValue = preferedValue;
+                    currentValue = preferredValue;
                 }
                 else if (currentValue == GameData.GameValueType.High)
                 {
@@ -245,7 +245,7 @@ public class MultiplayerMaster : Photon.MonoBehaviour
             {
                 retryCount = 0; // End 'while'
                 _connectionState = PhotonRoomConnectionState.None;
-                yield return StartCoroutine(CreateEmptyGame(preferedValue, GameData.TurnTimeType.Short));
+                yield return StartCoroutine(CreateEmptyGame(preferredValue, GameData.TurnTimeType.Short));
             }
             else
             {
@@ -280,7 +280,7 @@ public class MultiplayerMaster : Photon.MonoBehaviour
             }
 
             _connectionState = PhotonRoomConnectionState.None;
-            yield return StartCoroutine(CreateEmptyGame(preferedValue, GameData.TurnTimeType.Short));
+            yield return StartCoroutine(CreateEmptyGame(preferredValue, GameData.TurnTimeType.Short));
         }
     }
 
@@ -512,7 +512,7 @@ public class MultiplayerMaster : Photon.MonoBehaviour
         }
     }
 
-    private void OnMasterClientSwitched(PhotonPlayer newMasterClien)
+    private void OnMasterClientSwitched(PhotonPlayer newMasterClient)
     {
         if (PhotonNetwork.isMasterClient)
         {
@@ -577,16 +577,16 @@ public class MultiplayerMaster : Photon.MonoBehaviour
         if (_connectionState == PhotonRoomConnectionState.JoinPendingConfirmation)
         {
             GameData gameData = GetRoomGameData();
-            bool connectivityConFirmed = false;
+            bool connectivityConfirmed = false;
 
             for (int i = 0; i < gameData.Clients.Count; i++)
             {
                 if (gameData.Clients[i].ID == GetPlayerID())
                 {
-                    connectivityConFirmed = true;
+                    connectivityConfirmed = true;
                 }
             }
-            if (connectivityConFirmed)
+            if (connectivityConfirmed)
             {
                 _connectionState = PhotonRoomConnectionState.InRoom;
             }
