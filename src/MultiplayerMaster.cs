@@ -187,7 +187,7 @@ public class MultiplayerMaster : Photon.MonoBehaviour
 
     internal string GetPlayerID()
     {
-        return "PL_" + LocalStorage.UniqueIdentifier;
+        return PLAYER_NAME_PREFIX + LocalStorage.UniqueIdentifier;
     }
 
     internal float GetBoardSizeRat()
@@ -301,7 +301,7 @@ public class MultiplayerMaster : Photon.MonoBehaviour
         _roomOptionsForNewRooms.CustomRoomProperties[GAMEDATA_TIME_KEY] = Enum.GetName(gameTime.GetType(), gameTime);
         _roomOptionsForNewRooms.CustomRoomProperties[GAMEDATA_STATE_KEY] = Enum.GetName(typeof(GameData.GameState), GameData.GameState.WaitingForPlayer);
 
-        PhotonNetwork.CreateRoom("RO_" + LocalStorage.UniqueIdentifier + UnityEngine.Random.Range(0, int.MaxValue), _roomOptionsForNewRooms, null);
+        PhotonNetwork.CreateRoom(ROOM_NAME_PREFIX + LocalStorage.UniqueIdentifier + UnityEngine.Random.Range(0, int.MaxValue), _roomOptionsForNewRooms, null);
     }
 
     internal IEnumerator StartSinglePlayerGame()
@@ -313,7 +313,7 @@ public class MultiplayerMaster : Photon.MonoBehaviour
         _connectionState = PhotonRoomConnectionState.Create;
         yield return StartCoroutine(GoIntentionalOffline());
         print("create room");
-        PhotonNetwork.CreateRoom("RO_" + LocalStorage.UniqueIdentifier + UnityEngine.Random.Range(0, int.MaxValue), _roomOptionsForSingle, null);
+        PhotonNetwork.CreateRoom(ROOM_NAME_PREFIX + LocalStorage.UniqueIdentifier + UnityEngine.Random.Range(0, int.MaxValue), _roomOptionsForSingle, null);
     }
 
     internal IEnumerator ReenterRoom(bool allowDeadGameReconnection)
