@@ -88,12 +88,12 @@ public class MasterClient: GameDataManipulator
 					_gameData.FinalizeAction();
 				}
 			}
-			UpdateMaxPLayersLimit();
+			UpdateMaxPlayersLimit();
 			MultiplayerMasterRef.UpdateGameDataInRoom(_gameData);
 		}
 	}
 
-	private void UpdateMaxPLayersLimit()
+	private void UpdateMaxPlayersLimit()
 	{
 		int NonHumanPlayersNum =0;
 		for (int i =0; i<_gameData.Clients.Count; i++)
@@ -103,7 +103,7 @@ public class MasterClient: GameDataManipulator
 		MultiplayerMasterRef.MaxPlayers = GameDataManipulator.AVALIBLE_SEATS - NonHumanPlayersNum;
 	}
 
-	void BecameMasterHandler (bool fromSwitchover, float timeRemaningOnQuit)
+	void BecameMasterHandler (bool fromSwitchover, float timeRemainingOnQuit)
 	{
 		_gameData = MultiplayerMasterRef.GetRoomGameData();
 		if (fromSwitchover)
@@ -136,9 +136,9 @@ public class MasterClient: GameDataManipulator
 				_gameData = savedGame;
 				if (!_gameData.IsMultiplayer && _gameData.State == GameData.GameState.Ongoing)
 				{
-					if (timeRemaningOnQuit > -1)
+					if (timeRemainingOnQuit > -1)
 					{
-						_gameData.EndOfCurrentTurnServerTime = MultiplayerMasterRef.GetServerTime()+ timeRemaningOnQuit;
+						_gameData.EndOfCurrentTurnServerTime = MultiplayerMasterRef.GetServerTime()+ timeRemainingOnQuit;
 					}
 					if (!_gameData.IsPaused)
 					{
@@ -191,7 +191,7 @@ public class MasterClient: GameDataManipulator
 		}
 	}
 
-	private GameClient AddNewGameClient(string id, int wantedSeat, float boardRatiom, bool isHuman, string playerName, string playersImageURL, int playersLevel)
+	private GameClient AddNewGameClient(string id, int wantedSeat, float boardRatio, bool isHuman, string playerName, string playersImageURL, int playersLevel)
 	{
 		if ((_gameData.Clients.Count == GameDataManipulator.AVALIBLE_SEATS) || (_gameData.State != GameData.GameState.WaitingForPlayer)) return null;
 		GameClient client = new GameClient();
@@ -200,7 +200,7 @@ public class MasterClient: GameDataManipulator
 		client.FirstMeldPlaced = false;
 		client.RackWidth = MIN_RACK_WIDTH;
 		client.RackHeight = RACK_HEIGHT; 
-		client.BoardSizeRatio = Mathf.Max(boardRatiom,MinimalBoardSizeRatio);
+		client.BoardSizeRatio = Mathf.Max(boardRatio,MinimalBoardSizeRatio);
 		client.IsFinalRound = false;
 		_gameData.BoardSizeY = _boardStartY;
 		_gameData.BoardSizeHeight= MINIMAL_BOARD_ROW_COUNT;
@@ -230,7 +230,7 @@ public class MasterClient: GameDataManipulator
 			_gameData.Clients.Add(client);
 			client.Seat = availableSeat;
 			_gameData.FinalizeAction();
-			if (!isHuman) UpdateMaxPLayersLimit();
+			if (!isHuman) UpdateMaxPlayersLimit();
 			return client;
 		}
 		return null;
@@ -357,7 +357,7 @@ public class MasterClient: GameDataManipulator
 		}
 	}
 
-	void TreadedValidation (MovesData move)
+	void ThreadedValidation (MovesData move)
 	{
 		validationState = ValidateAndApplyMove(move, true);
 	}
@@ -372,8 +372,8 @@ public class MasterClient: GameDataManipulator
 	IEnumerator ExecuteAiMoves(List<GameDataManipulator.AIMove> aiMoves, GameClient client)
 	{
 		//Decide if the AI should perform an extremely long first action , unlimited or limited turns
-		float timeRemaning = TurnTimeRemaning();
-		float timefromStart = GameSettingsRef.GameTimeValueToTime(_gameData.TurnTime) - timeRemaning; 
+		float timeRemaining = TurnTimeRemaning();
+		float timefromStart = GameSettingsRef.GameTimeValueToTime(_gameData.TurnTime) - timeRemaining; 
 		float minimalInitialDelay = 1;
 		float targetTime = Time.time + minimalInitialDelay - timefromStart;
 		while (!_stopAllTimers)
