@@ -8,7 +8,7 @@ using UnityEngine;
 /// using shared static state that is not safe to share across concurrent serializations.
 /// </summary>
 public class SerializerHelper {
-    private static List<int> _prefixes = new List<int>();
+    private static List<int> _prefixLengths = new List<int>();
     private static StringBuilder builder = new StringBuilder();
 
     private static string _openBrackets = ".[";
@@ -16,7 +16,7 @@ public class SerializerHelper {
 
     public static void Reset()
     {
-        _prefixes.Clear();
+        _prefixLengths.Clear();
         builder.Remove(0, builder.Length);
     }
 
@@ -24,7 +24,7 @@ public class SerializerHelper {
     {
         int prevLength = builder.Length;
         builder.Append(groupPrefixName).Append(_openBrackets).Append(groupPrefixIndex).Append(_closeBrackets);
-        _prefixes.Add(builder.Length - prevLength);
+        _prefixLengths.Add(builder.Length - prevLength);
     }
 
     /// <summary>
@@ -34,12 +34,12 @@ public class SerializerHelper {
     public static void RemoveGroupPrefix()
     {
         int charsToRemove = 0;
-        for (int i = 0; i < _prefixes.Count - 1; i++)
+        for (int i = 0; i < _prefixLengths.Count - 1; i++)
         {
-            charsToRemove += _prefixes[i];
+            charsToRemove += _prefixLengths[i];
         }
-        builder.Remove(charsToRemove, _prefixes[_prefixes.Count - 1]);
-        _prefixes.RemoveAt(_prefixes.Count - 1);
+        builder.Remove(charsToRemove, _prefixLengths[_prefixLengths.Count - 1]);
+        _prefixLengths.RemoveAt(_prefixLengths.Count - 1);
     }
 
     /// <summary>
