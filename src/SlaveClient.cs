@@ -243,7 +243,7 @@ public class SlaveClient : GameDataManipulator
 				{
 					GameView2DRef.ShowScreen(GameView2D.GameScreenName.NoScreens);
 
-					if (_gameData.TurnTime != 0 && _gameData.CurrentTurnNum != -1)
+					if (_gameData.TurnTime != GameData.TurnTimeType.Unlimited && _gameData.CurrentTurnNum != -1)
 						GameView2DRef.SetTimer(TurnTimeRemaning());
 				}
 			}
@@ -346,7 +346,7 @@ public class SlaveClient : GameDataManipulator
 		else
 		{
 			//move was made, get the new game data, and validate it against the old one
-			MoveValidationState state = ValidateAndApplyMove(movesData, _gameData.TurnTime == 0 || TurnTimeRemaning() > 0);
+			MoveValidationState state = ValidateAndApplyMove(movesData, _gameData.TurnTime == GameData.TurnTimeType.Unlimited || TurnTimeRemaning() > 0);
 
 			if (state.IsValid)
 			{
@@ -448,7 +448,7 @@ public class SlaveClient : GameDataManipulator
 				StartCoroutine(GameView3DRef.ArrangeFromGameData(_gameData, MultiplayerMasterRef.GetPlayerID(), skipAnimation));
 				if (doUpdateTimerData)
 				{
-					if (_gameData.CurrentTurnNum > -1 && _gameData.TurnTime != 0)
+					if (_gameData.CurrentTurnNum > -1 && _gameData.TurnTime != GameData.TurnTimeType.Unlimited)
 						GameView2DRef.SetTimer(TurnTimeRemaning());
 					else
 						GameView2DRef.SetTimer(-1);
