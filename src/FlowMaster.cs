@@ -550,8 +550,7 @@ public class FlowMaster : MonoBehaviour
     /// </summary>
     bool CheckFacebookHintNeeded(LoginData.LoginTypes loginType)
     {
-        bool result = false;
-        return result;
+        return false;
     }
 
     void PasswordRecoverRequestedByUser(string email)

@@ -236,8 +236,7 @@ public class GameSettings : MonoBehaviour
         }
         set
         {
-            int result = value == true ? 1 : 0;
-            LocalStorageRef.SetSetting<int>(SOUNDS_ON_KEY, result);
+            LocalStorageRef.SetSetting<int>(SOUNDS_ON_KEY, value ? 1 : 0);
             _soundsOn = value;
         }
     }
