@@ -6,16 +6,16 @@ public class AnalyticsMaster : MonoBehaviour
     #region types
     private struct CustomAnalyticsDimension
     {
-        public DimentionKey Key;
-        public DimentionValue Value;
+        public DimensionKey Key;
+        public DimensionValue Value;
     }
 
-    public enum DimentionKey
+    public enum DimensionKey
     {
         UserLoginType = 0,
     }
 
-    public enum DimentionValue
+    public enum DimensionValue
     {
         NoLogin = 0,
         ExistingLogin = 1,
@@ -95,7 +95,7 @@ public class AnalyticsMaster : MonoBehaviour
     /// </summary>
     private static GoogleAnalyticsV4 anaV4 = null;
     private static System.Collections.Generic.List<CustomAnalyticsDimension>
-        _customDimentions = new System.Collections.Generic.List<CustomAnalyticsDimension>();
+        _customDimensions = new System.Collections.Generic.List<CustomAnalyticsDimension>();
 
     private void Awake()
     {
@@ -119,8 +119,8 @@ public class AnalyticsMaster : MonoBehaviour
 
             // Each dimension goes in at the index given by its key's enum number, with the value's
             // enum name as text.
-            for (int ind = 0; ind < _customDimentions.Count; ind++)
-                ev.SetCustomDimension((int)_customDimentions[ind].Key, _customDimentions[ind].Value.ToString());
+            for (int ind = 0; ind < _customDimensions.Count; ind++)
+                ev.SetCustomDimension((int)_customDimensions[ind].Key, _customDimensions[ind].Value.ToString());
 
             anaV4.LogEvent(ev);
         }
@@ -129,13 +129,13 @@ public class AnalyticsMaster : MonoBehaviour
     /// <summary>
     /// Sets parameters to be sent with each event or page-view.
     /// </summary>
-    public static void SetCustomDimention(DimentionKey key, DimentionValue value)
+    public static void SetCustomDimension(DimensionKey key, DimensionValue value)
     {
         // The first value set for a key is kept. Later calls with the same key are ignored, so the
         // value cannot be changed here.
-        if (!_customDimentions.Any(x => x.Key == key))
+        if (!_customDimensions.Any(x => x.Key == key))
         {
-            _customDimentions.Add(new CustomAnalyticsDimension()
+            _customDimensions.Add(new CustomAnalyticsDimension()
             {
                 Key = key,
                 Value = value
@@ -156,8 +156,8 @@ public class AnalyticsMaster : MonoBehaviour
                 AppViewHitBuilder appView = new AppViewHitBuilder()
                     .SetScreenName(page.ToString());
 
-                for (int ind = 0; ind < _customDimentions.Count; ind++)
-                    appView.SetCustomDimension((int)_customDimentions[ind].Key, _customDimentions[ind].Value.ToString());
+                for (int ind = 0; ind < _customDimensions.Count; ind++)
+                    appView.SetCustomDimension((int)_customDimensions[ind].Key, _customDimensions[ind].Value.ToString());
 
                 anaV4.LogScreen(appView);
             }

@@ -308,7 +308,7 @@ public class FlowMaster : MonoBehaviour
             {
                 if (LocalStorageRef.SavedLoginData != null)
                 {
-                    AnalyticsMaster.SetCustomDimention(AnalyticsMaster.DimentionKey.UserLoginType, AnalyticsMaster.DimentionValue.ExistingLogin);
+                    AnalyticsMaster.SetCustomDimension(AnalyticsMaster.DimensionKey.UserLoginType, AnalyticsMaster.DimensionValue.ExistingLogin);
                     DebugAndTest.AddMessage("Auto Logging in", DebugAndTest.MessageType.Green);
                     if(GameSettingsRef.IsFacebookBuild)
                     {
@@ -322,7 +322,7 @@ public class FlowMaster : MonoBehaviour
                 }
                 else
                 {
-                    AnalyticsMaster.SetCustomDimention(AnalyticsMaster.DimentionKey.UserLoginType, AnalyticsMaster.DimentionValue.NoLogin);
+                    AnalyticsMaster.SetCustomDimension(AnalyticsMaster.DimensionKey.UserLoginType, AnalyticsMaster.DimensionValue.NoLogin);
                     
                     if (State != FlowState.Game)
                         SetPreloginScreen();
