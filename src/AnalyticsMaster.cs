@@ -93,7 +93,7 @@ public class AnalyticsMaster : MonoBehaviour
     /// <summary>
     /// Static and set only in Awake. Until that runs, every send below is dropped without error.
     /// </summary>
-    private static GoogleAnalyticsV4 anaV4 = null;
+    private static GoogleAnalyticsV4 _googleAnalytics = null;
     private static System.Collections.Generic.List<CustomAnalyticsDimension>
         _customDimensions = new System.Collections.Generic.List<CustomAnalyticsDimension>();
 
@@ -101,15 +101,15 @@ public class AnalyticsMaster : MonoBehaviour
     {
         // Expects a GoogleAnalyticsV4 on the same GameObject. If it is missing, the next line
         // throws and analytics stays off.
-        anaV4 = GetComponent<GoogleAnalyticsV4>();
-        anaV4.bundleVersion = Application.version;
+        _googleAnalytics = GetComponent<GoogleAnalyticsV4>();
+        _googleAnalytics.bundleVersion = Application.version;
     }
     /// <summary>
     /// Sends Google Event
     /// </summary>
     private static void SendEvent(string category, string action, string label, int value, bool nonInteraction)
     {
-        if (anaV4 != null)
+        if (_googleAnalytics != null)
         {
             EventHitBuilder ev = new EventHitBuilder()
             .SetEventCategory(category)
@@ -122,7 +122,7 @@ public class AnalyticsMaster : MonoBehaviour
             for (int ind = 0; ind < _customDimensions.Count; ind++)
                 ev.SetCustomDimension((int)_customDimensions[ind].Key, _customDimensions[ind].Value.ToString());
 
-            anaV4.LogEvent(ev);
+            _googleAnalytics.LogEvent(ev);
         }
     }
 
@@ -151,7 +151,7 @@ public class AnalyticsMaster : MonoBehaviour
         // A repeat of the current screen is skipped.
         if (_lastScreen != page)
         {
-            if (anaV4 != null)
+            if (_googleAnalytics != null)
             {
                 AppViewHitBuilder appView = new AppViewHitBuilder()
                     .SetScreenName(page.ToString());
@@ -159,7 +159,7 @@ public class AnalyticsMaster : MonoBehaviour
                 for (int ind = 0; ind < _customDimensions.Count; ind++)
                     appView.SetCustomDimension((int)_customDimensions[ind].Key, _customDimensions[ind].Value.ToString());
 
-                anaV4.LogScreen(appView);
+                _googleAnalytics.LogScreen(appView);
             }
             // This is updated even when analytics is not ready, so a screen shown before Awake is
             // never sent, even if it is shown again.
