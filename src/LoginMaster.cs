@@ -194,7 +194,7 @@ public class LoginMaster : MonoBehaviour
                         break;
 
                     case global::LoginData.LoginTypes.Facebook:
-                        ParseManagerRef.FacebooklLogin(FacebookMasterRef.Token.UserId, FacebookMasterRef.Token.TokenString, FacebookMasterRef.Token.ExpirationTime);
+                        ParseManagerRef.FacebookLogin(FacebookMasterRef.Token.UserId, FacebookMasterRef.Token.TokenString, FacebookMasterRef.Token.ExpirationTime);
                         break;
                 }
                 break;

@@ -109,7 +109,7 @@ public class ParseManager : MonoBehaviour
         });
     }
 
-    internal void FacebooklLogin(string userId, string tokenString, DateTime expirationTime)
+    internal void FacebookLogin(string userId, string tokenString, DateTime expirationTime)
     {
         ParseFacebookUtils.LogInAsync(userId, tokenString, expirationTime).ContinueWith(t => LoginCallback(t));
     }
