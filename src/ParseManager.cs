@@ -557,7 +557,7 @@ public class PrivatePelveRioUserData : ParseObject
     public const string CLASS_NAME = "PrivatePelveRioUserData";
 
     private const string PLAYER_GOLD_COINS = "GoldCoins";
-    public const string LOG_TYPE = "LoginType";
+    public const string LOGIN_TYPE = "LoginType";
     public const string PLAYER_FACEBOOK_IMAGE_URL = "PlayerFaceBookImageURL";
 
     public PrivatePelveRioUserData() : base(typeof(PrivatePelveRioUserData).Name)
@@ -572,12 +572,12 @@ public class PrivatePelveRioUserData : ParseObject
         set { SetProperty<int>(value, PLAYER_GOLD_COINS); }
     }
 
-    [ParseFieldName(LOG_TYPE)]
+    [ParseFieldName(LOGIN_TYPE)]
     public LoginData.LoginTypes LoginType
     {
         get
         {
-            string value = GetProperty<string>(LOG_TYPE);
+            string value = GetProperty<string>(LOGIN_TYPE);
             LoginData.LoginTypes theType =
                 (LoginData.LoginTypes)Enum.Parse(typeof(LoginData.LoginTypes), value);
             return theType;
@@ -585,7 +585,7 @@ public class PrivatePelveRioUserData : ParseObject
         set
         {
             string stringValue = Enum.GetName(value.GetType(), value);
-            SetProperty<string>(stringValue, LOG_TYPE);
+            SetProperty<string>(stringValue, LOGIN_TYPE);
         }
     }
 
