@@ -103,10 +103,10 @@ public class FacebookMaster : MonoBehaviour
 
     internal void GetMyData()
     {
-        FB.API("/me", HttpMethod.GET, fBUserCallback);
+        FB.API("/me", HttpMethod.GET, FBUserCallback);
     }
 
-    void fBUserCallback(IGraphResult result)
+    void FBUserCallback(IGraphResult result)
     {
         if (string.IsNullOrEmpty(result.Error))
         {
