@@ -57,8 +57,8 @@ public class TranslateUtil : MonoBehaviour
                 if (!data.ContainsKey(key))
                 {
                     reader.MoveToElement();
-                    string text2 = reader.ReadInnerXml();
-                    data.Add(key, text2);
+                    string entryText = reader.ReadInnerXml();
+                    data.Add(key, entryText);
                 }
             }
         }
