@@ -134,11 +134,11 @@ public class LoginMaster : MonoBehaviour
         if (value == LoginProcessState.PrepareToLogin && _loginState != LoginProcessState.LoggedOut && _loginState != LoginProcessState.LoginFailure && _loginState != LoginProcessState.LoggedIn)
             return;
 
-        bool isStateChangedAssigned = value == _loginState;
+        bool isRetry = value == _loginState;
 
         DebugAndTest.AddMessage("LoginState: " + value, DebugAndTest.MessageType.Yellow);
 
-        if (isStateChangedAssigned)
+        if (isRetry)
         {
             _attemptsCounter--;
             // Calls itself with LoginFailure and returns, so the step that was meant to be retried
