@@ -54,7 +54,7 @@ public class LoginMaster : MonoBehaviour
     private PrivatePelveRioUserData _privateSavedData;
     private PublicPelveRioUserData _publicSavedData;
     private LoginProcessState _loginState;
-    private AsyncTaskState _asyncTaskRunning;
+    private AsyncTaskState _asyncTaskState;
     private bool _isNewUser;
     #endregion
     #region statesStuff
@@ -173,13 +173,13 @@ public class LoginMaster : MonoBehaviour
                 break;
 
             case LoginProcessState.ConnectToFacebook:
-                _asyncTaskRunning = AsyncTaskState.Running; // Start async
+                _asyncTaskState = AsyncTaskState.Running; // Start async
                 FacebookMasterRef.Connect(); // Connect to facebook
 
                 break;
 
             case LoginProcessState.ExecutingLogin:
-                _asyncTaskRunning = AsyncTaskState.Running;
+                _asyncTaskState = AsyncTaskState.Running;
                 switch (_loginData.LoginType)
                 {
                     case global::LoginData.LoginTypes.Email:
@@ -200,19 +200,19 @@ public class LoginMaster : MonoBehaviour
                 break;
 
             case LoginProcessState.GettingFacebookData:
-                _asyncTaskRunning = AsyncTaskState.Running;
+                _asyncTaskState = AsyncTaskState.Running;
                 FacebookMasterRef.GetMyData();
                 break;
 
             case LoginProcessState.GettingPrivateData:
-                _asyncTaskRunning = AsyncTaskState.Running;
+                _asyncTaskState = AsyncTaskState.Running;
                 if (LoginData.LoginType == global::LoginData.LoginTypes.Facebook)
                     _isNewUser = ParseManagerRef.GetPrivateData(_privateSavedData, _loginData.LoginType, FacebookMasterRef.ImageUrl);
                 else
                     _isNewUser = ParseManagerRef.GetPrivateData(_privateSavedData, _loginData.LoginType, string.Empty);
                 break;
 
-            // Unlike the other async steps, this one does not set _asyncTaskRunning to Running
+            // Unlike the other async steps, this one does not set _asyncTaskState to Running
             // before its request; the coroutine only reacts once PublicDataReceived reports a
             // result.
             case LoginProcessState.GettingPublicData:
@@ -314,10 +314,10 @@ public class LoginMaster : MonoBehaviour
         // login sequence from its start, not each step separately.
         while (IsProcessing)
         {
-            if (_asyncTaskRunning == AsyncTaskState.Success || _asyncTaskRunning == AsyncTaskState.Failed)
+            if (_asyncTaskState == AsyncTaskState.Success || _asyncTaskState == AsyncTaskState.Failed)
             {
-                bool success = _asyncTaskRunning == AsyncTaskState.Success;
-                _asyncTaskRunning = AsyncTaskState.None;
+                bool success = _asyncTaskState == AsyncTaskState.Success;
+                _asyncTaskState = AsyncTaskState.None;
 
                 switch (_loginState)
                 {
@@ -395,9 +395,9 @@ public class LoginMaster : MonoBehaviour
         if (_loginState == LoginProcessState.ExecutingLogin)
         {
             if (success)
-                _asyncTaskRunning = AsyncTaskState.Success;
+                _asyncTaskState = AsyncTaskState.Success;
             else
-                _asyncTaskRunning = AsyncTaskState.Failed;
+                _asyncTaskState = AsyncTaskState.Failed;
         }
     }
 
@@ -406,9 +406,9 @@ public class LoginMaster : MonoBehaviour
         if (_loginState == LoginProcessState.GettingPrivateData)
         {
             if (success)
-                _asyncTaskRunning = AsyncTaskState.Success;
+                _asyncTaskState = AsyncTaskState.Success;
             else
-                _asyncTaskRunning = AsyncTaskState.Failed;
+                _asyncTaskState = AsyncTaskState.Failed;
         }
     }
 
@@ -417,9 +417,9 @@ public class LoginMaster : MonoBehaviour
         if (_loginState == LoginProcessState.GettingPublicData)
         {
             if (success)
-                _asyncTaskRunning = AsyncTaskState.Success;
+                _asyncTaskState = AsyncTaskState.Success;
             else
-                _asyncTaskRunning = AsyncTaskState.Failed;
+                _asyncTaskState = AsyncTaskState.Failed;
         }
     }
 
@@ -428,9 +428,9 @@ public class LoginMaster : MonoBehaviour
         if (_loginState == LoginProcessState.ConnectToFacebook)
         {
             if (success)
-                _asyncTaskRunning = AsyncTaskState.Success;
+                _asyncTaskState = AsyncTaskState.Success;
             else
-                _asyncTaskRunning = AsyncTaskState.Failed;
+                _asyncTaskState = AsyncTaskState.Failed;
         }
     }
 
@@ -439,9 +439,9 @@ public class LoginMaster : MonoBehaviour
         if (_loginState == LoginProcessState.GettingFacebookData)
         {
             if (success)
-                _asyncTaskRunning = AsyncTaskState.Success;
+                _asyncTaskState = AsyncTaskState.Success;
             else
-                _asyncTaskRunning = AsyncTaskState.Failed;
+                _asyncTaskState = AsyncTaskState.Failed;
 
         }
     }
