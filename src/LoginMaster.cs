@@ -25,7 +25,7 @@ public class LoginMaster : MonoBehaviour
     public NonHumanPlayerInfoGenerator NonHumanPlayerInfoGeneratorRef;
     #endregion
     
-    #region MyRegion
+    #region events
 
     /// <summary>
     /// Reason passed with EComplete: a finished login, an explicit logout, or a failure, whether
