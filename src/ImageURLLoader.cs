@@ -90,13 +90,13 @@ public class ImageURLLoader : MonoBehaviour {
     private IEnumerator LoadImageCoroutine()
     {
         var request = _requestQueue[0];
-        var prefab = Instantiate(LoadingAnimationPrefab);
-        prefab.SetParent(request.ImageComponent.transform);
-        prefab.position = request.ImageComponent.transform.position;
-        prefab.localScale = Vector3.one;
-        prefab.anchorMin = new Vector2(0.2f, 0.2f);
-        prefab.anchorMax = new Vector2(0.8f, 0.8f);
-        prefab.anchoredPosition = Vector2.zero;
+        var loadingAnimation = Instantiate(LoadingAnimationPrefab);
+        loadingAnimation.SetParent(request.ImageComponent.transform);
+        loadingAnimation.position = request.ImageComponent.transform.position;
+        loadingAnimation.localScale = Vector3.one;
+        loadingAnimation.anchorMin = new Vector2(0.2f, 0.2f);
+        loadingAnimation.anchorMax = new Vector2(0.8f, 0.8f);
+        loadingAnimation.anchoredPosition = Vector2.zero;
 
         request.ImageComponent.color = Color.clear;
 
@@ -136,7 +136,7 @@ public class ImageURLLoader : MonoBehaviour {
 
         request.ImageComponent.sprite = finalSprite;
         request.ImageComponent.color = Color.white;
-        Destroy(prefab.gameObject);
+        Destroy(loadingAnimation.gameObject);
 
         // The request is removed only after it is finished, so the Count == 1 check in LoadImage
         // cannot start a second coroutine while one is running.
