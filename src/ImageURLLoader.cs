@@ -147,16 +147,16 @@ public class ImageURLLoader : MonoBehaviour {
         }
     }
 
-    private Texture2D RoundedSprite(Texture2D originalText)
+    private Texture2D RoundedSprite(Texture2D originalTexture)
     {
         // Crops a centered square whose side is the shorter edge, then clears corners with a
         // radius of 16% of that side. For example, a 100x80 image becomes 80x80 with a radius of
         // 13 pixels.
-        int squareSizeLength = Mathf.Min(originalText.width, originalText.height);
+        int squareSizeLength = Mathf.Min(originalTexture.width, originalTexture.height);
 
         var roundedCorners = Mathf.RoundToInt(squareSizeLength * 0.16f);
 
-        Color[] pixelsArray = originalText.GetPixels(Mathf.FloorToInt((originalText.width - squareSizeLength) / 2), Mathf.FloorToInt((originalText.height - squareSizeLength) / 2), squareSizeLength, squareSizeLength);
+        Color[] pixelsArray = originalTexture.GetPixels(Mathf.FloorToInt((originalTexture.width - squareSizeLength) / 2), Mathf.FloorToInt((originalTexture.height - squareSizeLength) / 2), squareSizeLength, squareSizeLength);
 
         Texture2D newTexture = new Texture2D(squareSizeLength, squareSizeLength, TextureFormat.ARGB32, false);
 
