@@ -125,7 +125,7 @@ public class ImageURLLoader : MonoBehaviour {
             else
             {
                 Texture2D downloadedTexture = www.texture;
-                Texture2D roundTexture = RoundedSprite(downloadedTexture);
+                Texture2D roundTexture = RoundedTexture(downloadedTexture);
                 Destroy(downloadedTexture);
                 finalSprite = Sprite.Create(roundTexture, new Rect(0, 0, roundTexture.width, roundTexture.height), new Vector2(0.5f, 0.5f));
             }
@@ -147,7 +147,7 @@ public class ImageURLLoader : MonoBehaviour {
         }
     }
 
-    private Texture2D RoundedSprite(Texture2D originalTexture)
+    private Texture2D RoundedTexture(Texture2D originalTexture)
     {
         // Crops a centered square whose side is the shorter edge, then clears corners with a
         // radius of 16% of that side. For example, a 100x80 image becomes 80x80 with a radius of
