@@ -16,7 +16,7 @@ public class ImageURLLoader : MonoBehaviour {
     private static ImageURLLoader _instance;
 
     private List<ImageRequest> _requestQueue;
-    private List<SpriteByURL> _completedQueue;
+    private List<SpriteByURL> _spriteCache;
 
     private class ImageRequest
     {
@@ -53,19 +53,19 @@ public class ImageURLLoader : MonoBehaviour {
     {
         _instance = this;
         _requestQueue = new List<ImageRequest>();
-        _completedQueue = new List<SpriteByURL>();
+        _spriteCache = new List<SpriteByURL>();
 
         // PreloadedAvatars must hold the male sprites first and then the female ones, at least as
         // many as both URL lists together, or indexing goes out of range.
         for (int i = 0; i < NonHumanPlayerInfoGeneratorRef.MaleAvatarURLs.Length; i++)
         {
-            _completedQueue.Add(new SpriteByURL(NonHumanPlayerInfoGeneratorRef.MaleAvatarURLs[i], PreloadedAvatars[i]));
+            _spriteCache.Add(new SpriteByURL(NonHumanPlayerInfoGeneratorRef.MaleAvatarURLs[i], PreloadedAvatars[i]));
         }
         for (int i = 0; i < NonHumanPlayerInfoGeneratorRef.FemaleAvatarURLs.Length; i++)
         {
-            _completedQueue.Add(new SpriteByURL(NonHumanPlayerInfoGeneratorRef.FemaleAvatarURLs[i], PreloadedAvatars[i + NonHumanPlayerInfoGeneratorRef.MaleAvatarURLs.Length]));
+            _spriteCache.Add(new SpriteByURL(NonHumanPlayerInfoGeneratorRef.FemaleAvatarURLs[i], PreloadedAvatars[i + NonHumanPlayerInfoGeneratorRef.MaleAvatarURLs.Length]));
         }
-        _completedQueue.Add(new SpriteByURL(FACEBOOK_IMAGE_KEY, PreloadedFacebookImage));
+        _spriteCache.Add(new SpriteByURL(FACEBOOK_IMAGE_KEY, PreloadedFacebookImage));
     }
 
     /// <summary>
@@ -103,16 +103,16 @@ public class ImageURLLoader : MonoBehaviour {
         // When several cache entries match, the last match wins. A failed download is cached as
         // UnsuccessfulLoadImage, so that URL is not retried this session.
         Sprite finalSprite = new Sprite();
-        bool inCompletedQueue = false;
-        for (int i = 0; i < _completedQueue.Count; i++)
+        bool isCached = false;
+        for (int i = 0; i < _spriteCache.Count; i++)
         {
-            if (_completedQueue[i].URL == request.URL)
+            if (_spriteCache[i].URL == request.URL)
             {
-                finalSprite = _completedQueue[i].SpriteInst;
-                inCompletedQueue = true;
+                finalSprite = _spriteCache[i].SpriteInst;
+                isCached = true;
             }
         }
-        if (!inCompletedQueue)
+        if (!isCached)
         {
             var www = new WWW(request.URL);
 
@@ -131,7 +131,7 @@ public class ImageURLLoader : MonoBehaviour {
             }
             www.Dispose();
 
-            _completedQueue.Add(new SpriteByURL(request.URL, finalSprite));
+            _spriteCache.Add(new SpriteByURL(request.URL, finalSprite));
         }
 
         request.ImageComponent.sprite = finalSprite;
