@@ -10,7 +10,7 @@ public class LanguageData
 {
     [XmlArray("entries")]
     [XmlArrayItem("entry")]
-    public List<SingleTranslation> _translations = new List<SingleTranslation>();
+    public List<SingleTranslation> Translations = new List<SingleTranslation>();
 
     public class SingleTranslation
     {
