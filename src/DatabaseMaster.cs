@@ -62,8 +62,7 @@ public class DatabaseMaster : MonoBehaviour
         {
             return;
         }
-        int after = Math.Max(0, Player.GoldCoins + offset);
-        Player.GoldCoins = after;
+        Player.GoldCoins = Math.Max(0, Player.GoldCoins + offset);
         SyncPrivateData();
     }
 

@@ -49,8 +49,7 @@ public class ParseManager : MonoBehaviour
 
     internal void EmailLogin(string email, string password)
     {
-        Action<Task<ParseUser>> loginCallback = (t) => LoginCallback(t);
-        ParseUser.LogInAsync(email, password).ContinueWith(loginCallback);
+        ParseUser.LogInAsync(email, password).ContinueWith((t) => LoginCallback(t));
     }
 
     internal void GuestLoginSignUp(string uniqueIdentifier)
@@ -578,9 +577,7 @@ public class PrivatePelveRioUserData : ParseObject
         get
         {
             string value = GetProperty<string>(LOGIN_TYPE);
-            LoginData.LoginTypes theType =
-                (LoginData.LoginTypes)Enum.Parse(typeof(LoginData.LoginTypes), value);
-            return theType;
+            return (LoginData.LoginTypes)Enum.Parse(typeof(LoginData.LoginTypes), value);
         }
         set
         {
