@@ -22,7 +22,7 @@ public class XPToLevelConverter : MonoBehaviour
             {
                 // For example, with Levels {100, 300} and xp 200 this returns 1 + 100/200 + 1 =
                 // 2.5. XP at or beyond the last threshold returns the top level, Levels.Length + 1.
-                return i + ((float)(xp - prevLevelXP)) / (float)(_levels[i] - prevLevelXP) + 1;
+                return i + ((float)(xp - prevLevelXP)) / (_levels[i] - prevLevelXP) + 1;
             }
             prevLevelXP = _levels[i];
         }
