@@ -154,21 +154,21 @@ public class ImageURLLoader : MonoBehaviour {
         // 13 pixels.
         int squareSizeLength = Mathf.Min(originalTexture.width, originalTexture.height);
 
-        var roundedCorners = Mathf.RoundToInt(squareSizeLength * 0.16f);
+        var cornerRadius = Mathf.RoundToInt(squareSizeLength * 0.16f);
 
         Color[] pixelsArray = originalTexture.GetPixels(Mathf.FloorToInt((originalTexture.width - squareSizeLength) / 2), Mathf.FloorToInt((originalTexture.height - squareSizeLength) / 2), squareSizeLength, squareSizeLength);
 
         Texture2D newTexture = new Texture2D(squareSizeLength, squareSizeLength, TextureFormat.ARGB32, false);
 
         newTexture.SetPixels(pixelsArray);
-        for (int i = 0; i < roundedCorners; i++)
+        for (int i = 0; i < cornerRadius; i++)
         {
-            // For column i, this clears roundedCorners - round(sin(acos((r-i)/r))*r) pixels,
+            // For column i, this clears cornerRadius - round(sin(acos((r-i)/r))*r) pixels,
             // mirrored to all four corners.
-            float angle = Mathf.Acos((roundedCorners - i) / (float)roundedCorners);
+            float angle = Mathf.Acos((cornerRadius - i) / (float)cornerRadius);
 
-            int roundingAmount = Mathf.RoundToInt(Mathf.Sin(angle) * roundedCorners);
-            for (int j = 0; j < roundedCorners - roundingAmount; j++)
+            int roundingAmount = Mathf.RoundToInt(Mathf.Sin(angle) * cornerRadius);
+            for (int j = 0; j < cornerRadius - roundingAmount; j++)
             {
                 newTexture.SetPixel(i, j, Color.clear);
                 newTexture.SetPixel(squareSizeLength - 1 - i, j, Color.clear);
