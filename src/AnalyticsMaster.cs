@@ -6,16 +6,16 @@ public class AnalyticsMaster : MonoBehaviour
     #region types
     private struct CustomAnalyticsDimension
     {
-        public DimentionKey Key;
-        public DimentionValue Value;
+        public DimensionKey Key;
+        public DimensionValue Value;
     }
 
-    public enum DimentionKey
+    public enum DimensionKey
     {
         UserLoginType = 0,
     }
 
-    public enum DimentionValue
+    public enum DimensionValue
     {
         NoLogin = 0,
         ExistingLogin = 1,
@@ -93,23 +93,23 @@ public class AnalyticsMaster : MonoBehaviour
     /// <summary>
     /// Static and set only in Awake. Until that runs, every send below is dropped without error.
     /// </summary>
-    private static GoogleAnalyticsV4 anaV4 = null;
+    private static GoogleAnalyticsV4 _googleAnalytics = null;
     private static System.Collections.Generic.List<CustomAnalyticsDimension>
-        _customDimentions = new System.Collections.Generic.List<CustomAnalyticsDimension>();
+        _customDimensions = new System.Collections.Generic.List<CustomAnalyticsDimension>();
 
     private void Awake()
     {
         // Expects a GoogleAnalyticsV4 on the same GameObject. If it is missing, the next line
         // throws and analytics stays off.
-        anaV4 = GetComponent<GoogleAnalyticsV4>();
-        anaV4.bundleVersion = Application.version;
+        _googleAnalytics = GetComponent<GoogleAnalyticsV4>();
+        _googleAnalytics.bundleVersion = Application.version;
     }
     /// <summary>
     /// Sends Google Event
     /// </summary>
     private static void SendEvent(string category, string action, string label, int value, bool nonInteraction)
     {
-        if (anaV4 != null)
+        if (_googleAnalytics != null)
         {
             EventHitBuilder ev = new EventHitBuilder()
             .SetEventCategory(category)
@@ -119,23 +119,23 @@ public class AnalyticsMaster : MonoBehaviour
 
             // Each dimension goes in at the index given by its key's enum number, with the value's
             // enum name as text.
-            for (int ind = 0; ind < _customDimentions.Count; ind++)
-                ev.SetCustomDimension((int)_customDimentions[ind].Key, _customDimentions[ind].Value.ToString());
+            for (int ind = 0; ind < _customDimensions.Count; ind++)
+                ev.SetCustomDimension((int)_customDimensions[ind].Key, _customDimensions[ind].Value.ToString());
 
-            anaV4.LogEvent(ev);
+            _googleAnalytics.LogEvent(ev);
         }
     }
 
     /// <summary>
     /// Sets parameters to be sent with each event or page-view.
     /// </summary>
-    public static void SetCustomDimention(DimentionKey key, DimentionValue value)
+    public static void SetCustomDimension(DimensionKey key, DimensionValue value)
     {
         // The first value set for a key is kept. Later calls with the same key are ignored, so the
         // value cannot be changed here.
-        if (!_customDimentions.Any(x => x.Key == key))
+        if (!_customDimensions.Any(x => x.Key == key))
         {
-            _customDimentions.Add(new CustomAnalyticsDimension()
+            _customDimensions.Add(new CustomAnalyticsDimension()
             {
                 Key = key,
                 Value = value
@@ -151,15 +151,15 @@ public class AnalyticsMaster : MonoBehaviour
         // A repeat of the current screen is skipped.
         if (_lastScreen != page)
         {
-            if (anaV4 != null)
+            if (_googleAnalytics != null)
             {
                 AppViewHitBuilder appView = new AppViewHitBuilder()
                     .SetScreenName(page.ToString());
 
-                for (int ind = 0; ind < _customDimentions.Count; ind++)
-                    appView.SetCustomDimension((int)_customDimentions[ind].Key, _customDimentions[ind].Value.ToString());
+                for (int ind = 0; ind < _customDimensions.Count; ind++)
+                    appView.SetCustomDimension((int)_customDimensions[ind].Key, _customDimensions[ind].Value.ToString());
 
-                anaV4.LogScreen(appView);
+                _googleAnalytics.LogScreen(appView);
             }
             // This is updated even when analytics is not ready, so a screen shown before Awake is
             // never sent, even if it is shown again.

@@ -16,7 +16,7 @@ public class ImageURLLoader : MonoBehaviour {
     private static ImageURLLoader _instance;
 
     private List<ImageRequest> _requestQueue;
-    private List<SpriteByURL> _completedQueue;
+    private List<SpriteByURL> _spriteCache;
 
     private class ImageRequest
     {
@@ -53,19 +53,19 @@ public class ImageURLLoader : MonoBehaviour {
     {
         _instance = this;
         _requestQueue = new List<ImageRequest>();
-        _completedQueue = new List<SpriteByURL>();
+        _spriteCache = new List<SpriteByURL>();
 
         // PreloadedAvatars must hold the male sprites first and then the female ones, at least as
         // many as both URL lists together, or indexing goes out of range.
         for (int i = 0; i < NonHumanPlayerInfoGeneratorRef.MaleAvatarURLs.Length; i++)
         {
-            _completedQueue.Add(new SpriteByURL(NonHumanPlayerInfoGeneratorRef.MaleAvatarURLs[i], PreloadedAvatars[i]));
+            _spriteCache.Add(new SpriteByURL(NonHumanPlayerInfoGeneratorRef.MaleAvatarURLs[i], PreloadedAvatars[i]));
         }
         for (int i = 0; i < NonHumanPlayerInfoGeneratorRef.FemaleAvatarURLs.Length; i++)
         {
-            _completedQueue.Add(new SpriteByURL(NonHumanPlayerInfoGeneratorRef.FemaleAvatarURLs[i], PreloadedAvatars[i + NonHumanPlayerInfoGeneratorRef.MaleAvatarURLs.Length]));
+            _spriteCache.Add(new SpriteByURL(NonHumanPlayerInfoGeneratorRef.FemaleAvatarURLs[i], PreloadedAvatars[i + NonHumanPlayerInfoGeneratorRef.MaleAvatarURLs.Length]));
         }
-        _completedQueue.Add(new SpriteByURL(FACEBOOK_IMAGE_KEY, PreloadedFacebookImage));
+        _spriteCache.Add(new SpriteByURL(FACEBOOK_IMAGE_KEY, PreloadedFacebookImage));
     }
 
     /// <summary>
@@ -90,29 +90,29 @@ public class ImageURLLoader : MonoBehaviour {
     private IEnumerator LoadImageCoroutine()
     {
         var request = _requestQueue[0];
-        var prefab = Instantiate(LoadingAnimationPrefab);
-        prefab.SetParent(request.ImageComponent.transform);
-        prefab.position = request.ImageComponent.transform.position;
-        prefab.localScale = Vector3.one;
-        prefab.anchorMin = new Vector2(0.2f, 0.2f);
-        prefab.anchorMax = new Vector2(0.8f, 0.8f);
-        prefab.anchoredPosition = Vector2.zero;
+        var loadingAnimation = Instantiate(LoadingAnimationPrefab);
+        loadingAnimation.SetParent(request.ImageComponent.transform);
+        loadingAnimation.position = request.ImageComponent.transform.position;
+        loadingAnimation.localScale = Vector3.one;
+        loadingAnimation.anchorMin = new Vector2(0.2f, 0.2f);
+        loadingAnimation.anchorMax = new Vector2(0.8f, 0.8f);
+        loadingAnimation.anchoredPosition = Vector2.zero;
 
         request.ImageComponent.color = Color.clear;
 
         // When several cache entries match, the last match wins. A failed download is cached as
         // UnsuccessfulLoadImage, so that URL is not retried this session.
         Sprite finalSprite = new Sprite();
-        bool inCompletedQueue = false;
-        for (int i = 0; i < _completedQueue.Count; i++)
+        bool isCached = false;
+        for (int i = 0; i < _spriteCache.Count; i++)
         {
-            if (_completedQueue[i].URL == request.URL)
+            if (_spriteCache[i].URL == request.URL)
             {
-                finalSprite = _completedQueue[i].SpriteInst;
-                inCompletedQueue = true;
+                finalSprite = _spriteCache[i].SpriteInst;
+                isCached = true;
             }
         }
-        if (!inCompletedQueue)
+        if (!isCached)
         {
             var www = new WWW(request.URL);
 
@@ -125,18 +125,18 @@ public class ImageURLLoader : MonoBehaviour {
             else
             {
                 Texture2D downloadedTexture = www.texture;
-                Texture2D roundTexture = RoundedSprite(downloadedTexture);
+                Texture2D roundTexture = RoundedTexture(downloadedTexture);
                 Destroy(downloadedTexture);
                 finalSprite = Sprite.Create(roundTexture, new Rect(0, 0, roundTexture.width, roundTexture.height), new Vector2(0.5f, 0.5f));
             }
             www.Dispose();
 
-            _completedQueue.Add(new SpriteByURL(request.URL, finalSprite));
+            _spriteCache.Add(new SpriteByURL(request.URL, finalSprite));
         }
 
         request.ImageComponent.sprite = finalSprite;
         request.ImageComponent.color = Color.white;
-        Destroy(prefab.gameObject);
+        Destroy(loadingAnimation.gameObject);
 
         // The request is removed only after it is finished, so the Count == 1 check in LoadImage
         // cannot start a second coroutine while one is running.
@@ -147,28 +147,28 @@ public class ImageURLLoader : MonoBehaviour {
         }
     }
 
-    private Texture2D RoundedSprite(Texture2D originalText)
+    private Texture2D RoundedTexture(Texture2D originalTexture)
     {
         // Crops a centered square whose side is the shorter edge, then clears corners with a
         // radius of 16% of that side. For example, a 100x80 image becomes 80x80 with a radius of
         // 13 pixels.
-        int squareSizeLength = Mathf.Min(originalText.width, originalText.height);
+        int squareSizeLength = Mathf.Min(originalTexture.width, originalTexture.height);
 
-        var roundedCorners = Mathf.RoundToInt(squareSizeLength * 0.16f);
+        var cornerRadius = Mathf.RoundToInt(squareSizeLength * 0.16f);
 
-        Color[] pixelsArray = originalText.GetPixels(Mathf.FloorToInt((originalText.width - squareSizeLength) / 2), Mathf.FloorToInt((originalText.height - squareSizeLength) / 2), squareSizeLength, squareSizeLength);
+        Color[] pixelsArray = originalTexture.GetPixels(Mathf.FloorToInt((originalTexture.width - squareSizeLength) / 2), Mathf.FloorToInt((originalTexture.height - squareSizeLength) / 2), squareSizeLength, squareSizeLength);
 
         Texture2D newTexture = new Texture2D(squareSizeLength, squareSizeLength, TextureFormat.ARGB32, false);
 
         newTexture.SetPixels(pixelsArray);
-        for (int i = 0; i < roundedCorners; i++)
+        for (int i = 0; i < cornerRadius; i++)
         {
-            // For column i, this clears roundedCorners - round(sin(acos((r-i)/r))*r) pixels,
+            // For column i, this clears cornerRadius - round(sin(acos((r-i)/r))*r) pixels,
             // mirrored to all four corners.
-            float angle = Mathf.Acos((roundedCorners - i) / (float)roundedCorners);
+            float angle = Mathf.Acos((cornerRadius - i) / (float)cornerRadius);
 
-            int roundingAmount = Mathf.RoundToInt(Mathf.Sin(angle) * roundedCorners);
-            for (int j = 0; j < roundedCorners - roundingAmount; j++)
+            int roundingAmount = Mathf.RoundToInt(Mathf.Sin(angle) * cornerRadius);
+            for (int j = 0; j < cornerRadius - roundingAmount; j++)
             {
                 newTexture.SetPixel(i, j, Color.clear);
                 newTexture.SetPixel(squareSizeLength - 1 - i, j, Color.clear);

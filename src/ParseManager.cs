@@ -49,8 +49,7 @@ public class ParseManager : MonoBehaviour
 
     internal void EmailLogin(string email, string password)
     {
-        Action<Task<ParseUser>> loginCallback = (t) => LoginCallback(t);
-        ParseUser.LogInAsync(email, password).ContinueWith(loginCallback);
+        ParseUser.LogInAsync(email, password).ContinueWith((t) => LoginCallback(t));
     }
 
     internal void GuestLoginSignUp(string uniqueIdentifier)
@@ -109,7 +108,7 @@ public class ParseManager : MonoBehaviour
         });
     }
 
-    internal void FacebooklLogin(string userId, string tokenString, DateTime expirationTime)
+    internal void FacebookLogin(string userId, string tokenString, DateTime expirationTime)
     {
         ParseFacebookUtils.LogInAsync(userId, tokenString, expirationTime).ContinueWith(t => LoginCallback(t));
     }
@@ -557,7 +556,7 @@ public class PrivatePelveRioUserData : ParseObject
     public const string CLASS_NAME = "PrivatePelveRioUserData";
 
     private const string PLAYER_GOLD_COINS = "GoldCoins";
-    public const string LOG_TYPE = "LoginType";
+    public const string LOGIN_TYPE = "LoginType";
     public const string PLAYER_FACEBOOK_IMAGE_URL = "PlayerFaceBookImageURL";
 
     public PrivatePelveRioUserData() : base(typeof(PrivatePelveRioUserData).Name)
@@ -572,20 +571,18 @@ public class PrivatePelveRioUserData : ParseObject
         set { SetProperty<int>(value, PLAYER_GOLD_COINS); }
     }
 
-    [ParseFieldName(LOG_TYPE)]
+    [ParseFieldName(LOGIN_TYPE)]
     public LoginData.LoginTypes LoginType
     {
         get
         {
-            string value = GetProperty<string>(LOG_TYPE);
-            LoginData.LoginTypes theType =
-                (LoginData.LoginTypes)Enum.Parse(typeof(LoginData.LoginTypes), value);
-            return theType;
+            string value = GetProperty<string>(LOGIN_TYPE);
+            return (LoginData.LoginTypes)Enum.Parse(typeof(LoginData.LoginTypes), value);
         }
         set
         {
             string stringValue = Enum.GetName(value.GetType(), value);
-            SetProperty<string>(stringValue, LOG_TYPE);
+            SetProperty<string>(stringValue, LOGIN_TYPE);
         }
     }
 
