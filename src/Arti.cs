@@ -12,7 +12,7 @@ public class Arti {
         this.seed = seed;
     }
 
-    public static void updateStrangth() {
+    public static void updateStrength() {
     }
 
     /// <summary>

@@ -69,7 +69,7 @@ public class Integ {
         }
 
         // real calculation
-        Arti.updateStrangth();
+        Arti.updateStrength();
         Arti arti = new Arti(seed);
         arti.itsRack = hand;
         List<PieceSet> result = arti.bestCombination(data);
