@@ -386,7 +386,7 @@ public struct PieceSet
     }
 
 
-    public bool nonSpecializedConstainsSpecialized(PieceSet set)
+    public bool nonSpecializedContainsSpecialized(PieceSet set)
     {
         return containsWithoutDoubles(set.s1) && jokerCount >= set.specializedJokerCount;
     }
