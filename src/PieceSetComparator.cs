@@ -25,9 +25,9 @@ public class PieceSetComparator : IComparer<PieceSet>
         int result = y.value(itsRack).CompareTo(x.value(itsRack));
         if (result == 0)
         {
-            bool regularX_is_bigger_thenY = itsRack.nonSpecializedContainsSpecialized(x);
+            bool xCoveredByRack = itsRack.nonSpecializedContainsSpecialized(x);
             // Sets coverable by the rack's plain tiles and jokers sort before those that are not.
-            result = itsRack.nonSpecializedContainsSpecialized(y).CompareTo(regularX_is_bigger_thenY);
+            result = itsRack.nonSpecializedContainsSpecialized(y).CompareTo(xCoveredByRack);
         }
         if (result == 0)
             result = y.score.CompareTo(x.score);
