@@ -502,21 +502,21 @@ public struct PieceSet
         // Only one number present: a same-number group.
         if (numberOfBits(crushed) == 1) return true;
 
-        bool sameNumber = false;
+        bool sameColor = false;
         const int shift = 13;
         for (int i = 0; i < 4; ++i)
             if (bits == (crushed << (i * shift)))
             {
-                sameNumber = true;
+                sameColor = true;
                 break;
             }
-        if (sameNumber)
+        if (sameColor)
         {
             int lowestNumber = DeBruijn.ffsl(crushed);
             // Adding the lowest bit to a contiguous run of bits carries into a single bit, so one
             // bit set means the numbers are consecutive.
-            ulong missingColor = crushed + ((ulong)1 << (lowestNumber - 1));
-            if (numberOfBits(missingColor) == 1)
+            ulong carried = crushed + ((ulong)1 << (lowestNumber - 1));
+            if (numberOfBits(carried) == 1)
                 return true;
         }
         return false;
