@@ -7,9 +7,9 @@ public class ValidGroups {
     private static HashSet<DeckBits> validBits;
 
     static ValidGroups() {
-        List<DeckBits> validGroupsPDFJ = new List<DeckBits>(185);
-        List<DeckBits> validGroupsPDF_J = new List<DeckBits>(602);
-        List<DeckBits> validGroupsPDFJJ = new List<DeckBits>(862);
+        List<DeckBits> noJokerGroups = new List<DeckBits>(185);
+        List<DeckBits> oneJokerGroups = new List<DeckBits>(602);
+        List<DeckBits> twoJokerGroups = new List<DeckBits>(862);
         validBits = new HashSet<DeckBits>();
 
         // Runs: every suit, starting numbers 1 through 11, so a run starting at 11 can only reach
@@ -25,15 +25,15 @@ public class ValidGroups {
                 for (int stop = System.Math.Min(start + 5, 14); card < stop; ++card) {
                     seq.Add(card, suit, 0); // next card of seq_of_cards
                     // incrementally expanding the sequence by one card
-                    AppendToList(0, validGroupsPDFJ, seq);
+                    AppendToList(0, noJokerGroups, seq);
                     // Each position in the run, in turn, is turned into a joker to build the
                     // one-joker variants.
                     for (int jokerIndex = start; jokerIndex <= card; ++jokerIndex) {
-                        DeckBits jokerlessSuit1 = AppendToList(1, validGroupsPDF_J, seq.Jokerless(jokerIndex, suit));
+                        DeckBits jokerlessSuit1 = AppendToList(1, oneJokerGroups, seq.Jokerless(jokerIndex, suit));
                         // The second joker position always lies after the first, so each pair of
                         // positions is produced once.
                         for (int i = jokerIndex + 1; i <= card; ++i) {
-                            AppendToList(2, validGroupsPDFJJ, jokerlessSuit1.Jokerlessless(i, suit));
+                            AppendToList(2, twoJokerGroups, jokerlessSuit1.Jokerlessless(i, suit));
                         }
                     }
                 }
@@ -48,24 +48,24 @@ public class ValidGroups {
             for (int suit = 0; suit < 4; ++suit) {
                 group.Add(number, suit, 0); // number same_under_card
             }
-            AppendToList(0, validGroupsPDFJ, group);
+            AppendToList(0, noJokerGroups, group);
             for (int suit1 = 0; suit1 < 4; ++suit1) {
                 // Three suits without a joker count as a valid group, just like all four suits.
-                DeckBits under_4 = AppendToList(0, validGroupsPDFJ, group.Without(number, suit1));
-                DeckBits under_3 = AppendToList(1, validGroupsPDF_J, group.Jokerless(number, suit1));
+                DeckBits under_4 = AppendToList(0, noJokerGroups, group.Without(number, suit1));
+                DeckBits under_3 = AppendToList(1, oneJokerGroups, group.Jokerless(number, suit1));
                 for (int suit2 = suit1 + 1; suit2 < 4; ++suit2) {
-                    AppendToList(2, validGroupsPDFJJ, under_3.Jokerlessless(number, suit2));
-                    DeckBits under_2 = AppendToList(1, validGroupsPDF_J, under_4.Jokerless(number, suit2));
+                    AppendToList(2, twoJokerGroups, under_3.Jokerlessless(number, suit2));
+                    DeckBits under_2 = AppendToList(1, oneJokerGroups, under_4.Jokerless(number, suit2));
                     for (int suit3 = suit2 + 1; suit3 < 4; ++suit3) {
-                        AppendToList(2, validGroupsPDFJJ, under_2.Jokerlessless(number, suit3));
+                        AppendToList(2, twoJokerGroups, under_2.Jokerlessless(number, suit3));
                     }
                 }
             }
         }
         // The sorted arrays fix the order in which Of reports matches.
-        validGroupsWithoutJokers = SortedUniqueArray(validGroupsPDFJ);
-        validGroupsWithOneJoker = SortedUniqueArray(validGroupsPDF_J);
-        validGroupsWithTwoJokers = SortedUniqueArray(validGroupsPDFJJ);
+        validGroupsWithoutJokers = SortedUniqueArray(noJokerGroups);
+        validGroupsWithOneJoker = SortedUniqueArray(oneJokerGroups);
+        validGroupsWithTwoJokers = SortedUniqueArray(twoJokerGroups);
     }
 
     /// <summary>
