@@ -63,9 +63,9 @@ public class ValidGroups {
             }
         }
         // The sorted arrays fix the order in which Of reports matches.
-        validGroupsWithoutJokers = SortedUniqueArray(noJokerGroups);
-        validGroupsWithOneJoker = SortedUniqueArray(oneJokerGroups);
-        validGroupsWithTwoJokers = SortedUniqueArray(twoJokerGroups);
+        validGroupsWithoutJokers = SortedArray(noJokerGroups);
+        validGroupsWithOneJoker = SortedArray(oneJokerGroups);
+        validGroupsWithTwoJokers = SortedArray(twoJokerGroups);
     }
 
     /// <summary>
@@ -116,7 +116,7 @@ public class ValidGroups {
     /// <summary>
     /// Duplicates are kept; only sorting happens here.
     /// </summary>
-    private static DeckBits[] SortedUniqueArray(List<DeckBits> list) {
+    private static DeckBits[] SortedArray(List<DeckBits> list) {
         list.Sort(DeckBits.CompareTo);
         return list.ToArray();
     }
