@@ -89,7 +89,7 @@ public class Integ {
                     result[u] = us;
                     result[finalIndex] += boardPieces.removeJokerless(ff);
                 }
-                var fjBit = boardPieces.removeJokerless(us);
+                boardPieces.removeJokerless(us);
                 if (level == 2 && us.score <= 15u && (boardPieces == ru)) {
                     // finalIndex goes down because RemoveAt(u) shifts the leftover one place
                     // toward the front.
