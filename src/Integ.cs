@@ -139,12 +139,12 @@ public class Integ {
         List<PieceSet> boardSets = pieceSets(boardState);
         PieceSet handSet = pieceBitset(handState);
         List<PieceSet> result = bestCombination(handSet, boardSets, false, level, seed);
-        PieceSet empty = result[result.Count - 1];
+        PieceSet leftover = result[result.Count - 1];
         // The tactics pass runs only above level 0, when the first pass leaves cards in hand and
         // the draw stack is not empty.
-        if (level > 0 && empty.size > 0u && !stackIsEmpty) {
+        if (level > 0 && leftover.size > 0u && !stackIsEmpty) {
             result = bestCombination(handSet, boardSets, true, level, seed);
-            empty = result[result.Count - 1];
+            leftover = result[result.Count - 1];
         }
 
         List<List<Card>> newSeqs = new List<List<Card>>();
