@@ -82,15 +82,15 @@ public class Integ {
             result[finalIndex] += singleJokers;
             PieceSet boardPieces = PieceSet.piecesInSets(board, 0, board.Count);
             for (int u = finalIndex - 1; u >= 0; --u) {
-                var ru = new PieceSet(boardPieces);
+                var boardBefore = new PieceSet(boardPieces);
                 var us = result[u];
-                var ff = removeFreeJokers(ref us, boardPieces);
-                if (ff.size > 0u) {
+                var freeJokers = removeFreeJokers(ref us, boardPieces);
+                if (freeJokers.size > 0u) {
                     result[u] = us;
-                    result[finalIndex] += boardPieces.removeJokerless(ff);
+                    result[finalIndex] += boardPieces.removeJokerless(freeJokers);
                 }
                 boardPieces.removeJokerless(us);
-                if (level == 2 && us.score <= 15u && (boardPieces == ru)) {
+                if (level == 2 && us.score <= 15u && (boardPieces == boardBefore)) {
                     // finalIndex goes down because RemoveAt(u) shifts the leftover one place
                     // toward the front.
                     result[finalIndex--] += us;
