@@ -1256,9 +1256,9 @@ public class GameDataManipulator : MonoBehaviour
     void MinimizeRackSize(GameClient client, int cardsAddition = 0) {
         List<Card> cards = _gameData.CardsByPlayerID[client.ID];
         CardSort(ref cards, CardSortType.XPosition);
-        bool wasExtended = true;
+        bool notWidened = true;
         while ((client.RackWidth * client.RackHeight) < cards.Count + cardsAddition) {
-            wasExtended = false;
+            notWidened = false;
             for (int i = 0; i < cards.Count; i++) {
                 if (cards[i].PositionX >= client.RackWidth) {
                     cards[i].PositionX += 1;
@@ -1267,7 +1267,7 @@ public class GameDataManipulator : MonoBehaviour
             }
             client.RackWidth += 1;
         }
-        if (wasExtended) {
+        if (notWidened) {
             int emptySpot = 0;
             int rowFreeNum = 1000;
             // find longest contigues empty sequence in each row
