@@ -1367,16 +1367,16 @@ public class GameDataManipulator : MonoBehaviour
         List<Card> hand = _gameData.CardsByPlayerID[playerID];
         CreateGrid();
         List<Sequence> boardState = GetAllSequencesFromRow(-1);
-        List<List<Card>> boardStae = new List<List<Card>>();
+        List<List<Card>> boardSets = new List<List<Card>>();
         for (int i = 0; i < boardState.Count; i++) {
-            boardStae.Add(boardState[i].Cards);
+            boardSets.Add(boardState[i].Cards);
         }
         List<Card> handcards = CopyCardList(_gameData.CardsByPlayerID[playerID]);
         List<List<Card>> result;
         if (_gameData.ClientsByseats[clientSeat].FirstMeldPlaced) {
-            result = Integ.Go(boardStae, handcards, 2, _gameData.CurrentTurnNum,_gameData.StackCards.Count==0);
+            result = Integ.Go(boardSets, handcards, 2, _gameData.CurrentTurnNum,_gameData.StackCards.Count==0);
         } else {
-            result = CalculateFirstMeldAIMove(boardStae, handcards);
+            result = CalculateFirstMeldAIMove(boardSets, handcards);
         }
         // The last list in the result holds the cards left in hand.
         if (result == null || result[result.Count - 1].Count == _gameData.CardsByPlayerID[playerID].Count) {
