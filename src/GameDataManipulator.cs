@@ -1171,7 +1171,7 @@ public class GameDataManipulator : MonoBehaviour
                     i2++;
                 }
             }
-            Card[] row2 = new Card[_gameData.ClientsByseats[movesData.MoveMakingSeat].RackWidth * _gameData.ClientsByseats[movesData.MoveMakingSeat].RackHeight];
+            Card[] rackSlots = new Card[_gameData.ClientsByseats[movesData.MoveMakingSeat].RackWidth * _gameData.ClientsByseats[movesData.MoveMakingSeat].RackHeight];
             // Keeps the dropped group inside the target rack row. For example, width 10, target 27
             // and 3 cards give min(7,7)+20=27.
             int firstSeat = Mathf.Min(movesData.TargetPositionX % _gameData.ClientsByseats[movesData.MoveMakingSeat].RackWidth, _gameData.ClientsByseats[movesData.MoveMakingSeat].RackWidth - movesData.MovedCards.Count) + Mathf.FloorToInt(movesData.TargetPositionX / _gameData.ClientsByseats[movesData.MoveMakingSeat].RackWidth) * _gameData.ClientsByseats[movesData.MoveMakingSeat].RackWidth;
@@ -1181,26 +1181,26 @@ public class GameDataManipulator : MonoBehaviour
                 return a.PositionX - b.PositionX;
             });
             for (int i3 = 0; i3 < cards.Count; i3++) {
-                row2[cards[i3].PositionX] = cards[i3];
+                rackSlots[cards[i3].PositionX] = cards[i3];
             }
             if (deltaForOtherSeats > firstSeat) {
                 int j2 = deltaForOtherSeats;
                 int emptyCount = deltaForOtherSeats - firstSeat;
                 while (j2 > 0 && emptyCount > 0) {
-                    if (row2[j2] == null) {
+                    if (rackSlots[j2] == null) {
                         emptyCount--;
                     }
                     j2--;
                 }
                 emptyCount = 0;
                 for (int k = j2; k < deltaForOtherSeats; k++) {
-                    if (row2[k] == null) {
+                    if (rackSlots[k] == null) {
                         emptyCount++;
                     } else {
-                        row2[k].PositionX -= emptyCount;
-                        row2[k - emptyCount] = row2[k];
+                        rackSlots[k].PositionX -= emptyCount;
+                        rackSlots[k - emptyCount] = rackSlots[k];
                         if (emptyCount > 0) {
-                            row2[k] = null;
+                            rackSlots[k] = null;
                         }
                     }
                 }
@@ -1228,17 +1228,17 @@ public class GameDataManipulator : MonoBehaviour
                 _gameData.CardsByCardIDs[movesData.MovedCards[j4]].Location = Card.CardLocation.Player;
             }
             if (cardsLeftOutOfRange.Count > 0) {
-                for (int i4 = 0; i4 < row2.Length; i4++) {
-                    row2[i4] = null;
+                for (int i4 = 0; i4 < rackSlots.Length; i4++) {
+                    rackSlots[i4] = null;
                 }
                 for (int i5 = 0; i5 < cards.Count; i5++) {
                     if (cardsLeftOutOfRange.IndexOf(cards[i5]) < 0) {
-                        row2[cards[i5].PositionX] = cards[i5];
+                        rackSlots[cards[i5].PositionX] = cards[i5];
                     }
                 }
                 int j5 = 0;
-                while (j5 < row2.Length && cardsLeftOutOfRange.Count > 0) {
-                    if (row2[j5] == null) {
+                while (j5 < rackSlots.Length && cardsLeftOutOfRange.Count > 0) {
+                    if (rackSlots[j5] == null) {
                         cardsLeftOutOfRange[0].PositionX = j5;
                         cardsLeftOutOfRange.RemoveAt(0);
                     }
