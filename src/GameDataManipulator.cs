@@ -1174,18 +1174,18 @@ public class GameDataManipulator : MonoBehaviour
             Card[] rackSlots = new Card[_gameData.ClientsByseats[movesData.MoveMakingSeat].RackWidth * _gameData.ClientsByseats[movesData.MoveMakingSeat].RackHeight];
             // Keeps the dropped group inside the target rack row. For example, width 10, target 27
             // and 3 cards give min(7,7)+20=27.
-            int firstSeat = Mathf.Min(movesData.TargetPositionX % _gameData.ClientsByseats[movesData.MoveMakingSeat].RackWidth, _gameData.ClientsByseats[movesData.MoveMakingSeat].RackWidth - movesData.MovedCards.Count) + Mathf.FloorToInt(movesData.TargetPositionX / _gameData.ClientsByseats[movesData.MoveMakingSeat].RackWidth) * _gameData.ClientsByseats[movesData.MoveMakingSeat].RackWidth;
+            int firstSlot = Mathf.Min(movesData.TargetPositionX % _gameData.ClientsByseats[movesData.MoveMakingSeat].RackWidth, _gameData.ClientsByseats[movesData.MoveMakingSeat].RackWidth - movesData.MovedCards.Count) + Mathf.FloorToInt(movesData.TargetPositionX / _gameData.ClientsByseats[movesData.MoveMakingSeat].RackWidth) * _gameData.ClientsByseats[movesData.MoveMakingSeat].RackWidth;
             // Roughly one less than the midpoint of the drop.
-            int deltaForOtherSeats = Mathf.FloorToInt((((firstSeat * 2) + movesData.MovedCards.Count - 1) / 2f) - 1);
+            int deltaForOtherSeats = Mathf.FloorToInt((((firstSlot * 2) + movesData.MovedCards.Count - 1) / 2f) - 1);
             cards.Sort((a, b) => {
                 return a.PositionX - b.PositionX;
             });
             for (int i3 = 0; i3 < cards.Count; i3++) {
                 rackSlots[cards[i3].PositionX] = cards[i3];
             }
-            if (deltaForOtherSeats > firstSeat) {
+            if (deltaForOtherSeats > firstSlot) {
                 int j2 = deltaForOtherSeats;
-                int emptyCount = deltaForOtherSeats - firstSeat;
+                int emptyCount = deltaForOtherSeats - firstSlot;
                 while (j2 > 0 && emptyCount > 0) {
                     if (rackSlots[j2] == null) {
                         emptyCount--;
@@ -1209,9 +1209,9 @@ public class GameDataManipulator : MonoBehaviour
             // Rack tiles overlapping the dropped group are pushed right one after another. Tiles
             // pushed past the end of the rack are collected and then placed into the first empty
             // slots.
-            int curPos = firstSeat + movesData.MovedCards.Count;
+            int curPos = firstSlot + movesData.MovedCards.Count;
             for (int j3 = 0; j3 < cards.Count; j3++) {
-                if (cards[j3].PositionX >= firstSeat) {
+                if (cards[j3].PositionX >= firstSlot) {
                     if (cards[j3].PositionX < curPos) {
                         cards[j3].PositionX = curPos;
                         curPos++;
@@ -1224,7 +1224,7 @@ public class GameDataManipulator : MonoBehaviour
                 }
             }
             for (int j4 = 0; j4 < movesData.MovedCards.Count; j4++) {
-                _gameData.CardsByCardIDs[movesData.MovedCards[j4]].PositionX = firstSeat + j4;
+                _gameData.CardsByCardIDs[movesData.MovedCards[j4]].PositionX = firstSlot + j4;
                 _gameData.CardsByCardIDs[movesData.MovedCards[j4]].Location = Card.CardLocation.Player;
             }
             if (cardsLeftOutOfRange.Count > 0) {
