@@ -644,13 +644,13 @@ public class GameDataManipulator : MonoBehaviour
             removedSeqs.Sort(new Comparison<Sequence>((a, b) => {
                 return b.Cards.Count - a.Cards.Count;
             }));
-            List<int> emptyRows = new List<int>();
+            List<int> otherRows = new List<int>();
             for (int i = 0; i < _gameData.BoardSizeHeight; i++) {
                 if (_gameData.BoardSizeY + i != placedSeq.Cards[0].PositionY) {
-                    emptyRows.Add(_gameData.BoardSizeY + i);
+                    otherRows.Add(_gameData.BoardSizeY + i);
                 }
             }
-            emptyRows.Sort(new Comparison<int>((a, b) => {
+            otherRows.Sort(new Comparison<int>((a, b) => {
                 int distA=Math.Abs(a-placedSeq.Cards[0].PositionY);
                 int distB =Math.Abs(b-placedSeq.Cards[0].PositionY);
                 if (distA != distB) {
@@ -665,13 +665,13 @@ public class GameDataManipulator : MonoBehaviour
                 int curRow = -1;
                 do {
                     curRow++;
-                    List<Sequence> cs = GetAllSequencesFromRow(emptyRows[curRow]);
+                    List<Sequence> cs = GetAllSequencesFromRow(otherRows[curRow]);
                     int len2 = SumSequncesTotalLength(cs) + 1 + removedSeqs[i].Cards.Count;
                     lenWithSeq = len2;
-                } while (lenWithSeq > _gameData.BoardSizeWidth && curRow < emptyRows.Count-1);
+                } while (lenWithSeq > _gameData.BoardSizeWidth && curRow < otherRows.Count-1);
                 if (lenWithSeq <= _gameData.BoardSizeWidth) {
                     // found space for the seq on the row
-                    RelocateCardsOnBoard(removedSeqs[i].Cards, removedSeqs[i].Cards[0].PositionX, emptyRows[curRow],false);
+                    RelocateCardsOnBoard(removedSeqs[i].Cards, removedSeqs[i].Cards[0].PositionX, otherRows[curRow],false);
                     ClearSpaceForTilesOnRow(removedSeqs[i]);
                 } else {
                     // No row has room, so the board gets one more row at the bottom and placement
