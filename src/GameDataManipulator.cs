@@ -666,8 +666,7 @@ public class GameDataManipulator : MonoBehaviour
                 do {
                     curRow++;
                     List<Sequence> cs = GetAllSequencesFromRow(otherRows[curRow]);
-                    int len2 = SumSequncesTotalLength(cs) + 1 + removedSeqs[i].Cards.Count;
-                    lenWithSeq = len2;
+                    lenWithSeq = SumSequncesTotalLength(cs) + 1 + removedSeqs[i].Cards.Count;
                 } while (lenWithSeq > _gameData.BoardSizeWidth && curRow < otherRows.Count-1);
                 if (lenWithSeq <= _gameData.BoardSizeWidth) {
                     // found space for the seq on the row
