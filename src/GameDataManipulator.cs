@@ -1148,7 +1148,7 @@ public class GameDataManipulator : MonoBehaviour
             // starts at r*RackWidth in the flat position index.
             int rackWidth = Mathf.Max(MIN_RACK_WIDTH, Mathf.CeilToInt(((float)cards.Count) / client.RackHeight));
             for (int i = 0; i < cards.Count; i++) {
-                int row = Mathf.FloorToInt((float)i / (float)rackWidth);
+                int row = Mathf.FloorToInt((float)i / rackWidth);
                 cards[i].PositionX = (i % rackWidth) + (row * client.RackWidth);
             }
             // Room is kept for the tiles laid on the board this turn, which may come back.
@@ -1275,7 +1275,7 @@ public class GameDataManipulator : MonoBehaviour
                 int seqFree = 0;
                 int lastIndex = -2;
                 for (int i = 0; i < cards.Count; i++) {
-                    if (Mathf.Floor((float)cards[i].PositionX / (float)client.RackWidth) == row) {
+                    if (Mathf.Floor((float)cards[i].PositionX / client.RackWidth) == row) {
                         int posInRowOfCard = cards[i].PositionX % client.RackWidth;
                         // Only gaps of three or more count as reclaimable free space.
                         seqFree += Mathf.Max(0, posInRowOfCard - lastIndex - 2);//no need for seqs of 1 and 2, just save time by turning them into seqs of 0
