@@ -847,7 +847,7 @@ public class GameDataManipulator : MonoBehaviour
                 seq.Type = SeqType.Value;
                 seq.Value = seq.Cards[seq.firstNonJoker].Value;
                 // A value set holds at most 4 cards, one per color.
-                if (seq.Cards.Count > 4) {//max sequence length for same value is 4
+                if (seq.Cards.Count > Card.NUM_OF_COLORS) {//max sequence length for same value is 4
                     return;
                 }
                 bool[] hasColor = new bool[4];
@@ -1414,7 +1414,7 @@ public class GameDataManipulator : MonoBehaviour
     /// last list returned is the leftover hand.
     /// </summary>
     private List<List<Card>> CalculateFirstMeldAIMove(List<List<Card>> boardState, List<Card> hand) {
-        if (hand.Count < 3) {
+        if (hand.Count < MIN_SEQ_LENGTH) {
             return null;
         }
         List<List<Card>> newBoardCards = new List<List<Card>>();
