@@ -62,7 +62,7 @@ public class CardAI {
  }
  public override string ToString() { return Algo.ToString( number, suit, isJoker, series);}
  public bool IsJoker {
-  get { return isJoker || number == 14 || number == 0;}
+  get { return isJoker || number == Algo.JokerNumber || number == 0;}
   // Sets only the flag; a number of 0 or 14 still reads as a joker, and CardBits is not rebuilt.
   set { isJoker = value;}
  }

@@ -189,17 +189,17 @@ public struct DeckBits : System.Collections.Generic.IEnumerable<DeckBits> {
    Algo.BitToCard( series1 == 0 ? series0 : series1, out number, out suit);
    // For number 5 and suit 2 this gives 2 * 13 + 5 - 1 = 30; numbers 14 and up give 52, so results
    // run 0 to 52.
-   return number < 14 ? suit * 13 + number - 1 : 52;
+   return number < Algo.JokerNumber ? suit * 13 + number - 1 : 52;
   }
  }
  // Works in O(1)
  public static DeckBits FromDeckNumber( int deckNumber) {
   // 30 gives number 30 % 13 + 1 = 5 and suit 2; 52 maps to number 14 in series0.
-  return deckNumber == 52 ? new DeckBits( 14, 0, false, 0) : new DeckBits( deckNumber % 13 + 1, deckNumber / 13, false, 0);
+  return deckNumber == 52 ? new DeckBits( Algo.JokerNumber, 0, false, 0) : new DeckBits( deckNumber % 13 + 1, deckNumber / 13, false, 0);
  }
  // Works in O(1)
  public static string DeckNumberToString( int deckNumber) {
-  return deckNumber == 52 ? Algo.ToString( 14, 0, false) : Algo.ToString( deckNumber % 13 + 1, deckNumber / 13, false);
+  return deckNumber == 52 ? Algo.ToString( Algo.JokerNumber, 0, false) : Algo.ToString( deckNumber % 13 + 1, deckNumber / 13, false);
  }
  // All cards are considered to be first-series cards and jokers are phantom.
  public int JokerlessDeckNumber { get { return series1 == 0 ? DeckNumber : 52;} }
@@ -209,7 +209,7 @@ public struct DeckBits : System.Collections.Generic.IEnumerable<DeckBits> {
  }
  public int JokerlessScore {
   // Each joker counts a flat 30, e.g. two jokers add 60.
-  get { return HandScore.Mixed( series0) + JokerlessJokers * 30; }
+  get { return HandScore.Mixed( series0) + JokerlessJokers * HandScore.JokerScore; }
  }
 
  // Works in O(popcount( this))
