@@ -49,11 +49,11 @@ public struct PieceSet
         List<PieceSet> allWithTwoJokers = new List<PieceSet>(494);
 
         // Runs are enumerated up to length five only, so longer runs never appear in the tables.
-        const uint largeSetSize = 3 + 2;
+        const uint largeSetSize = minSetSize + 2;
 
-        for (uint color = 1; color <= 4; ++color)
+        for (uint color = 1; color <= Piece.maxColor; ++color)
         {
-            for (uint minNumber = 1; minNumber <= 13 - 3 + 1; ++minNumber)
+            for (uint minNumber = 1; minNumber <= Piece.maxNumber - minSetSize + 1; ++minNumber)
             {
                 PieceSet smallSet = new PieceSet();
                 uint number = minNumber;
@@ -62,7 +62,7 @@ public struct PieceSet
                 while (number < minNumber + minSetSize - 1)
                     smallSet.addPiece(new Piece(number++, color));
 
-                uint setEnd = System.Math.Min((uint)13, minNumber + largeSetSize - 1);
+                uint setEnd = System.Math.Min(Piece.maxNumber, minNumber + largeSetSize - 1);
                 for (; number <= setEnd; ++number)
                 {
                     smallSet.addPiece(new Piece(number, color));
@@ -71,7 +71,7 @@ public struct PieceSet
 
                     // Jokers are not placed on the lowest tile unless the run ends at 13;
                     // replacing a tile moves its bit from s1 to s2.
-                    for (uint replace = (number == 13 ? minNumber : minNumber + 1); replace <= number; ++replace)
+                    for (uint replace = (number == Piece.maxNumber ? minNumber : minNumber + 1); replace <= number; ++replace)
                     {
                         PieceSet oneJokerSet = smallSet;
                         oneJokerSet.replaceWithJoker(new Piece(replace, color));
@@ -92,14 +92,14 @@ public struct PieceSet
 
         // Same-number groups: the four-colour group, each three-colour group, and each
         // three-colour group with the missing colour as a joker.
-        for (uint number = 1; number <= 13; ++number)
+        for (uint number = 1; number <= Piece.maxNumber; ++number)
         {
             PieceSet bigSet = new PieceSet();
-            for (uint color = 1; color <= 4; ++color)
+            for (uint color = 1; color <= Piece.maxColor; ++color)
                 bigSet.addPiece(new Piece(number, color));
             allSets.Add(bigSet);
 
-            for (uint color = 1; color <= 4; ++color)
+            for (uint color = 1; color <= Piece.maxColor; ++color)
             {
                 PieceSet oneJokerSet = bigSet;
                 Piece removed = new Piece(number, color);
@@ -114,12 +114,12 @@ public struct PieceSet
 
             // Two real colours plus joker colours chosen by cycling past both real ones, giving
             // one one-joker group and one two-joker group per colour pair.
-            for (uint color = 1; color <= 4; ++color)
+            for (uint color = 1; color <= Piece.maxColor; ++color)
             {
                 PieceSet smallBigSet = new PieceSet();
                 smallBigSet.addPiece(new Piece(number, color));
 
-                for (uint nextColor = color + 1; nextColor <= 4; ++nextColor)
+                for (uint nextColor = color + 1; nextColor <= Piece.maxColor; ++nextColor)
                 {
                     PieceSet oneJokerSet = smallBigSet;
                     oneJokerSet.addPiece(new Piece(number, nextColor));
@@ -336,7 +336,7 @@ public struct PieceSet
 
     private static void next_color(ref uint color)
     {
-        if (++color > 4)
+        if (++color > Piece.maxColor)
             color = 1;
     }
 
@@ -464,7 +464,7 @@ public struct PieceSet
         if (numberOfBits(crushed) == 1)
         {
             uint number = new Piece(crushed).number;
-            for (uint color = 1; color <= 4 && (specializedJokerSet.jokerCount > 0); ++color)
+            for (uint color = 1; color <= Piece.maxColor && (specializedJokerSet.jokerCount > 0); ++color)
                 specializedJokerSet.specialize(new Piece(number, color));
             return specializedJokerSet;
         }
@@ -472,7 +472,7 @@ public struct PieceSet
         uint lowest = lowestNumber;
         uint specializedcolor = 1;
         while (!containsPiece(new Piece(lowest, specializedcolor))) ++specializedcolor;
-        for (uint i = lowest + 1; i <= 13 && (specializedJokerSet.jokerCount > 0); ++i)
+        for (uint i = lowest + 1; i <= Piece.maxNumber && (specializedJokerSet.jokerCount > 0); ++i)
             specializedJokerSet.specialize(new Piece(i, specializedcolor));
 
         for (int i = (int)lowest - 1; i > 0 && (specializedJokerSet.jokerCount > 0); --i)
@@ -495,7 +495,7 @@ public struct PieceSet
 
     private static bool isLegalSet(ulong bits)
     {
-        if (numberOfBits(bits) < 3) return false;
+        if (numberOfBits(bits) < minSetSize) return false;
         ulong crushed = crushColors(bits);
 
 
