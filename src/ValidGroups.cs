@@ -77,22 +77,22 @@ public class ValidGroups {
         // The joker count is read before Fold is called on bits.
         int jokers = bits.Jokers;
         bits.Fold();
-        foreach (DeckBits validBits in validGroupsWithoutJokers) {
-            if (bits.FoldedContainsJokerless(validBits)) {
-                result.Add(validBits);
+        foreach (DeckBits group in validGroupsWithoutJokers) {
+            if (bits.FoldedContainsJokerless(group)) {
+                result.Add(group);
             }
         }
         if (jokers > 0) {
-            foreach (DeckBits validBits in validGroupsWithOneJoker) {
-                if (bits.FoldedContainsJokerless(validBits)) {
-                    result.Add(validBits);
+            foreach (DeckBits group in validGroupsWithOneJoker) {
+                if (bits.FoldedContainsJokerless(group)) {
+                    result.Add(group);
                 }
             }
         }
         if (jokers > 1) {
-            foreach (DeckBits validBits in validGroupsWithTwoJokers) {
-                if (bits.FoldedContainsJokerless(validBits)) {
-                    result.Add(validBits);
+            foreach (DeckBits group in validGroupsWithTwoJokers) {
+                if (bits.FoldedContainsJokerless(group)) {
+                    result.Add(group);
                 }
             }
         }
