@@ -46,25 +46,25 @@ public class Arti {
             int j, n;
             j = 0;
             n = capacity - (int)rack.size;
-            int o = sets.Count;
+            int setCount = sets.Count;
             uint weight = 0u;
             // Takes table sets from the end of the list until their total size fills the space the
             // rack leaves free.
-            for (; j < o && weight < n; ++j) { weight += sets[o - 1 - j].size; }
+            for (; j < setCount && weight < n; ++j) { weight += sets[setCount - 1 - j].size; }
             // Save the result of best_combination_with_table_sets, or no-table-sets combination.
-            combination.AddRange(best_combination_with_table_sets(sets, o - j, o, ref rack));
+            combination.AddRange(best_combination_with_table_sets(sets, setCount - j, setCount, ref rack));
 
             // Check if itsRack is empty, Finish creating combination.
             if (rack.size == 0u) {
                 // Once the rack is empty, the table sets that were not examined are kept as they
                 // are.
-                for (int k = 0; k < o - j; ++k) {
+                for (int k = 0; k < setCount - j; ++k) {
                     combination.Add(sets[k].specialized());
                 }
                 break;
             }
             // Drops the sets just examined so the next round takes an earlier slice.
-            if (j > 0) { sets.RemoveRange(o - j, j); }
+            if (j > 0) { sets.RemoveRange(setCount - j, j); }
             j = 0;
         } while (sets.Count > 0);
         // The last element is always what remains of the rack.
