@@ -6,9 +6,9 @@ public class CombinationComparator : IComparer<List<PieceSet>> {
     public CombinationComparator(PieceSet rack) { itsRack = rack; }
 
     public int Compare(List<PieceSet> c1, List<PieceSet> c2) {
-        uint count1 = CombinationScore(c1);
-        uint count2 = CombinationScore(c2);
-        return count1.CompareTo(count2);
+        uint score1 = CombinationScore(c1);
+        uint score2 = CombinationScore(c2);
+        return score1.CompareTo(score2);
     }
 
     public uint CombinationScore(List<PieceSet> c) {
