@@ -80,7 +80,7 @@ public class Arti {
         // then limits the exploration breadth.
         setsInBitset.Sort(new PieceSetComparator(inoutRack));
         PieceSetPredicate eq = new PieceSetPredicate(inoutRack);
-        int mustPiecesIndex = setsInBitset.FindIndex(eq.Equals);
+        int mustPiecesIndex = setsInBitset.FindIndex(eq.SharesNothingWithRack);
         if (mustPiecesIndex < 0) { mustPiecesIndex = setsInBitset.Count; }
         List<List<PieceSet>> cs = all_combinations(setsInBitset, mustPiecesIndex, 0,
             ref piecesAllInSets, ref setJokersExcluded);

@@ -13,7 +13,7 @@ public class PieceSetPredicate
     /// <summary>
     /// True for sets sharing no tiles or usable jokers with the rack, for removal.
     /// </summary>
-    public bool Equals(PieceSet b)
+    public bool SharesNothingWithRack(PieceSet b)
     {
         return b.value(itsRack) == 0;
     }
