@@ -644,13 +644,13 @@ public class GameDataManipulator : MonoBehaviour
             removedSeqs.Sort(new Comparison<Sequence>((a, b) => {
                 return b.Cards.Count - a.Cards.Count;
             }));
-            List<int> emptyRows = new List<int>();
+            List<int> otherRows = new List<int>();
             for (int i = 0; i < _gameData.BoardSizeHeight; i++) {
                 if (_gameData.BoardSizeY + i != placedSeq.Cards[0].PositionY) {
-                    emptyRows.Add(_gameData.BoardSizeY + i);
+                    otherRows.Add(_gameData.BoardSizeY + i);
                 }
             }
-            emptyRows.Sort(new Comparison<int>((a, b) => {
+            otherRows.Sort(new Comparison<int>((a, b) => {
                 int distA=Math.Abs(a-placedSeq.Cards[0].PositionY);
                 int distB =Math.Abs(b-placedSeq.Cards[0].PositionY);
                 if (distA != distB) {
@@ -665,13 +665,12 @@ public class GameDataManipulator : MonoBehaviour
                 int curRow = -1;
                 do {
                     curRow++;
-                    List<Sequence> cs = GetAllSequencesFromRow(emptyRows[curRow]);
-                    int len2 = SumSequncesTotalLength(cs) + 1 + removedSeqs[i].Cards.Count;
-                    lenWithSeq = len2;
-                } while (lenWithSeq > _gameData.BoardSizeWidth && curRow < emptyRows.Count-1);
+                    List<Sequence> cs = GetAllSequencesFromRow(otherRows[curRow]);
+                    lenWithSeq = SumSequncesTotalLength(cs) + 1 + removedSeqs[i].Cards.Count;
+                } while (lenWithSeq > _gameData.BoardSizeWidth && curRow < otherRows.Count-1);
                 if (lenWithSeq <= _gameData.BoardSizeWidth) {
                     // found space for the seq on the row
-                    RelocateCardsOnBoard(removedSeqs[i].Cards, removedSeqs[i].Cards[0].PositionX, emptyRows[curRow],false);
+                    RelocateCardsOnBoard(removedSeqs[i].Cards, removedSeqs[i].Cards[0].PositionX, otherRows[curRow],false);
                     ClearSpaceForTilesOnRow(removedSeqs[i]);
                 } else {
                     // No row has room, so the board gets one more row at the bottom and placement
@@ -848,7 +847,7 @@ public class GameDataManipulator : MonoBehaviour
                 seq.Type = SeqType.Value;
                 seq.Value = seq.Cards[seq.firstNonJoker].Value;
                 // A value set holds at most 4 cards, one per color.
-                if (seq.Cards.Count > 4) {//max sequence length for same value is 4
+                if (seq.Cards.Count > Card.NUM_OF_COLORS) {//max sequence length for same value is 4
                     return;
                 }
                 bool[] hasColor = new bool[4];
@@ -1149,7 +1148,7 @@ public class GameDataManipulator : MonoBehaviour
             // starts at r*RackWidth in the flat position index.
             int rackWidth = Mathf.Max(MIN_RACK_WIDTH, Mathf.CeilToInt(((float)cards.Count) / client.RackHeight));
             for (int i = 0; i < cards.Count; i++) {
-                int row = Mathf.FloorToInt((float)i / (float)rackWidth);
+                int row = Mathf.FloorToInt((float)i / rackWidth);
                 cards[i].PositionX = (i % rackWidth) + (row * client.RackWidth);
             }
             // Room is kept for the tiles laid on the board this turn, which may come back.
@@ -1171,36 +1170,36 @@ public class GameDataManipulator : MonoBehaviour
                     i2++;
                 }
             }
-            Card[] row2 = new Card[_gameData.ClientsByseats[movesData.MoveMakingSeat].RackWidth * _gameData.ClientsByseats[movesData.MoveMakingSeat].RackHeight];
+            Card[] rackSlots = new Card[_gameData.ClientsByseats[movesData.MoveMakingSeat].RackWidth * _gameData.ClientsByseats[movesData.MoveMakingSeat].RackHeight];
             // Keeps the dropped group inside the target rack row. For example, width 10, target 27
             // and 3 cards give min(7,7)+20=27.
-            int firstSeat = Mathf.Min(movesData.TargetPositionX % _gameData.ClientsByseats[movesData.MoveMakingSeat].RackWidth, _gameData.ClientsByseats[movesData.MoveMakingSeat].RackWidth - movesData.MovedCards.Count) + Mathf.FloorToInt(movesData.TargetPositionX / _gameData.ClientsByseats[movesData.MoveMakingSeat].RackWidth) * _gameData.ClientsByseats[movesData.MoveMakingSeat].RackWidth;
+            int firstSlot = Mathf.Min(movesData.TargetPositionX % _gameData.ClientsByseats[movesData.MoveMakingSeat].RackWidth, _gameData.ClientsByseats[movesData.MoveMakingSeat].RackWidth - movesData.MovedCards.Count) + Mathf.FloorToInt(movesData.TargetPositionX / _gameData.ClientsByseats[movesData.MoveMakingSeat].RackWidth) * _gameData.ClientsByseats[movesData.MoveMakingSeat].RackWidth;
             // Roughly one less than the midpoint of the drop.
-            int deltaForOtherSeats = Mathf.FloorToInt((((firstSeat * 2) + movesData.MovedCards.Count - 1) / 2f) - 1);
+            int deltaForOtherSeats = Mathf.FloorToInt((((firstSlot * 2) + movesData.MovedCards.Count - 1) / 2f) - 1);
             cards.Sort((a, b) => {
                 return a.PositionX - b.PositionX;
             });
             for (int i3 = 0; i3 < cards.Count; i3++) {
-                row2[cards[i3].PositionX] = cards[i3];
+                rackSlots[cards[i3].PositionX] = cards[i3];
             }
-            if (deltaForOtherSeats > firstSeat) {
+            if (deltaForOtherSeats > firstSlot) {
                 int j2 = deltaForOtherSeats;
-                int emptyCount = deltaForOtherSeats - firstSeat;
+                int emptyCount = deltaForOtherSeats - firstSlot;
                 while (j2 > 0 && emptyCount > 0) {
-                    if (row2[j2] == null) {
+                    if (rackSlots[j2] == null) {
                         emptyCount--;
                     }
                     j2--;
                 }
                 emptyCount = 0;
                 for (int k = j2; k < deltaForOtherSeats; k++) {
-                    if (row2[k] == null) {
+                    if (rackSlots[k] == null) {
                         emptyCount++;
                     } else {
-                        row2[k].PositionX -= emptyCount;
-                        row2[k - emptyCount] = row2[k];
+                        rackSlots[k].PositionX -= emptyCount;
+                        rackSlots[k - emptyCount] = rackSlots[k];
                         if (emptyCount > 0) {
-                            row2[k] = null;
+                            rackSlots[k] = null;
                         }
                     }
                 }
@@ -1209,9 +1208,9 @@ public class GameDataManipulator : MonoBehaviour
             // Rack tiles overlapping the dropped group are pushed right one after another. Tiles
             // pushed past the end of the rack are collected and then placed into the first empty
             // slots.
-            int curPos = firstSeat + movesData.MovedCards.Count;
+            int curPos = firstSlot + movesData.MovedCards.Count;
             for (int j3 = 0; j3 < cards.Count; j3++) {
-                if (cards[j3].PositionX >= firstSeat) {
+                if (cards[j3].PositionX >= firstSlot) {
                     if (cards[j3].PositionX < curPos) {
                         cards[j3].PositionX = curPos;
                         curPos++;
@@ -1224,21 +1223,21 @@ public class GameDataManipulator : MonoBehaviour
                 }
             }
             for (int j4 = 0; j4 < movesData.MovedCards.Count; j4++) {
-                _gameData.CardsByCardIDs[movesData.MovedCards[j4]].PositionX = firstSeat + j4;
+                _gameData.CardsByCardIDs[movesData.MovedCards[j4]].PositionX = firstSlot + j4;
                 _gameData.CardsByCardIDs[movesData.MovedCards[j4]].Location = Card.CardLocation.Player;
             }
             if (cardsLeftOutOfRange.Count > 0) {
-                for (int i4 = 0; i4 < row2.Length; i4++) {
-                    row2[i4] = null;
+                for (int i4 = 0; i4 < rackSlots.Length; i4++) {
+                    rackSlots[i4] = null;
                 }
                 for (int i5 = 0; i5 < cards.Count; i5++) {
                     if (cardsLeftOutOfRange.IndexOf(cards[i5]) < 0) {
-                        row2[cards[i5].PositionX] = cards[i5];
+                        rackSlots[cards[i5].PositionX] = cards[i5];
                     }
                 }
                 int j5 = 0;
-                while (j5 < row2.Length && cardsLeftOutOfRange.Count > 0) {
-                    if (row2[j5] == null) {
+                while (j5 < rackSlots.Length && cardsLeftOutOfRange.Count > 0) {
+                    if (rackSlots[j5] == null) {
                         cardsLeftOutOfRange[0].PositionX = j5;
                         cardsLeftOutOfRange.RemoveAt(0);
                     }
@@ -1256,9 +1255,9 @@ public class GameDataManipulator : MonoBehaviour
     void MinimizeRackSize(GameClient client, int cardsAddition = 0) {
         List<Card> cards = _gameData.CardsByPlayerID[client.ID];
         CardSort(ref cards, CardSortType.XPosition);
-        bool wasExtended = true;
+        bool notWidened = true;
         while ((client.RackWidth * client.RackHeight) < cards.Count + cardsAddition) {
-            wasExtended = false;
+            notWidened = false;
             for (int i = 0; i < cards.Count; i++) {
                 if (cards[i].PositionX >= client.RackWidth) {
                     cards[i].PositionX += 1;
@@ -1267,7 +1266,7 @@ public class GameDataManipulator : MonoBehaviour
             }
             client.RackWidth += 1;
         }
-        if (wasExtended) {
+        if (notWidened) {
             int emptySpot = 0;
             int rowFreeNum = 1000;
             // find longest contigues empty sequence in each row
@@ -1276,7 +1275,7 @@ public class GameDataManipulator : MonoBehaviour
                 int seqFree = 0;
                 int lastIndex = -2;
                 for (int i = 0; i < cards.Count; i++) {
-                    if (Mathf.Floor((float)cards[i].PositionX / (float)client.RackWidth) == row) {
+                    if (Mathf.Floor((float)cards[i].PositionX / client.RackWidth) == row) {
                         int posInRowOfCard = cards[i].PositionX % client.RackWidth;
                         // Only gaps of three or more count as reclaimable free space.
                         seqFree += Mathf.Max(0, posInRowOfCard - lastIndex - 2);//no need for seqs of 1 and 2, just save time by turning them into seqs of 0
@@ -1367,16 +1366,16 @@ public class GameDataManipulator : MonoBehaviour
         List<Card> hand = _gameData.CardsByPlayerID[playerID];
         CreateGrid();
         List<Sequence> boardState = GetAllSequencesFromRow(-1);
-        List<List<Card>> boardStae = new List<List<Card>>();
+        List<List<Card>> boardSets = new List<List<Card>>();
         for (int i = 0; i < boardState.Count; i++) {
-            boardStae.Add(boardState[i].Cards);
+            boardSets.Add(boardState[i].Cards);
         }
         List<Card> handcards = CopyCardList(_gameData.CardsByPlayerID[playerID]);
         List<List<Card>> result;
         if (_gameData.ClientsByseats[clientSeat].FirstMeldPlaced) {
-            result = Integ.Go(boardStae, handcards, 2, _gameData.CurrentTurnNum,_gameData.StackCards.Count==0);
+            result = Integ.Go(boardSets, handcards, 2, _gameData.CurrentTurnNum,_gameData.StackCards.Count==0);
         } else {
-            result = CalculateFirstMeldAIMove(boardStae, handcards);
+            result = CalculateFirstMeldAIMove(boardSets, handcards);
         }
         // The last list in the result holds the cards left in hand.
         if (result == null || result[result.Count - 1].Count == _gameData.CardsByPlayerID[playerID].Count) {
@@ -1415,7 +1414,7 @@ public class GameDataManipulator : MonoBehaviour
     /// last list returned is the leftover hand.
     /// </summary>
     private List<List<Card>> CalculateFirstMeldAIMove(List<List<Card>> boardState, List<Card> hand) {
-        if (hand.Count < 3) {
+        if (hand.Count < MIN_SEQ_LENGTH) {
             return null;
         }
         List<List<Card>> newBoardCards = new List<List<Card>>();

@@ -69,7 +69,7 @@ public class Integ {
         }
 
         // real calculation
-        Arti.updateStrangth();
+        Arti.updateStrength();
         Arti arti = new Arti(seed);
         arti.itsRack = hand;
         List<PieceSet> result = arti.bestCombination(data);
@@ -82,15 +82,15 @@ public class Integ {
             result[finalIndex] += singleJokers;
             PieceSet boardPieces = PieceSet.piecesInSets(board, 0, board.Count);
             for (int u = finalIndex - 1; u >= 0; --u) {
-                var ru = new PieceSet(boardPieces);
+                var boardBefore = new PieceSet(boardPieces);
                 var us = result[u];
-                var ff = removeFreeJokers(ref us, boardPieces);
-                if (ff.size > 0u) {
+                var freeJokers = removeFreeJokers(ref us, boardPieces);
+                if (freeJokers.size > 0u) {
                     result[u] = us;
-                    result[finalIndex] += boardPieces.removeJokerless(ff);
+                    result[finalIndex] += boardPieces.removeJokerless(freeJokers);
                 }
-                var fjBit = boardPieces.removeJokerless(us);
-                if (level == 2 && us.score <= 15u && (boardPieces == ru)) {
+                boardPieces.removeJokerless(us);
+                if (level == 2 && us.score <= 15u && (boardPieces == boardBefore)) {
                     // finalIndex goes down because RemoveAt(u) shifts the leftover one place
                     // toward the front.
                     result[finalIndex--] += us;
@@ -139,12 +139,12 @@ public class Integ {
         List<PieceSet> boardSets = pieceSets(boardState);
         PieceSet handSet = pieceBitset(handState);
         List<PieceSet> result = bestCombination(handSet, boardSets, false, level, seed);
-        PieceSet empty = result[result.Count - 1];
+        PieceSet leftover = result[result.Count - 1];
         // The tactics pass runs only above level 0, when the first pass leaves cards in hand and
         // the draw stack is not empty.
-        if (level > 0 && empty.size > 0u && !stackIsEmpty) {
+        if (level > 0 && leftover.size > 0u && !stackIsEmpty) {
             result = bestCombination(handSet, boardSets, true, level, seed);
-            empty = result[result.Count - 1];
+            leftover = result[result.Count - 1];
         }
 
         List<List<Card>> newSeqs = new List<List<Card>>();
