@@ -237,7 +237,7 @@ public class GameView2D : BaseView, IBackButtonResponder
 		{
 			ArrangeValueButt.interactable = true;
 			ArrangeColorButt.interactable = true;
-			bool xBoardEmpty = false;
+			bool xMoveMade = false;
 
 			// Any board tile that started the turn in a player's hand means a move was made this
 			// turn, so Confirm/Undo replace Take.
@@ -245,12 +245,12 @@ public class GameView2D : BaseView, IBackButtonResponder
 			{
 				if (gameData.BoardCards[i].LocationAtStart == Card.CardLocation.Player)
 				{
-					xBoardEmpty = true;
+					xMoveMade = true;
 					break;
 				}
 			}
 
-			SetControlState(xBoardEmpty ? ControlState.Confirm : ControlState.Take, gameData.StackCards.Count);
+			SetControlState(xMoveMade ? ControlState.Confirm : ControlState.Take, gameData.StackCards.Count);
 		}
 		else
         {
