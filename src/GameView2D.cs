@@ -64,7 +64,7 @@ public class GameView2D : BaseView, IBackButtonResponder
 
 	private int _lastKnownActiveSeat;
 	private bool _lastKnownMyTurn;
-	private int _lastKnownMyTileCount;
+	private int _lastKnownStackCount;
 
     private bool _leaveGamePopupActive;
 
@@ -225,10 +225,10 @@ public class GameView2D : BaseView, IBackButtonResponder
 
 		// The final-round animation fires once, on the update where the draw stack goes from
 		// non-empty to empty; the stored count is the stack size, not this player's tiles.
-		if (_lastKnownMyTileCount > 0 && gameData.StackCards.Count == 0)
+		if (_lastKnownStackCount > 0 && gameData.StackCards.Count == 0)
 			PlayFinalRoundAnimation();
 
-		_lastKnownMyTileCount = gameData.StackCards.Count;
+		_lastKnownStackCount = gameData.StackCards.Count;
 
 		// Controls are live only on this client's turn in an ongoing game, with time left or an
 		// unlimited turn time; otherwise they show the not-my-turn state.
