@@ -191,14 +191,14 @@ public class GameView2D : BaseView, IBackButtonResponder
 	{
 		if (!gameData.ClientsByIDs.ContainsKey(playerID))
 			return;
-		int myRelativeSeat = gameData.ClientsByIDs[playerID].Seat;
+		int mySeat = gameData.ClientsByIDs[playerID].Seat;
 
 		for (int i = 0; i < Seats.Length; i++)
 		{
 			// Seats are rotated so this client always sits in view slot 0; view slot i shows game
 			// seat (i + mySeat) mod seat count. With 4 slots and my seat 2, slot 1 shows seat 3
 			// and slot 2 shows seat 0.
-			int xSeat = (i + myRelativeSeat) % Seats.Length;
+			int xSeat = (i + mySeat) % Seats.Length;
 			if (gameData.ClientsByseats.ContainsKey(xSeat))
 			{
 				Seats[i].Fill(gameData.ClientsByseats[xSeat], gameData.CardsByPlayerID[gameData.ClientsByseats[xSeat].ID].Count);
