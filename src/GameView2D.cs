@@ -233,7 +233,7 @@ public class GameView2D : BaseView, IBackButtonResponder
 		// Controls are live only on this client's turn in an ongoing game, with time left or an
 		// unlimited turn time; otherwise they show the not-my-turn state.
 		if (gameData.State == GameData.GameState.Ongoing && gameData.CurrentTurnNum > -1 && gameData.CurrentSeat == gameData.ClientsByIDs[playerID].Seat
-			&& (TimeRemaning > 0 || (int)gameData.TurnTime == (int)GameData.TurnTimeType.Unlimited))
+			&& (TimeRemaning > 0 || gameData.TurnTime == GameData.TurnTimeType.Unlimited))
 		{
 			ArrangeValueButt.interactable = true;
 			ArrangeColorButt.interactable = true;
