@@ -144,9 +144,8 @@ public class GameView2D : BaseView, IBackButtonResponder
 				LeaveGameButton.gameObject.SetActive(true);
 				LeaveGameButtonCentered.gameObject.SetActive(false);
 				StartGameButton.SetInteractable(true);
-                string pupupText = TranslateUtil.Translate("youarethetableowner") + "\n" + TranslateUtil.Translate("youcanstartthegame");
 
-                PopupContentText.text = pupupText;
+                PopupContentText.text = TranslateUtil.Translate("youarethetableowner") + "\n" + TranslateUtil.Translate("youcanstartthegame");
                 LoadingIcon.gameObject.SetActive(false);
                 AnalyticsMaster.SendPageView(AnalyticsMaster.PageViewType.WaitForGameMasterWithPlayers);
                 break;
