@@ -43,7 +43,7 @@ public class GameView2D : BaseView, IBackButtonResponder
 	public RectTransform SeatContainer;
 	public GameSeatView[] Seats;
 
-	private float _timeRemaning;
+	private float _timeRemaining;
 	public Text PlayerTimeLeft;
 	private LTDescr _timerTweenDesc;
 
@@ -232,7 +232,7 @@ public class GameView2D : BaseView, IBackButtonResponder
 		// Controls are live only on this client's turn in an ongoing game, with time left or an
 		// unlimited turn time; otherwise they show the not-my-turn state.
 		if (gameData.State == GameData.GameState.Ongoing && gameData.CurrentTurnNum > -1 && gameData.CurrentSeat == gameData.ClientsByIDs[playerID].Seat
-			&& (TimeRemaning > 0 || gameData.TurnTime == GameData.TurnTimeType.Unlimited))
+			&& (TimeRemaining > 0 || gameData.TurnTime == GameData.TurnTimeType.Unlimited))
 		{
 			ArrangeValueButt.interactable = true;
 			ArrangeColorButt.interactable = true;
@@ -272,24 +272,24 @@ public class GameView2D : BaseView, IBackButtonResponder
 		}
 	}
 
-	internal void SetTimer(float timeRemaning)
+	internal void SetTimer(float timeRemaining)
 	{
-		// Any running countdown tween is cancelled first, so two tweens never write TimeRemaning
+		// Any running countdown tween is cancelled first, so two tweens never write TimeRemaining
 		// at once.
 		if (_timerTweenDesc != null && LeanTween.isTweening(_timerTweenDesc.id))
 			LeanTween.cancel(_timerTweenDesc.id);
 		// A negative value, such as the -1 from Activate, clears the timer text and its pending
 		// TimeOut and starts no countdown.
-		if (timeRemaning > -1)
+		if (timeRemaining > -1)
 		{
-			TimeRemaning = timeRemaning;
+			TimeRemaining = timeRemaining;
 			// The tween runs from the given seconds down to 0 over the same number of seconds, so
 			// the display counts in real time.
-			_timerTweenDesc = LeanTween.value(gameObject, x => TimeRemaning = x, timeRemaning, 0f, timeRemaning).setEase(LeanTweenType.linear);
+			_timerTweenDesc = LeanTween.value(gameObject, x => TimeRemaining = x, timeRemaining, 0f, timeRemaining).setEase(LeanTweenType.linear);
 			// TimeOut is rescheduled, not stacked, so only the latest timer can disable the
 			// controls.
 			CancelInvoke("TimeOut");
-			Invoke("TimeOut", timeRemaning);
+			Invoke("TimeOut", timeRemaining);
 		}
 		else
 		{
@@ -299,7 +299,7 @@ public class GameView2D : BaseView, IBackButtonResponder
 	}
 
 	/// <summary>
-	/// Pausing stops the tween and timeout but keeps TimeRemaning, so the display freezes at its
+	/// Pausing stops the tween and timeout but keeps TimeRemaining, so the display freezes at its
 	/// last value.
 	/// </summary>
 	internal void PauseTimer()
@@ -309,11 +309,11 @@ public class GameView2D : BaseView, IBackButtonResponder
 			LeanTween.cancel(_timerTweenDesc.id);
 	}
 
-	public float TimeRemaning
+	public float TimeRemaining
 	{
 		get
 		{
-			return _timeRemaning;
+			return _timeRemaining;
 		}
 		set
 		{
@@ -321,7 +321,7 @@ public class GameView2D : BaseView, IBackButtonResponder
 			// once. Values 5 down to 1 play the last-seconds sound, and reaching 0 plays the end
 			// sound.
 			int xInt = Mathf.CeilToInt(value);
-			int xIntComparer = Mathf.CeilToInt(_timeRemaning);
+			int xIntComparer = Mathf.CeilToInt(_timeRemaining);
 			if (xInt != xIntComparer)
             {
                 if (xInt == 0)
@@ -332,7 +332,7 @@ public class GameView2D : BaseView, IBackButtonResponder
             
 			PlayerTimeLeft.text = xInt.ToString();
 			// The field is set after the comparison, because the comparison needs the old value.
-			_timeRemaning = value;
+			_timeRemaining = value;
 		}
 	}
 
