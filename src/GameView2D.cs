@@ -607,9 +607,9 @@ public class GameView2D : BaseView, IBackButtonResponder
 	{
 		get
 		{
-			int xX = _endOfGameXP;
+			int xXP = _endOfGameXP;
 			_endOfGameXP = 0;
-			return xX;
+			return xXP;
 		}
 		set
 		{
@@ -621,9 +621,9 @@ public class GameView2D : BaseView, IBackButtonResponder
 	{
 		get
 		{
-			int xX = _endOfGameCoins;
+			int xCoins = _endOfGameCoins;
 			_endOfGameCoins = 0;
-			return xX;
+			return xCoins;
 		}
 		set
 		{
