@@ -321,8 +321,8 @@ public class GameView2D : BaseView, IBackButtonResponder
 			// once. Values 5 down to 1 play the last-seconds sound, and reaching 0 plays the end
 			// sound.
 			int xInt = Mathf.CeilToInt(value);
-			int xIntComparer = Mathf.CeilToInt(_timeRemaining);
-			if (xInt != xIntComparer)
+			int xPreviousInt = Mathf.CeilToInt(_timeRemaining);
+			if (xInt != xPreviousInt)
             {
                 if (xInt == 0)
                     SoundMaster.PlaySound(SoundMaster.SoundName.TimerEnded);
