@@ -49,7 +49,7 @@ public class GameView3D : BaseView
 
 
     private int _rackWidth;
-    private int _rackHeigth;
+    private int _rackHeight;
     private int _boardGridWidth, _boardGridHeight;
     private int _boardGridXOffset = 0, _boardGridYOffset = 0;
 
@@ -520,7 +520,7 @@ public class GameView3D : BaseView
         float minMagnitude = 1000;
         for (int x = 0; x < _rackWidth; x++)
         {
-            for (int y = 0; y < _rackHeigth; y++)
+            for (int y = 0; y < _rackHeight; y++)
             {
                 Vector3 distance = (GetRackWorldPosition(x, y) - worldPos);
                 if ((distance.magnitude < RackDownStep.magnitude / 2f) && distance.magnitude < minMagnitude)
@@ -605,13 +605,13 @@ public class GameView3D : BaseView
     /// Moves the rack's left edge so the rack stays centred on _rackMiddleWorld, and stretches the
     /// rack area's UI rect to match in canvas space.
     /// </summary>
-    internal void UpdateRackSize(int rackWidth, int rackHeigth)
+    internal void UpdateRackSize(int rackWidth, int rackHeight)
     {
-        if (rackWidth == _rackWidth && rackHeigth == _rackHeigth)
+        if (rackWidth == _rackWidth && rackHeight == _rackHeight)
             return;
 
         _rackWidth = rackWidth;
-        _rackHeigth = rackHeigth;
+        _rackHeight = rackHeight;
 
         _rackCornerWorld.x = _rackMiddleWorld.x - GridRackRightStep.x * (rackWidth - 1) / 2;
         _rackCornerWorld.y = _rackMiddleWorld.y;
