@@ -67,7 +67,7 @@ public class GameView3D : BaseView
     Vector3 _rackMiddleWorld = new Vector3();
 
     public event DMoveMadeDel EMoveMade;
-    public event DTileSelectionDel EPlayerClcikedATile;
+    public event DTileSelectionDel EPlayerClickedATile;
     public event System.Action<int, int, List<Card>> ETilesHoverBoard;
 
     /// <summary>
@@ -389,8 +389,8 @@ public class GameView3D : BaseView
         CancelInvoke("AddCardToSelection");
         _startOfSelectionPositionFixed = mousePos.WorldPosition;
         _startOfSelectionPositionOffset = _tiles[index].TargetPosition - _startOfSelectionPositionFixed;
-        // Callers must subscribe to EPlayerClcikedATile before input arrives; a null event throws.
-        EPlayerClcikedATile(_tiles[index].CardData);
+        // Callers must subscribe to EPlayerClickedATile before input arrives; a null event throws.
+        EPlayerClickedATile(_tiles[index].CardData);
     }
 
     public void StartSelection(List<Card> cards)

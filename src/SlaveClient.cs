@@ -31,7 +31,7 @@ public class SlaveClient : GameDataManipulator
 	public override void Init()
 	{
 		base.Init();
-		GameView3DRef.EPlayerClcikedATile += CardSelectedHandler;
+		GameView3DRef.EPlayerClickedATile += CardSelectedHandler;
 		GameView3DRef.ETilesHoverBoard += TilesHoverHandle;
 		GameView3DRef.EMoveMade += PlayerMoveHandler;
 		GameView2DRef.EMoveMade += PlayerMoveHandler; 
