@@ -216,7 +216,7 @@ public class GameView3D : BaseView
             // Deal spread over DealTime minus half a second. E.g. DealTime 3.5, 4 players, 14
             // cards: 3 / 56 ≈ 0.054 s per tile, 0.214 s per round.
             float playerDealinterval = (GameSettings.Instance.DealTime - 0.5f) / (gameData.Clients.Count * MasterClient.CARDS_TO_DEAL);
-            float clientDelinterval = playerDealinterval * gameData.Clients.Count;
+            float clientDealinterval = playerDealinterval * gameData.Clients.Count;
 
             //Deal cards
             for (int i = 0; i < gameData.Clients.Count; i++)
@@ -227,7 +227,7 @@ public class GameView3D : BaseView
                     TileContainer tile = _tiles[card.CardID];
                     // Player i's card j lands at i steps plus j rounds, so players receive tiles
                     // in turn.
-                    float dealdelay = (i * playerDealinterval) + j * clientDelinterval;
+                    float dealdelay = (i * playerDealinterval) + j * clientDealinterval;
 
                     if (card.OwnerPlayerID == playerID)
                     {
