@@ -136,8 +136,7 @@ public class GameView3D : BaseView
         // recomputes them at the chosen depth.
         CalculateBoardCorners3DForPlaneDepth(0);
 
-        float aspectratio = Mathf.Abs((_bottomRightBoardCorner.x - _topLeftBoardCorner.x) / (_bottomRightBoardCorner.y - _topLeftBoardCorner.y) / (GridRackRightStep.magnitude / GridDownStep.magnitude));
-        return aspectratio;
+        return Mathf.Abs((_bottomRightBoardCorner.x - _topLeftBoardCorner.x) / (_bottomRightBoardCorner.y - _topLeftBoardCorner.y) / (GridRackRightStep.magnitude / GridDownStep.magnitude));
     }
     public override bool Activate()
     {
