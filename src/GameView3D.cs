@@ -99,7 +99,7 @@ public class GameView3D : BaseView
             if (i == Card.TOTAL_CARDS - 1)
                 _tiles[i].TileObject.GetComponent<MeshRenderer>().material.mainTexture = _tilesTexture[cardTypeIndex + 1];
 
-            _tiles[i].TileObject.name = "Card " + (cardTypeIndex % 13 + 1) + " " + (Mathf.FloorToInt(cardTypeIndex / 13));
+            _tiles[i].TileObject.name = "Card " + (cardTypeIndex % Card.NUM_OF_TILE_NUMBERS + 1) + " " + (Mathf.FloorToInt(cardTypeIndex / Card.NUM_OF_TILE_NUMBERS));
 
             _tiles[i].Init();
         }
@@ -155,7 +155,7 @@ public class GameView3D : BaseView
             _tiles[i].SetPosition(StackLocation, false, true);
         }
 
-        UpdateRackSize(GameDataManipulator.MIN_RACK_WIDTH, 2);
+        UpdateRackSize(GameDataManipulator.MIN_RACK_WIDTH, GameDataManipulator.RACK_HEIGHT);
     }
 
     /// <summary>
