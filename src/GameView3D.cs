@@ -441,12 +441,12 @@ public class GameView3D : BaseView
             // Hovering is reported only over the board, with absolute grid coordinates.
             if (_selectedTiles.Count > 0 && positionOnBoard.location == Card.CardLocation.Board)
             {
-                List<Card> _cardsBeingDragged = new List<Card>();
+                List<Card> cardsBeingDragged = new List<Card>();
                 for (int i = 0; i < _selectedTiles.Count; i++)
                 {
-                    _cardsBeingDragged.Add(_selectedTiles[i].CardData);
+                    cardsBeingDragged.Add(_selectedTiles[i].CardData);
                 }
-                ETilesHoverBoard(positionOnBoard.PosX, positionOnBoard.PosY, _cardsBeingDragged);
+                ETilesHoverBoard(positionOnBoard.PosX, positionOnBoard.PosY, cardsBeingDragged);
             }
         }
     }
