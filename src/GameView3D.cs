@@ -410,9 +410,9 @@ public class GameView3D : BaseView
         // Off both rack and board the selection stops growing.
         if (mouseGrid != null && (_startOfSelectionPositionFixed - mouseGrid.WorldPosition).magnitude < 0.3f)
         {
-            int countOfImageToAdd = _selectedTiles.Count == 2 ? _cardsToBeSelected.Count : 1;
+            int countOfTilesToAdd = _selectedTiles.Count == 2 ? _cardsToBeSelected.Count : 1;
 
-            for (int i = 0; i < countOfImageToAdd; i++)
+            for (int i = 0; i < countOfTilesToAdd; i++)
             {
                 _selectedTiles.Add(_tiles[_cardsToBeSelected[0].CardID]);
                 _tiles[_cardsToBeSelected[0].CardID].SetSelected(true);
