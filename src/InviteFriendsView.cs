@@ -134,18 +134,18 @@ public class InviteFriendsView : MonoBehaviour
     /// </summary>
     private void FriendSelected()
     {
-        bool toreColor = true;
+        bool allSelected = true;
         int counter = 0;
         for (int i = 0; i < _entries.Length; i++)
         {
             if (!_entries[i].IsFilled) continue;
             if (!_entries[i].ToggleComponent.isOn)
-                toreColor = false;
+                allSelected = false;
             else
                 counter++;
         }
-        SelectAllButton.gameObject.SetActive(!toreColor);
-        SelectNoneButton.gameObject.SetActive(toreColor);
+        SelectAllButton.gameObject.SetActive(!allSelected);
+        SelectNoneButton.gameObject.SetActive(allSelected);
         SelectedCounterText.text = string.Format("{0} Selected", counter);
     }
 
