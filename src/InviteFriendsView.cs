@@ -92,12 +92,12 @@ public class InviteFriendsView : MonoBehaviour
     {
         // Alternates stripes over visible entries only, so hidden rows don't break the pattern;
         // the first visible row gets SemiTransparentColor.
-        bool colorIndex = true;
+        bool isStriped = true;
         for (int i = 0; i < _entries.Length; i++)
         {
             if (!_entries[i].IsOn) continue;
-            colorIndex = !colorIndex;
-            _entries[i].EntryBackground.color = colorIndex ? SemiTransparentColor : Color.clear ;
+            isStriped = !isStriped;
+            _entries[i].EntryBackground.color = isStriped ? SemiTransparentColor : Color.clear ;
         }
     }
 
