@@ -129,7 +129,7 @@ public class LobbyView : BaseView, IBackButtonResponder
         // 2; e.g. 1 real room and a minimum of 4 adds FakeRoom1, FakeRoom2, FakeRoom3.
         while (knownRooms.Count < MinVisibleRooms)
         {
-            knownRooms.Add(new RoomState() { IsFake = true, Name = "FakeRoom" + knownRooms.Count, GameValue = _roomsValue, TurnTime = (GameData.TurnTimeType)((iterindex % 2 == 0) ? (1) : (2))});
+            knownRooms.Add(new RoomState() { IsFake = true, Name = "FakeRoom" + knownRooms.Count, GameValue = _roomsValue, TurnTime = (iterindex % 2 == 0) ? GameData.TurnTimeType.Short : GameData.TurnTimeType.Midium});
             iterindex++;
         }
 
