@@ -124,13 +124,13 @@ public class LobbyView : BaseView, IBackButtonResponder
         }
         List<RoomState> knownRooms = MultiplayerMasterRef.GetLobbyStatus(GameData.GameState.WaitingForPlayer, _roomsValue);
 
-        var iterindex = 0;
+        var fakeRoomIndex = 0;
         // Pads the list with placeholder tables up to MinVisibleRooms, alternating turn time 1 and
         // 2; e.g. 1 real room and a minimum of 4 adds FakeRoom1, FakeRoom2, FakeRoom3.
         while (knownRooms.Count < MinVisibleRooms)
         {
-            knownRooms.Add(new RoomState() { IsFake = true, Name = "FakeRoom" + knownRooms.Count, GameValue = _roomsValue, TurnTime = (iterindex % 2 == 0) ? GameData.TurnTimeType.Short : GameData.TurnTimeType.Midium});
-            iterindex++;
+            knownRooms.Add(new RoomState() { IsFake = true, Name = "FakeRoom" + knownRooms.Count, GameValue = _roomsValue, TurnTime = (fakeRoomIndex % 2 == 0) ? GameData.TurnTimeType.Short : GameData.TurnTimeType.Midium});
+            fakeRoomIndex++;
         }
 
         for (int i = 0; i < knownRooms.Count; i++)
