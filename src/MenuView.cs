@@ -255,18 +255,16 @@ public class MenuView : BaseView, IBackButtonResponder
 
         for (int i = 0; i < FadeInObjects.Length; i++)
         {
-            int tmpi = i; //to create local variable inside closure
-            CreateFadeTween(FadeInObjects[tmpi], duration, delayList[tmpi] + .1f);
+            CreateFadeTween(FadeInObjects[i], duration, delayList[i] + .1f);
         }
 
         for (int i = 0; i < ScaleUpObjects.Length; i++)
         {
-            int tmpi = i;
             // Each scale target is shrunk by 0.4 on x and y before tweening back to one, so it is
             // assumed to rest at scale one.
-            Vector3 p = new Vector3(ScaleUpObjects[tmpi].transform.localScale.x-.4f, ScaleUpObjects[tmpi].transform.localScale.y-.4f, ScaleUpObjects[tmpi].transform.localScale.z);
-            ScaleUpObjects[tmpi].transform.localScale = p;
-            CreateScaleTween(ScaleUpObjects[tmpi], p, duration, delayList[delayCounter]);
+            Vector3 p = new Vector3(ScaleUpObjects[i].transform.localScale.x-.4f, ScaleUpObjects[i].transform.localScale.y-.4f, ScaleUpObjects[i].transform.localScale.z);
+            ScaleUpObjects[i].transform.localScale = p;
+            CreateScaleTween(ScaleUpObjects[i], p, duration, delayList[delayCounter]);
             delayCounter++;
         }
 

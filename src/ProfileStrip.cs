@@ -195,8 +195,7 @@ public class ProfileStrip : BaseView
 
         for (int i = 0; i < FadeInObjects.Length; i++)
         {
-            int tmpi = i; //to create local variable inside closure
-            CreateFadeTween(FadeInObjects[tmpi], duration, delayList[tmpi] + .1f);
+            CreateFadeTween(FadeInObjects[i], duration, delayList[i] + .1f);
         }
         
         for (int i = 0; i < FlyFromTopObjects.Length; i++)
