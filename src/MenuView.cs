@@ -262,9 +262,9 @@ public class MenuView : BaseView, IBackButtonResponder
         {
             // Each scale target is shrunk by 0.4 on x and y before tweening back to one, so it is
             // assumed to rest at scale one.
-            Vector3 p = new Vector3(ScaleUpObjects[i].transform.localScale.x-.4f, ScaleUpObjects[i].transform.localScale.y-.4f, ScaleUpObjects[i].transform.localScale.z);
-            ScaleUpObjects[i].transform.localScale = p;
-            CreateScaleTween(ScaleUpObjects[i], p, duration, delayList[delayCounter]);
+            Vector3 fromScale = new Vector3(ScaleUpObjects[i].transform.localScale.x-.4f, ScaleUpObjects[i].transform.localScale.y-.4f, ScaleUpObjects[i].transform.localScale.z);
+            ScaleUpObjects[i].transform.localScale = fromScale;
+            CreateScaleTween(ScaleUpObjects[i], fromScale, duration, delayList[delayCounter]);
             delayCounter++;
         }
 
