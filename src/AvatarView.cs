@@ -20,7 +20,7 @@ public class AvatarView : MonoBehaviour
     private Vector3 _normalScale = new Vector3(1, 1, 1);
     private string _chosenURL;
     private Image _chosenContainer;
-    private string _facebookButtURL;
+    private string _facebookImageURL;
 
     public Button LogoutButt;
 
@@ -64,9 +64,9 @@ public class AvatarView : MonoBehaviour
     {
         // A null URL means no Facebook login yet, so tapping requests a login instead of
         // selecting.
-        if (_facebookButtURL != null)
+        if (_facebookImageURL != null)
         {
-            ChooseAvatar(_facebookButtURL);
+            ChooseAvatar(_facebookImageURL);
             // Set after ChooseAvatar so the container rather than the clicked image is remembered
             // for the next enable.
             _chosenContainer = FacebookAvatarContainer;
@@ -115,7 +115,7 @@ public class AvatarView : MonoBehaviour
         if (isFacebookLogin)
         {
             ImageURLLoader.LoadImage(player.FacebookImageURL, FacebookAvatarImage);
-            _facebookButtURL = player.FacebookImageURL;
+            _facebookImageURL = player.FacebookImageURL;
 
             // A Facebook picture selection uses the Facebook container and skips the preset
             // search.
@@ -128,7 +128,7 @@ public class AvatarView : MonoBehaviour
         else
         {
             ImageURLLoader.LoadImage(ImageURLLoader.FACEBOOK_IMAGE_KEY,FacebookAvatarImage);
-            _facebookButtURL = null;
+            _facebookImageURL = null;
         }
 
         if (player.ImageUrl == null)
