@@ -15,7 +15,7 @@ public class ButtonUtil : MonoBehaviour
     RectTransform _firstChild;
     Vector2 _firstChildOriginalPosition;
     Vector2 _firstChildDownPosition;
-    Selectable _button;
+    Selectable _selectable;
     CanvasGroup _canvasGroup;
     internal CanvasGroup CanvasGroup;
 
@@ -24,7 +24,7 @@ public class ButtonUtil : MonoBehaviour
     {
         get
         {
-            return (Button)_button;
+            return (Button)_selectable;
         }
     }
 
@@ -32,7 +32,7 @@ public class ButtonUtil : MonoBehaviour
     {
         get
         {
-            return (Toggle)_button;
+            return (Toggle)_selectable;
         }
     }
 
@@ -44,12 +44,12 @@ public class ButtonUtil : MonoBehaviour
         _firstChildOriginalPosition = _firstChild.anchoredPosition;
         // Example: a child at y = 0 with distance 10 moves to y = -10 when pressed.
         _firstChildDownPosition = new Vector2(_firstChild.anchoredPosition.x, _firstChild.anchoredPosition.y - MoveDownDistance);
-        _button = gameObject.GetComponent<Button>();
+        _selectable = gameObject.GetComponent<Button>();
 
-        if (_button == null)
+        if (_selectable == null)
         {
             // The Toggle property casts only when this fallback was taken; the other cast throws.
-            _button = gameObject.GetComponent<Toggle>();
+            _selectable = gameObject.GetComponent<Toggle>();
         }
 
         _canvasGroup = gameObject.GetComponent<CanvasGroup>();
@@ -71,7 +71,7 @@ public class ButtonUtil : MonoBehaviour
     {
         // When a CanvasGroup exists, both it and the selectable must be interactable before the
         // press shows.
-        if (_button.interactable)
+        if (_selectable.interactable)
         {
             if (_canvasGroup == null)
             {
@@ -90,7 +90,7 @@ public class ButtonUtil : MonoBehaviour
 
     public void OnPointerUp()
     {
-        if (_button.interactable)
+        if (_selectable.interactable)
         {
             _isPointerDown = false;
             _firstChild.anchoredPosition = _firstChildOriginalPosition;
@@ -125,7 +125,7 @@ public class ButtonUtil : MonoBehaviour
 
     public void SetInteractable(bool value)
     {
-        _button.interactable = value;
+        _selectable.interactable = value;
 
         if (_canvasGroup != null)
         {
