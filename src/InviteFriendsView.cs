@@ -26,14 +26,14 @@ public class InviteFriendsView : MonoBehaviour
         _entries = new FriendsEntryView[GameSettings.Instance.MaxFacebookFriends];
         for (int i = 0; i < GameSettings.Instance.MaxFacebookFriends; i++)
         {
-            FriendsEntryView newWindow = Instantiate(FriendEntryPrefab);
-            newWindow.transform.SetParent(FriendsEntriesContainer);
-            newWindow.transform.localScale = Vector3.one;
+            FriendsEntryView newEntry = Instantiate(FriendEntryPrefab);
+            newEntry.transform.SetParent(FriendsEntriesContainer);
+            newEntry.transform.localScale = Vector3.one;
             // Every toggle change recounts the selection and swaps the Select All / Select None
             // buttons.
-            newWindow.ToggleComponent.onValueChanged.AddListener(x => FriendSelected());
-            newWindow.IsOn = false;
-            _entries[i] = newWindow;
+            newEntry.ToggleComponent.onValueChanged.AddListener(x => FriendSelected());
+            newEntry.IsOn = false;
+            _entries[i] = newEntry;
         }
     }
 

@@ -70,12 +70,12 @@ public class LobbyView : BaseView, IBackButtonResponder
             // Creates a new row only when there's no inactive spare left in the pool.
             if (_roomsPool.Count < roomsViewCount)
             {
-                LobbyRoomView newWindow = Instantiate(RoomPrefab);
-                newWindow.BetAmountContainer.gameObject.SetActive(GameSettings.Instance.ImplementsCoins);
-                newWindow.transform.SetParent(RoomContainer);
-                newWindow.transform.localScale = Vector3.one;
-                newWindow.ESeatJoined += SeatJoinedClicked;
-                _roomsPool.Add(newWindow);
+                LobbyRoomView newRoom = Instantiate(RoomPrefab);
+                newRoom.BetAmountContainer.gameObject.SetActive(GameSettings.Instance.ImplementsCoins);
+                newRoom.transform.SetParent(RoomContainer);
+                newRoom.transform.localScale = Vector3.one;
+                newRoom.ESeatJoined += SeatJoinedClicked;
+                _roomsPool.Add(newRoom);
             }
             else
             {
