@@ -65,11 +65,11 @@ public class GameRulesView : ScrollableContent
         _finishedPositioning = true;
     }
 
-    void SetImagePosition(string str, Image image)
+    void SetImagePosition(string marker, Image image)
     {
         // Each image's name is a marker in the rules text; if the marker is missing, the image is
         // hidden.
-        if (!TextComponent.text.Contains(str))
+        if (!TextComponent.text.Contains(marker))
         {
             image.gameObject.SetActive(false);
             return;
@@ -77,7 +77,7 @@ public class GameRulesView : ScrollableContent
 
         image.gameObject.SetActive(true);
 
-        int startIndex = TextComponent.text.IndexOf(str);
+        int startIndex = TextComponent.text.IndexOf(marker);
         // The cursor position is in screen pixels, so it is divided by the canvas scale to get
         // canvas units.
         image.rectTransform.anchoredPosition = TextComponent.cachedTextGenerator.characters[startIndex].cursorPos / ParentCanvas.scaleFactor;
