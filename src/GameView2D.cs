@@ -43,7 +43,7 @@ public class GameView2D : BaseView, IBackButtonResponder
 	public RectTransform SeatContainer;
 	public GameSeatView[] Seats;
 
-	private float _timeRemaning;
+	private float _timeRemaining;
 	public Text PlayerTimeLeft;
 	private LTDescr _timerTweenDesc;
 
@@ -64,7 +64,7 @@ public class GameView2D : BaseView, IBackButtonResponder
 
 	private int _lastKnownActiveSeat;
 	private bool _lastKnownMyTurn;
-	private int _lastKnownMyTileCount;
+	private int _lastKnownStackCount;
 
     private bool _leaveGamePopupActive;
 
@@ -144,9 +144,8 @@ public class GameView2D : BaseView, IBackButtonResponder
 				LeaveGameButton.gameObject.SetActive(true);
 				LeaveGameButtonCentered.gameObject.SetActive(false);
 				StartGameButton.SetInteractable(true);
-                string pupupText = TranslateUtil.Translate("youarethetableowner") + "\n" + TranslateUtil.Translate("youcanstartthegame");
 
-                PopupContentText.text = pupupText;
+                PopupContentText.text = TranslateUtil.Translate("youarethetableowner") + "\n" + TranslateUtil.Translate("youcanstartthegame");
                 LoadingIcon.gameObject.SetActive(false);
                 AnalyticsMaster.SendPageView(AnalyticsMaster.PageViewType.WaitForGameMasterWithPlayers);
                 break;
@@ -191,14 +190,14 @@ public class GameView2D : BaseView, IBackButtonResponder
 	{
 		if (!gameData.ClientsByIDs.ContainsKey(playerID))
 			return;
-		int myRelativeSeat = gameData.ClientsByIDs[playerID].Seat;
+		int mySeat = gameData.ClientsByIDs[playerID].Seat;
 
 		for (int i = 0; i < Seats.Length; i++)
 		{
 			// Seats are rotated so this client always sits in view slot 0; view slot i shows game
 			// seat (i + mySeat) mod seat count. With 4 slots and my seat 2, slot 1 shows seat 3
 			// and slot 2 shows seat 0.
-			int xSeat = (i + myRelativeSeat) % Seats.Length;
+			int xSeat = (i + mySeat) % Seats.Length;
 			if (gameData.ClientsByseats.ContainsKey(xSeat))
 			{
 				Seats[i].Fill(gameData.ClientsByseats[xSeat], gameData.CardsByPlayerID[gameData.ClientsByseats[xSeat].ID].Count);
@@ -225,19 +224,19 @@ public class GameView2D : BaseView, IBackButtonResponder
 
 		// The final-round animation fires once, on the update where the draw stack goes from
 		// non-empty to empty; the stored count is the stack size, not this player's tiles.
-		if (_lastKnownMyTileCount > 0 && gameData.StackCards.Count == 0)
+		if (_lastKnownStackCount > 0 && gameData.StackCards.Count == 0)
 			PlayFinalRoundAnimation();
 
-		_lastKnownMyTileCount = gameData.StackCards.Count;
+		_lastKnownStackCount = gameData.StackCards.Count;
 
 		// Controls are live only on this client's turn in an ongoing game, with time left or an
 		// unlimited turn time; otherwise they show the not-my-turn state.
 		if (gameData.State == GameData.GameState.Ongoing && gameData.CurrentTurnNum > -1 && gameData.CurrentSeat == gameData.ClientsByIDs[playerID].Seat
-			&& (TimeRemaning > 0 || (int)gameData.TurnTime == (int)GameData.TurnTimeType.Unlimited))
+			&& (TimeRemaining > 0 || gameData.TurnTime == GameData.TurnTimeType.Unlimited))
 		{
 			ArrangeValueButt.interactable = true;
 			ArrangeColorButt.interactable = true;
-			bool xBoardEmpty = false;
+			bool xMoveMade = false;
 
 			// Any board tile that started the turn in a player's hand means a move was made this
 			// turn, so Confirm/Undo replace Take.
@@ -245,12 +244,12 @@ public class GameView2D : BaseView, IBackButtonResponder
 			{
 				if (gameData.BoardCards[i].LocationAtStart == Card.CardLocation.Player)
 				{
-					xBoardEmpty = true;
+					xMoveMade = true;
 					break;
 				}
 			}
 
-			SetControlState(xBoardEmpty ? ControlState.Confirm : ControlState.Take, gameData.StackCards.Count);
+			SetControlState(xMoveMade ? ControlState.Confirm : ControlState.Take, gameData.StackCards.Count);
 		}
 		else
         {
@@ -273,24 +272,24 @@ public class GameView2D : BaseView, IBackButtonResponder
 		}
 	}
 
-	internal void SetTimer(float timeRemaning)
+	internal void SetTimer(float timeRemaining)
 	{
-		// Any running countdown tween is cancelled first, so two tweens never write TimeRemaning
+		// Any running countdown tween is cancelled first, so two tweens never write TimeRemaining
 		// at once.
 		if (_timerTweenDesc != null && LeanTween.isTweening(_timerTweenDesc.id))
 			LeanTween.cancel(_timerTweenDesc.id);
 		// A negative value, such as the -1 from Activate, clears the timer text and its pending
 		// TimeOut and starts no countdown.
-		if (timeRemaning > -1)
+		if (timeRemaining > -1)
 		{
-			TimeRemaning = timeRemaning;
+			TimeRemaining = timeRemaining;
 			// The tween runs from the given seconds down to 0 over the same number of seconds, so
 			// the display counts in real time.
-			_timerTweenDesc = LeanTween.value(gameObject, x => TimeRemaning = x, timeRemaning, 0f, timeRemaning).setEase(LeanTweenType.linear);
+			_timerTweenDesc = LeanTween.value(gameObject, x => TimeRemaining = x, timeRemaining, 0f, timeRemaining).setEase(LeanTweenType.linear);
 			// TimeOut is rescheduled, not stacked, so only the latest timer can disable the
 			// controls.
 			CancelInvoke("TimeOut");
-			Invoke("TimeOut", timeRemaning);
+			Invoke("TimeOut", timeRemaining);
 		}
 		else
 		{
@@ -300,7 +299,7 @@ public class GameView2D : BaseView, IBackButtonResponder
 	}
 
 	/// <summary>
-	/// Pausing stops the tween and timeout but keeps TimeRemaning, so the display freezes at its
+	/// Pausing stops the tween and timeout but keeps TimeRemaining, so the display freezes at its
 	/// last value.
 	/// </summary>
 	internal void PauseTimer()
@@ -310,11 +309,11 @@ public class GameView2D : BaseView, IBackButtonResponder
 			LeanTween.cancel(_timerTweenDesc.id);
 	}
 
-	public float TimeRemaning
+	public float TimeRemaining
 	{
 		get
 		{
-			return _timeRemaning;
+			return _timeRemaining;
 		}
 		set
 		{
@@ -322,8 +321,8 @@ public class GameView2D : BaseView, IBackButtonResponder
 			// once. Values 5 down to 1 play the last-seconds sound, and reaching 0 plays the end
 			// sound.
 			int xInt = Mathf.CeilToInt(value);
-			int xIntComparer = Mathf.CeilToInt(_timeRemaning);
-			if (xInt != xIntComparer)
+			int xPreviousInt = Mathf.CeilToInt(_timeRemaining);
+			if (xInt != xPreviousInt)
             {
                 if (xInt == 0)
                     SoundMaster.PlaySound(SoundMaster.SoundName.TimerEnded);
@@ -333,7 +332,7 @@ public class GameView2D : BaseView, IBackButtonResponder
             
 			PlayerTimeLeft.text = xInt.ToString();
 			// The field is set after the comparison, because the comparison needs the old value.
-			_timeRemaning = value;
+			_timeRemaining = value;
 		}
 	}
 
@@ -608,9 +607,9 @@ public class GameView2D : BaseView, IBackButtonResponder
 	{
 		get
 		{
-			int xX = _endOfGameXP;
+			int xXP = _endOfGameXP;
 			_endOfGameXP = 0;
-			return xX;
+			return xXP;
 		}
 		set
 		{
@@ -622,9 +621,9 @@ public class GameView2D : BaseView, IBackButtonResponder
 	{
 		get
 		{
-			int xX = _endOfGameCoins;
+			int xCoins = _endOfGameCoins;
 			_endOfGameCoins = 0;
-			return xX;
+			return xCoins;
 		}
 		set
 		{

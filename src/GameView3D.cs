@@ -49,7 +49,7 @@ public class GameView3D : BaseView
 
 
     private int _rackWidth;
-    private int _rackHeigth;
+    private int _rackHeight;
     private int _boardGridWidth, _boardGridHeight;
     private int _boardGridXOffset = 0, _boardGridYOffset = 0;
 
@@ -67,7 +67,7 @@ public class GameView3D : BaseView
     Vector3 _rackMiddleWorld = new Vector3();
 
     public event DMoveMadeDel EMoveMade;
-    public event DTileSelectionDel EPlayerClcikedATile;
+    public event DTileSelectionDel EPlayerClickedATile;
     public event System.Action<int, int, List<Card>> ETilesHoverBoard;
 
     /// <summary>
@@ -99,7 +99,7 @@ public class GameView3D : BaseView
             if (i == Card.TOTAL_CARDS - 1)
                 _tiles[i].TileObject.GetComponent<MeshRenderer>().material.mainTexture = _tilesTexture[cardTypeIndex + 1];
 
-            _tiles[i].TileObject.name = "Card " + (cardTypeIndex % 13 + 1) + " " + (Mathf.FloorToInt(cardTypeIndex / 13));
+            _tiles[i].TileObject.name = "Card " + (cardTypeIndex % Card.NUM_OF_TILE_NUMBERS + 1) + " " + (Mathf.FloorToInt(cardTypeIndex / Card.NUM_OF_TILE_NUMBERS));
 
             _tiles[i].Init();
         }
@@ -136,8 +136,7 @@ public class GameView3D : BaseView
         // recomputes them at the chosen depth.
         CalculateBoardCorners3DForPlaneDepth(0);
 
-        float aspectratio = Mathf.Abs((_bottomRightBoardCorner.x - _topLeftBoardCorner.x) / (_bottomRightBoardCorner.y - _topLeftBoardCorner.y) / (GridRackRightStep.magnitude / GridDownStep.magnitude));
-        return aspectratio;
+        return Mathf.Abs((_bottomRightBoardCorner.x - _topLeftBoardCorner.x) / (_bottomRightBoardCorner.y - _topLeftBoardCorner.y) / (GridRackRightStep.magnitude / GridDownStep.magnitude));
     }
     public override bool Activate()
     {
@@ -156,7 +155,7 @@ public class GameView3D : BaseView
             _tiles[i].SetPosition(StackLocation, false, true);
         }
 
-        UpdateRackSize(GameDataManipulator.MIN_RACK_WIDTH, 2);
+        UpdateRackSize(GameDataManipulator.MIN_RACK_WIDTH, GameDataManipulator.RACK_HEIGHT);
     }
 
     /// <summary>
@@ -216,7 +215,7 @@ public class GameView3D : BaseView
             // Deal spread over DealTime minus half a second. E.g. DealTime 3.5, 4 players, 14
             // cards: 3 / 56 ≈ 0.054 s per tile, 0.214 s per round.
             float playerDealinterval = (GameSettings.Instance.DealTime - 0.5f) / (gameData.Clients.Count * MasterClient.CARDS_TO_DEAL);
-            float clientDelinterval = playerDealinterval * gameData.Clients.Count;
+            float clientDealinterval = playerDealinterval * gameData.Clients.Count;
 
             //Deal cards
             for (int i = 0; i < gameData.Clients.Count; i++)
@@ -227,7 +226,7 @@ public class GameView3D : BaseView
                     TileContainer tile = _tiles[card.CardID];
                     // Player i's card j lands at i steps plus j rounds, so players receive tiles
                     // in turn.
-                    float dealdelay = (i * playerDealinterval) + j * clientDelinterval;
+                    float dealdelay = (i * playerDealinterval) + j * clientDealinterval;
 
                     if (card.OwnerPlayerID == playerID)
                     {
@@ -389,8 +388,8 @@ public class GameView3D : BaseView
         CancelInvoke("AddCardToSelection");
         _startOfSelectionPositionFixed = mousePos.WorldPosition;
         _startOfSelectionPositionOffset = _tiles[index].TargetPosition - _startOfSelectionPositionFixed;
-        // Callers must subscribe to EPlayerClcikedATile before input arrives; a null event throws.
-        EPlayerClcikedATile(_tiles[index].CardData);
+        // Callers must subscribe to EPlayerClickedATile before input arrives; a null event throws.
+        EPlayerClickedATile(_tiles[index].CardData);
     }
 
     public void StartSelection(List<Card> cards)
@@ -411,9 +410,9 @@ public class GameView3D : BaseView
         // Off both rack and board the selection stops growing.
         if (mouseGrid != null && (_startOfSelectionPositionFixed - mouseGrid.WorldPosition).magnitude < 0.3f)
         {
-            int countOfImageToAdd = _selectedTiles.Count == 2 ? _cardsToBeSelected.Count : 1;
+            int countOfTilesToAdd = _selectedTiles.Count == 2 ? _cardsToBeSelected.Count : 1;
 
-            for (int i = 0; i < countOfImageToAdd; i++)
+            for (int i = 0; i < countOfTilesToAdd; i++)
             {
                 _selectedTiles.Add(_tiles[_cardsToBeSelected[0].CardID]);
                 _tiles[_cardsToBeSelected[0].CardID].SetSelected(true);
@@ -442,12 +441,12 @@ public class GameView3D : BaseView
             // Hovering is reported only over the board, with absolute grid coordinates.
             if (_selectedTiles.Count > 0 && positionOnBoard.location == Card.CardLocation.Board)
             {
-                List<Card> _cardsBeingDragged = new List<Card>();
+                List<Card> cardsBeingDragged = new List<Card>();
                 for (int i = 0; i < _selectedTiles.Count; i++)
                 {
-                    _cardsBeingDragged.Add(_selectedTiles[i].CardData);
+                    cardsBeingDragged.Add(_selectedTiles[i].CardData);
                 }
-                ETilesHoverBoard(positionOnBoard.PosX, positionOnBoard.PosY, _cardsBeingDragged);
+                ETilesHoverBoard(positionOnBoard.PosX, positionOnBoard.PosY, cardsBeingDragged);
             }
         }
     }
@@ -520,7 +519,7 @@ public class GameView3D : BaseView
         float minMagnitude = 1000;
         for (int x = 0; x < _rackWidth; x++)
         {
-            for (int y = 0; y < _rackHeigth; y++)
+            for (int y = 0; y < _rackHeight; y++)
             {
                 Vector3 distance = (GetRackWorldPosition(x, y) - worldPos);
                 if ((distance.magnitude < RackDownStep.magnitude / 2f) && distance.magnitude < minMagnitude)
@@ -605,13 +604,13 @@ public class GameView3D : BaseView
     /// Moves the rack's left edge so the rack stays centred on _rackMiddleWorld, and stretches the
     /// rack area's UI rect to match in canvas space.
     /// </summary>
-    internal void UpdateRackSize(int rackWidth, int rackHeigth)
+    internal void UpdateRackSize(int rackWidth, int rackHeight)
     {
-        if (rackWidth == _rackWidth && rackHeigth == _rackHeigth)
+        if (rackWidth == _rackWidth && rackHeight == _rackHeight)
             return;
 
         _rackWidth = rackWidth;
-        _rackHeigth = rackHeigth;
+        _rackHeight = rackHeight;
 
         _rackCornerWorld.x = _rackMiddleWorld.x - GridRackRightStep.x * (rackWidth - 1) / 2;
         _rackCornerWorld.y = _rackMiddleWorld.y;

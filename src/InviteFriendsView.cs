@@ -26,14 +26,14 @@ public class InviteFriendsView : MonoBehaviour
         _entries = new FriendsEntryView[GameSettings.Instance.MaxFacebookFriends];
         for (int i = 0; i < GameSettings.Instance.MaxFacebookFriends; i++)
         {
-            FriendsEntryView newWindow = Instantiate(FriendEntryPrefab);
-            newWindow.transform.SetParent(FriendsEntriesContainer);
-            newWindow.transform.localScale = Vector3.one;
+            FriendsEntryView newEntry = Instantiate(FriendEntryPrefab);
+            newEntry.transform.SetParent(FriendsEntriesContainer);
+            newEntry.transform.localScale = Vector3.one;
             // Every toggle change recounts the selection and swaps the Select All / Select None
             // buttons.
-            newWindow.ToggleComponent.onValueChanged.AddListener(x => FriendSelected());
-            newWindow.IsOn = false;
-            _entries[i] = newWindow;
+            newEntry.ToggleComponent.onValueChanged.AddListener(x => FriendSelected());
+            newEntry.IsOn = false;
+            _entries[i] = newEntry;
         }
     }
 
@@ -92,12 +92,12 @@ public class InviteFriendsView : MonoBehaviour
     {
         // Alternates stripes over visible entries only, so hidden rows don't break the pattern;
         // the first visible row gets SemiTransparentColor.
-        bool colorIndex = true;
+        bool isStriped = true;
         for (int i = 0; i < _entries.Length; i++)
         {
             if (!_entries[i].IsOn) continue;
-            colorIndex = !colorIndex;
-            _entries[i].EntryBackground.color = colorIndex ? SemiTransparentColor : Color.clear ;
+            isStriped = !isStriped;
+            _entries[i].EntryBackground.color = isStriped ? SemiTransparentColor : Color.clear ;
         }
     }
 
@@ -134,18 +134,18 @@ public class InviteFriendsView : MonoBehaviour
     /// </summary>
     private void FriendSelected()
     {
-        bool toreColor = true;
+        bool allSelected = true;
         int counter = 0;
         for (int i = 0; i < _entries.Length; i++)
         {
             if (!_entries[i].IsFilled) continue;
             if (!_entries[i].ToggleComponent.isOn)
-                toreColor = false;
+                allSelected = false;
             else
                 counter++;
         }
-        SelectAllButton.gameObject.SetActive(!toreColor);
-        SelectNoneButton.gameObject.SetActive(toreColor);
+        SelectAllButton.gameObject.SetActive(!allSelected);
+        SelectNoneButton.gameObject.SetActive(allSelected);
         SelectedCounterText.text = string.Format("{0} Selected", counter);
     }
 

@@ -70,12 +70,12 @@ public class LobbyView : BaseView, IBackButtonResponder
             // Creates a new row only when there's no inactive spare left in the pool.
             if (_roomsPool.Count < roomsViewCount)
             {
-                LobbyRoomView newWindow = Instantiate(RoomPrefab);
-                newWindow.BetAmountContainer.gameObject.SetActive(GameSettings.Instance.ImplementsCoins);
-                newWindow.transform.SetParent(RoomContainer);
-                newWindow.transform.localScale = Vector3.one;
-                newWindow.ESeatJoined += SeatJoinedClicked;
-                _roomsPool.Add(newWindow);
+                LobbyRoomView newRoom = Instantiate(RoomPrefab);
+                newRoom.BetAmountContainer.gameObject.SetActive(GameSettings.Instance.ImplementsCoins);
+                newRoom.transform.SetParent(RoomContainer);
+                newRoom.transform.localScale = Vector3.one;
+                newRoom.ESeatJoined += SeatJoinedClicked;
+                _roomsPool.Add(newRoom);
             }
             else
             {
@@ -124,13 +124,13 @@ public class LobbyView : BaseView, IBackButtonResponder
         }
         List<RoomState> knownRooms = MultiplayerMasterRef.GetLobbyStatus(GameData.GameState.WaitingForPlayer, _roomsValue);
 
-        var iterindex = 0;
+        var fakeRoomIndex = 0;
         // Pads the list with placeholder tables up to MinVisibleRooms, alternating turn time 1 and
         // 2; e.g. 1 real room and a minimum of 4 adds FakeRoom1, FakeRoom2, FakeRoom3.
         while (knownRooms.Count < MinVisibleRooms)
         {
-            knownRooms.Add(new RoomState() { IsFake = true, Name = "FakeRoom" + knownRooms.Count, GameValue = _roomsValue, TurnTime = (GameData.TurnTimeType)((iterindex % 2 == 0) ? (1) : (2))});
-            iterindex++;
+            knownRooms.Add(new RoomState() { IsFake = true, Name = "FakeRoom" + knownRooms.Count, GameValue = _roomsValue, TurnTime = (fakeRoomIndex % 2 == 0) ? GameData.TurnTimeType.Short : GameData.TurnTimeType.Midium});
+            fakeRoomIndex++;
         }
 
         for (int i = 0; i < knownRooms.Count; i++)
